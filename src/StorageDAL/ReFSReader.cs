@@ -1,5 +1,5 @@
-using TORTEZA.FileSystemItems;
-using TORTEZA.FileSystemReader;
+using CDT.FileSystemItems;
+using CDT.FileSystemReader;
 using PrinoVex.IO;
 using System;
 using System.Collections.Generic;

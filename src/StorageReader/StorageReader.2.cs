@@ -7,11 +7,11 @@ using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using TORTEZA.FileSystemItems;
+using CDT.FileSystemItems;
 using PrinoVex.IO;
-using TORTEZA.FileSystemReader;
-using TORTEZA.Storage;
-using TORTEZA.Utilities;
+using CDT.FileSystemReader;
+using CDT.Storage;
+using CDT.Utilities;
 using StorageDAL;
 using System.Collections.ObjectModel;
 

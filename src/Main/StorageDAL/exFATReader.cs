@@ -7,21 +7,21 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
-using TORTEZA.FileSystemItems;
-using TORTEZA.FileSystemReader;
+using CDT.FileSystemItems;
+using CDT.FileSystemReader;
 using PrinoVex.IO;
 using PrinoVex.Storage.Core;
 using PrinoVex.Storage.IO;
 using PrinoVex.WMI;
 using log4net;
-using Utility = TORTEZA.Utilities.Utility;
+using Utility = CDT.Utilities.Utility;
 
 #endregion
 
 namespace PrinoVex.Storage
 {
     /// <summary>
-    /// <see cref="TORTEZA.FileSystemReader.IFileSystemReader" /> implementation for exFAT file system.
+    /// <see cref="CDT.FileSystemReader.IFileSystemReader" /> implementation for exFAT file system.
     /// </summary>
     public class exFATReader : IFileSystemReader
     {
@@ -60,17 +60,17 @@ namespace PrinoVex.Storage
         /// <summary>
         /// Duplicate File Tracker.
         /// </summary>
-        private Dictionary<long, TORTEZA.FileSystemItems.SysFile> _allDuplicateFiles = null;
+        private Dictionary<long, CDT.FileSystemItems.SysFile> _allDuplicateFiles = null;
 
         /// <summary>
         /// Duplicate Folder Tracker.
         /// </summary>
-        private Dictionary<long, TORTEZA.FileSystemItems.SysFolder> _allDuplicateFolders = null;
+        private Dictionary<long, CDT.FileSystemItems.SysFolder> _allDuplicateFolders = null;
 
         /// <summary>
         /// Keeps track of pending folders.
         /// </summary>
-        private Dictionary<long, TORTEZA.FileSystemItems.SysFolder> _allPendingFolders = null;
+        private Dictionary<long, CDT.FileSystemItems.SysFolder> _allPendingFolders = null;
 
         /// <summary>
         /// Keeps track of clusters of pending folders.
@@ -80,7 +80,7 @@ namespace PrinoVex.Storage
         /// <summary>
         /// Keeps track of pending files.
         /// </summary>
-        private Dictionary<long, TORTEZA.FileSystemItems.SysFile> _allPendingFiles = null;
+        private Dictionary<long, CDT.FileSystemItems.SysFile> _allPendingFiles = null;
 
         /// <summary>
         /// Keeps track of files.

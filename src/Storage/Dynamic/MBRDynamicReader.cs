@@ -1,4 +1,4 @@
-using TORTEZA.FileSystemItems;
+using CDT.FileSystemItems;
 using PrinoVex.IO;
 using PrinoVex.Storage;
 using Storage.Dynamic.Blocks;

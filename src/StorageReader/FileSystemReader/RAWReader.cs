@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using TORTEZA.FileSystemItems;
-using TORTEZA.FileSystemReader;
+using CDT.FileSystemItems;
+using CDT.FileSystemReader;
 using System.Runtime.CompilerServices;
 using log4net;
 

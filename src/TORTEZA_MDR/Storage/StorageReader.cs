@@ -5,9 +5,9 @@ using System.Management;
 using System.Text;
 
 using log4net;
-using TORTEZA.FileSystemReader;
-using TORTEZA.FileSystemItems;
-using TORTEZA.Storage;
+using CDT.FileSystemReader;
+using CDT.FileSystemItems;
+using CDT.Storage;
 
 namespace PrinoVex.Storage
 {
@@ -650,7 +650,7 @@ namespace PrinoVex.Storage
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private bool GetPartitionTable(out PartitionInfo[] partitionTable, out Dictionary<string, TORTEZA.FileSystemReader.IFileSystemReader> fileSystemReaders)
+        private bool GetPartitionTable(out PartitionInfo[] partitionTable, out Dictionary<string, CDT.FileSystemReader.IFileSystemReader> fileSystemReaders)
         {
             bool isSuccess = true;
             partitionTable = null;

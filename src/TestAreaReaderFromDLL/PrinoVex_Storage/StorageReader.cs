@@ -1,9 +1,9 @@
 namespace PrinoVex.Storage
 {
-    using TORTEZA.FileSystemItems;
-    using TORTEZA.FileSystemReader;
-    using TORTEZA.Storage;
-    using TORTEZA.Utilities.OS;
+    using CDT.FileSystemItems;
+    using CDT.FileSystemReader;
+    using CDT.Storage;
+    using CDT.Utilities.OS;
     using log4net;
     using PrinoVex.IO;
     using StorageDAL;

@@ -1,6 +1,6 @@
-using TORTEZA.FileSystemItems;
-using TORTEZA.FileSystemReader;
-using TORTEZA.Storage;
+using CDT.FileSystemItems;
+using CDT.FileSystemReader;
+using CDT.Storage;
 using PrinoVex.Storage;
 using PrinoVex.WMI;
 using Utilities;
@@ -216,7 +216,7 @@ namespace PrinoVex.Storage
                         try
                         {
                             if (_isStopGetFolderObjects) { break; }
-                            if (dataBuffer[index] != (int)TORTEZA.FileSystemItems.FileSystemType.Unused)
+                            if (dataBuffer[index] != (int)CDT.FileSystemItems.FileSystemType.Unused)
                             {
                                 int tmpIndex = index;
                                 PartitionInfo partitionInformation = new PartitionInfo();

@@ -1,0 +1,50 @@
+using PrinoVex.Storage;
+using Xunit;
+
+namespace PrinoVex.Storage.Tests
+{
+    public class FileTypeSignaturesTests
+    {
+        private static byte[] Buffer(int size, params byte[] head)
+        {
+            byte[] buffer = new byte[size];
+            head.CopyTo(buffer, 0);
+            return buffer;
+        }
+
+        [Fact]
+        public void PngHeaderIsTypeThirteenAndTrailerEndsAfterIEND()
+        {
+            byte[] buffer = Buffer(64, 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A);
+            new byte[] { 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 }.CopyTo(buffer, 20);
+
+            Assert.True(FileTypeSignatures.IsRawDataFound(ref buffer, out int fileTypeID));
+            Assert.Equal(13, fileTypeID);
+            Assert.True(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref buffer, out int end));
+            Assert.Equal(28, end);
+        }
+
+        [Fact]
+        public void PdfTrailerNeedsOnlyZeroesAfterEOF()
+        {
+            byte[] buffer = Buffer(64, 0x25, 0x50, 0x44, 0x46);
+            byte[] eof = { 0x0A, 0x25, 0x25, 0x45, 0x4F, 0x46, 0x0A };
+            eof.CopyTo(buffer, 30);
+
+            Assert.True(FileTypeSignatures.IsRawDataFound(ref buffer, out int fileTypeID));
+            Assert.Equal(11, fileTypeID);
+            Assert.True(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref buffer, out int end));
+            Assert.Equal(37, end);
+
+            buffer[50] = 0x41;
+            Assert.False(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref buffer, out end));
+        }
+
+        [Fact]
+        public void UnknownHeaderIsNoRawData()
+        {
+            byte[] buffer = Buffer(64, 0x01, 0x02, 0x03, 0x04);
+            Assert.False(FileTypeSignatures.IsRawDataFound(ref buffer, out int fileTypeID));
+        }
+    }
+}
