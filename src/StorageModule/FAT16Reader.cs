@@ -4,11 +4,11 @@ using System.Linq;
 using System.Text;
 using System.Collections.Generic;
 using System.Threading;
-using PrinoVex.Storage.FormatedScan;
 using System.Runtime.CompilerServices;
 using System.Diagnostics;
 
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using PrinoVex.Storage.IO;
 using PrinoVex.Storage.Core;
 using PrinoVex.WMI;

@@ -12,7 +12,7 @@ using PrinoVex.IO;
 using CDT.FileSystemReader;
 using CDT.Storage;
 using CDT.Utilities;
-using StorageDAL;
+using PrinoVex.Storage.DAL;
 using System.Collections.ObjectModel;
 
 namespace PrinoVex.Storage

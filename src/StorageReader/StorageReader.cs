@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using CDT.FileSystemReader;
 using CDT.Storage;
 using PrinoVex.IO;
 using System.Runtime.CompilerServices;
-using ChromeRecentActivity;
-using PrinoVex.VolumeManager.MacVolumeManager;
 
 namespace PrinoVex.Storage
 {

@@ -22,6 +22,21 @@ namespace PrinoVex.Storage
         /// </summary>
         public const int DiskSectorSize = 512;
 
+        /// <summary>
+        /// This is a fixed size of 512 bytes, the sector size that partition table offsets and lengths count in
+        /// </summary>
+        public const int BytesPerSector = 512;
+
+        /// <summary>
+        /// Size of one partition record in the MBR partition table: 16 bytes
+        /// </summary>
+        public const int RecordSize = 16;
+
+        /// <summary>
+        /// RIFF based files: the 8 bytes of the "RIFF" signature and the size field, which the RIFF size does not count
+        /// </summary>
+        public const int RIFFBASED8BYTEEXTRA = 8;
+
         public const int DiskClustorSize = 8;
 
         public const string DefaultAllocationSize = "DefaultAllocationSize";

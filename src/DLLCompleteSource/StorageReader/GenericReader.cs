@@ -4,9 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Collections;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using CDT.FileSystemReader;
 using PrinoVex.Storage.Core;
-using Utilities.TraceExceptions;
 using System.Collections.Generic;
 
 namespace PrinoVex.Storage
@@ -17,6 +17,9 @@ namespace PrinoVex.Storage
 
     using PrinoVex.IO;
     using PrinoVex.Storage.Core.exFATStructure;
+    using FAT16Structure = PrinoVex.Storage.Core.FAT16Structure;
+    using FAT32Structure = PrinoVex.Storage.Core.FAT32Structure;
+    using exFATStructure = PrinoVex.Storage.Core.exFATStructure;
 
     public class GenericReader : IFileSystemReader
     {

@@ -13,6 +13,7 @@ using PrinoVex.IO;
 using System.Linq;
 using PrinoVex;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 
 namespace PrinoVex
 {
@@ -27,6 +28,8 @@ namespace PrinoVex
             internal static volatile bool m_IsFirstSweepThroughVolumeComplete = false;
 
             internal static HashSet<long> m_ProcessedDiskOffsets = new HashSet<long>();
+
+            internal const long RawFolderID = Common.RawFilesParentFolderID;
 
             static object _lockObject1 = new object();
 

@@ -8,13 +8,14 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using CDT.FileSystemReader;
 using PrinoVex.IO;
 using PrinoVex.Storage.Core;
 using PrinoVex.Storage.IO;
 using PrinoVex.WMI;
 using log4net;
-using Utility = CDT.Utilities.Utility;
+using exFATStructure = PrinoVex.Storage.Core.exFATStructure;
 
 #endregion
 

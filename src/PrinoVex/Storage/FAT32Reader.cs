@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using CDT.FileSystemReader;
 using log4net;
 using PrinoVex.Storage.Core;

@@ -276,7 +276,7 @@ namespace PrinoVex.Storage
                 }
                 else if (currentFileSystemReader is RAWReader)
                 {
-                    intResult = ReadFromexRAW(currentFileSystemReader, p_objFileID, out p_btBuffer, p_intSize, FilePath);
+                    intResult = ReadFromexRAW(currentFileSystemReader, p_objFileID, out p_btBuffer, p_intSize, null);
                 }
                 else if (currentFileSystemReader is ReFSReader)
                 {

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using CDT.FileSystemReader;
 using System.Runtime.CompilerServices;
 using PrinoVex.Storage.IO;

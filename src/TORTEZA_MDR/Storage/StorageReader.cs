@@ -142,7 +142,7 @@ namespace PrinoVex.Storage
                         }
 
                         addedFolderNodeNumber.Add(currentProcessingFolder.FolderID.FolderNodeNumber);
-                        if (FolderFoundEvent != null) FolderFoundEvent(currentProcessingFolder);
+                        if (eFolderFound != null) eFolderFound(currentProcessingFolder);
                         if (_scanningModeOn && !_DALInstance.m_isDataBaseExists)
                             _DALInstance.Insert(currentProcessingFolder, null);
                         _allRecycleBinPendingFolders.Remove(currentProcessingFolder.FolderID.FolderNodeNumber);
@@ -150,7 +150,7 @@ namespace PrinoVex.Storage
                     else
                     {
                         addedFolderNodeNumber.Add(currentProcessingFolder.FolderID.FolderNodeNumber);
-                        if (FolderFoundEvent != null) FolderFoundEvent(currentProcessingFolder);
+                        if (eFolderFound != null) eFolderFound(currentProcessingFolder);
                         if (_scanningModeOn && !_DALInstance.m_isDataBaseExists)
                             _DALInstance.Insert(currentProcessingFolder, null);
                         _allRecycleBinPendingFolders.Remove(currentProcessingFolder.FolderID.FolderNodeNumber);
@@ -234,7 +234,7 @@ namespace PrinoVex.Storage
                             }
                         }
                     }
-                    if (FileFoundEvent != null) FileFoundEvent(file);
+                    if (eFileFound != null) eFileFound(file);
                     if (_scanningModeOn && !_DALInstance.m_isDataBaseExists)
                     {
                         if (!_lstAllFolderContainsItem.Contains(file.FileID.ParentFolderID.FolderNodeNumber))
@@ -398,9 +398,9 @@ namespace PrinoVex.Storage
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void FileSystemReader_eUpdatePercent(int Percent)
         {
-            if (UpdateProgress != null)
+            if (eUpdatePercent != null)
             {
-                UpdateProgress(Percent);
+                eUpdatePercent(Percent);
             }
         }
 
@@ -422,8 +422,8 @@ namespace PrinoVex.Storage
                 if (CurrentPercentage < percentage)
                 {
                     CurrentPercentage = percentage;
-                    if (UpdateProgress != null)
-                        UpdateProgress(percentage);
+                    if (eUpdatePercent != null)
+                        eUpdatePercent(percentage);
                 }
             }
             return isSuccess;
@@ -443,8 +443,8 @@ namespace PrinoVex.Storage
             {
                 for (int index = 0; index < partitionTable.Length; index++)
                 {
-                    if (PartitionFoundEvent != null)
-                        PartitionFoundEvent(partitionTable[index]);
+                    if (ePartitionFound != null)
+                        ePartitionFound(partitionTable[index]);
                     isSuccess = true;
                 }
             }
@@ -459,7 +459,7 @@ namespace PrinoVex.Storage
             {
                 currentPercentage = (p_CurrentRow * 95) / totalrowCnt;
                 if (currentPercentage > previousPercentage)
-                    UpdateProgress(currentPercentage);
+                    eUpdatePercent(currentPercentage);
             }
             catch (Exception)
             {
@@ -470,11 +470,11 @@ namespace PrinoVex.Storage
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void FileSystemReader_eFolderFoundEvent(SysFolder objFolder)
         {
-            if (FolderFoundEvent != null)
+            if (eFolderFound != null)
             {
                 if (!IsFolderDeleted(objFolder))
                 {
-                    FolderFoundEvent(objFolder);
+                    eFolderFound(objFolder);
                     if (_scanningModeOn && !_DALInstance.m_isDataBaseExists)
                         _DALInstance.Insert(objFolder, null);
                 }
@@ -484,11 +484,11 @@ namespace PrinoVex.Storage
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void FileSystemReader_eFileFoundEvent(SysFile objFile)
         {
-            if (FileFoundEvent != null)
+            if (eFileFound != null)
             {
                 if (!IsFileDeleted(objFile))
                 {
-                    FileFoundEvent(objFile);
+                    eFileFound(objFile);
 
                     if (_scanningModeOn && !_DALInstance.m_isDataBaseExists)
                     {

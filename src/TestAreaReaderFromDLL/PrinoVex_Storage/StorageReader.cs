@@ -3,10 +3,9 @@ namespace PrinoVex.Storage
     using CDT.FileSystemItems;
     using CDT.FileSystemReader;
     using CDT.Storage;
-    using CDT.Utilities.OS;
     using log4net;
     using PrinoVex.IO;
-    using StorageDAL;
+    using PrinoVex.Storage.DAL;
     using System;
     using System.Collections.Generic;
     using System.Configuration;
@@ -38,7 +37,7 @@ namespace PrinoVex.Storage
         public static SysFile m_objActiveTransferFile;
         private string _tempStoragePath;
         private Stopwatch _stopWatch;
-        internal static readonly ILog Logger;
+        internal static readonly ILog Logger = LogManager.GetLogger(typeof(StorageReader));
         private long _currentReadBytes;
         private long NumberOfClustersRead;
         private long Extended13HBlock_OffsetInSector;
@@ -515,5 +514,7 @@ namespace PrinoVex.Storage
         public event PartitionFound ePartitionFound;
 
         public event UpdateProgress eUpdatePercent;
+
+        public event SearchHit hp;
     }
 }

@@ -7,6 +7,7 @@ using File = System.IO.File;
 using FileInfo = System.IO.FileInfo;
 using Path = System.IO.Path;
 using CDT.FileSystemItems;
+using PrinoVex.Storage.Core.NTFS;
 using CDT.FileSystemReader;
 using PrinoVex.IO;
 using PrinoVex.Storage.IO;

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Data;
 using System.Data.SQLite;
 using System.Runtime.CompilerServices;
 using CDT.FileSystemItems;
+using CDT.FileSystemReader;
+using PrinoVex.Storage.Core.NTFS;
 
 namespace PrinoVex.Storage.DAL
 {
@@ -17,6 +20,19 @@ namespace PrinoVex.Storage.DAL
         private static DataAccessLayerClass DALInstance;
 
         private SQLiteConnection _sqliteConnectionInstance;
+
+        private SQLiteTransaction _sqliteTransactionInstance;
+
+        private string _dataBaseFileName = DatabaseFileName;
+
+        private long _dataRunAttributeIndex;
+
+        private string _dataRunAttributeKey;
+
+        /// <summary>
+        /// True if the database opened by the last CreateDataBase already existed, i.e. the partition was scanned before
+        /// </summary>
+        public bool m_isDataBaseExists;
 
         /// <summary>
         /// Name of databse file
@@ -40,8 +56,15 @@ namespace PrinoVex.Storage.DAL
         [MethodImpl(MethodImplOptions.NoInlining)]
         ~DataAccessLayerClass()
         {
-            if (_sqliteConnectionInstance != null)
-                _sqliteConnectionInstance.Close();
+            // at process exit the connection may have been finalized already
+            try
+            {
+                if (_sqliteConnectionInstance != null)
+                    _sqliteConnectionInstance.Close();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         /// <summary>
@@ -66,6 +89,11 @@ namespace PrinoVex.Storage.DAL
             bool isDatabaseCreated = false;
             string dBFileName = GetDataBaseFileName();
             bool fileExist = File.Exists(dBFileName);
+            if (_sqliteConnectionInstance != null)
+            {
+                commitTransaction();
+                _sqliteConnectionInstance.Close();
+            }
             _sqliteConnectionInstance = new System.Data.SQLite.SQLiteConnection(GetDatabaseConnectionString());
             if (!fileExist)
             {
@@ -75,7 +103,22 @@ namespace PrinoVex.Storage.DAL
             }
             if (_sqliteConnectionInstance.State != System.Data.ConnectionState.Open)
                 _sqliteConnectionInstance.Open();
+            m_isDataBaseExists = !isDatabaseCreated;
+            _dataRunAttributeIndex = (long)new SQLiteCommand("SELECT IFNULL(MAX(StartIndex) + 1, 0) FROM DataRunAttribute", _sqliteConnectionInstance).ExecuteScalar();
             return isDatabaseCreated;
+        }
+
+        /// <summary>
+        /// Creates (or opens, if it exists) the database of one partition and scan type in current directory
+        /// </summary>
+        /// <param name="partitionId">partition whose items the database holds</param>
+        /// <param name="scanType">scan that finds the items</param>
+        /// <returns>true if the database is newly created, false if the partition was scanned before (m_isDataBaseExists)</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool CreateDataBase(PartitionId partitionId, ScanType scanType)
+        {
+            _dataBaseFileName = GetDataBaseFileName(partitionId, scanType);
+            return CreateDataBase();
         }
 
         /// <summary>
@@ -113,9 +156,180 @@ namespace PrinoVex.Storage.DAL
                 command = new SQLiteCommand(query, _sqliteConnectionInstance);
                 AddInsertParameters(command, instance as DataRunAttribute);
             }
+            if (command == null)
+                return noOfRowsInserted;
             int rowsInserted = command.ExecuteNonQuery();
-
+            noOfRowsInserted = (rowsInserted > 0);
             return noOfRowsInserted;
+        }
+
+        /// <summary>
+        /// Inserts an instance in to database table inside a transaction
+        /// </summary>
+        /// <param name="instance">instance to be inserted</param>
+        /// <param name="transaction">transaction begun on this database, or null to insert in the pending transaction that commitTransaction commits</param>
+        /// <returns>true if success, false otherwise</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Insert(object instance, SQLiteTransaction transaction)
+        {
+            if (transaction == null)
+                BeginTransaction();
+            return Insert(instance);
+        }
+
+        /// <summary>
+        /// Deletes a file and its data runs from the database
+        /// </summary>
+        /// <param name="currentFile">file to be deleted</param>
+        /// <param name="transaction">transaction begun on this database, or null to delete in the pending transaction that commitTransaction commits</param>
+        /// <returns>true if the file was deleted, false otherwise</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Delete(SysFile currentFile, SQLiteTransaction transaction)
+        {
+            if (transaction == null)
+                BeginTransaction();
+            string fileCondition = " WHERE FileNodeNumber = @FileNodeNumber" +
+                " AND ParentFolderNodeNumber = @ParentFolderNodeNumber" +
+                " AND PartitionID = @PartitionID" +
+                " AND ReaderID = @ReaderID";
+            SQLiteCommand command = new SQLiteCommand("DELETE FROM DataRunAttribute WHERE DataRunAttributeKey IN" +
+                " (SELECT DataRunAttributeKey FROM SysFile" + fileCondition + ");" +
+                "DELETE FROM SysFile" + fileCondition, _sqliteConnectionInstance);
+            AddFileIDParameters(command, currentFile.FileID);
+            int rowsDeleted = command.ExecuteNonQuery();
+            return (rowsDeleted > 0);
+        }
+
+        /// <summary>
+        /// Commits the pending transaction of Insert and Delete
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void commitTransaction()
+        {
+            if (_sqliteTransactionInstance != null)
+            {
+                _sqliteTransactionInstance.Commit();
+                _sqliteTransactionInstance.Dispose();
+                _sqliteTransactionInstance = null;
+            }
+        }
+
+        /// <summary>
+        /// Marks the folder as holding items (ContainItems)
+        /// </summary>
+        /// <param name="folderNodeNumber">node number of the folder, -100 for the root directory</param>
+        /// <returns>true if a folder was marked, false otherwise</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool InsertIntoFolderItem(long folderNodeNumber)
+        {
+            SQLiteCommand command = new SQLiteCommand("UPDATE SysFolder SET ContainItems = 1 WHERE FolderNodeNumber = @FolderNodeNumber", _sqliteConnectionInstance);
+            command.Parameters.AddWithValue("@FolderNodeNumber", folderNodeNumber);
+            int rowsUpdated = command.ExecuteNonQuery();
+            return (rowsUpdated > 0);
+        }
+
+        /// <summary>
+        /// Gets all folders of the database
+        /// </summary>
+        /// <returns>a table of folder rows (Attributes .. ShortName, ContainItems)</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSet getAllFoldersFromDatabase()
+        {
+            SQLiteCommand command = new SQLiteCommand(GetQueryForSelectSysFolderTable(), _sqliteConnectionInstance);
+            return GetDataSet(command);
+        }
+
+        /// <summary>
+        /// Gets the files of a folder
+        /// </summary>
+        /// <param name="folderID">folder whose files are required</param>
+        /// <returns>a table of file rows</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSet getFolderFilesFromDataBase(FolderID folderID)
+        {
+            SQLiteCommand command = new SQLiteCommand(GetQueryForSelectSysFileTable() +
+                " WHERE ParentFolderNodeNumber = @ParentFolderNodeNumber" +
+                " AND PartitionID = @PartitionID" +
+                " AND ReaderID = @ReaderID", _sqliteConnectionInstance);
+            AddFolderIDParameters(command, folderID);
+            return GetDataSet(command);
+        }
+
+        /// <summary>
+        /// Gets the files of a folder that lie under the folder path
+        /// </summary>
+        /// <param name="folderID">folder whose files are required</param>
+        /// <param name="folderPath">FolderPath of the folder</param>
+        /// <returns>a table of file rows</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSet getFolderFilesFromDataBase(FolderID folderID, string folderPath)
+        {
+            SQLiteCommand command = new SQLiteCommand(GetQueryForSelectSysFileTable() +
+                " WHERE ParentFolderNodeNumber = @ParentFolderNodeNumber" +
+                " AND PartitionID = @PartitionID" +
+                " AND ReaderID = @ReaderID" +
+                " AND substr(FolderPath, 1, length(@FolderPath) + 1) = @FolderPath || '\\'", _sqliteConnectionInstance);
+            AddFolderIDParameters(command, folderID);
+            command.Parameters.AddWithValue("@FolderPath", Convert.ToString(folderPath));
+            return GetDataSet(command);
+        }
+
+        /// <summary>
+        /// Gets a file
+        /// </summary>
+        /// <param name="fileID">file which is required</param>
+        /// <returns>a table of file rows</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSet getFileFromDataBase(FileID fileID)
+        {
+            SQLiteCommand command = new SQLiteCommand(GetQueryForSelectSysFileTable() +
+                " WHERE FileNodeNumber = @FileNodeNumber" +
+                " AND ParentFolderNodeNumber = @ParentFolderNodeNumber" +
+                " AND PartitionID = @PartitionID" +
+                " AND ReaderID = @ReaderID", _sqliteConnectionInstance);
+            AddFileIDParameters(command, fileID);
+            return GetDataSet(command);
+        }
+
+        /// <summary>
+        /// Gets a file by its FolderPath
+        /// </summary>
+        /// <param name="fileID">file which is required</param>
+        /// <param name="folderPath">FolderPath of the file</param>
+        /// <returns>a table of file rows</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSet getFileFromDataBase(FileID fileID, string folderPath)
+        {
+            SQLiteCommand command = new SQLiteCommand(GetQueryForSelectSysFileTable() +
+                " WHERE FileNodeNumber = @FileNodeNumber" +
+                " AND ParentFolderNodeNumber = @ParentFolderNodeNumber" +
+                " AND PartitionID = @PartitionID" +
+                " AND ReaderID = @ReaderID" +
+                " AND FolderPath = @FolderPath", _sqliteConnectionInstance);
+            AddFileIDParameters(command, fileID);
+            command.Parameters.AddWithValue("@FolderPath", Convert.ToString(folderPath));
+            return GetDataSet(command);
+        }
+
+        /// <summary>
+        /// Gets the data runs of a file
+        /// </summary>
+        /// <param name="dataRunAttributeKey">DataRunAttributeKey of the file</param>
+        /// <returns>a table of data run rows in run order</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSet getDataRunAttributesFromDataBase(string dataRunAttributeKey)
+        {
+            SQLiteCommand command = new SQLiteCommand("SELECT StartIndex," +
+                "LogicalVCNOffsetInCluster," +
+                "VCNOffset," +
+                "LogicalClusterLength," +
+                "ClusterLength," +
+                "PreviousIndex," +
+                "NextIndex," +
+                "OffsetRealtiveToPreviousOperation" +
+                " FROM DataRunAttribute WHERE DataRunAttributeKey = @DataRunAttributeKey ORDER BY StartIndex", _sqliteConnectionInstance);
+            command.Parameters.AddWithValue("@DataRunAttributeKey", dataRunAttributeKey);
+            return GetDataSet(command);
         }
 
         #region private supporting functions
@@ -127,7 +341,20 @@ namespace PrinoVex.Storage.DAL
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetDataBaseFileName()
         {
-            return Directory.GetCurrentDirectory() + "\\SysData.sqlite";
+            return Path.Combine(Directory.GetCurrentDirectory(), _dataBaseFileName);
+        }
+
+        /// <summary>
+        /// Gets the database file name of a partition and scan type: SysData_ReaderId_PartitionIdOrOffset_ScanType.sqlite
+        /// </summary>
+        /// <param name="partitionId">partition whose items the database holds</param>
+        /// <param name="scanType">scan that finds the items</param>
+        /// <returns>returns database file name</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetDataBaseFileName(PartitionId partitionId, ScanType scanType)
+        {
+            string readerId = new string(Convert.ToString(partitionId.ReaderId).Select(c => char.IsLetterOrDigit(c) || c == '-' ? c : '_').ToArray());
+            return Path.GetFileNameWithoutExtension(DatabaseFileName) + "_" + readerId + "_" + partitionId.PartitionIdOrOffset + "_" + scanType + Path.GetExtension(DatabaseFileName);
         }
 
         /// <summary>
@@ -137,7 +364,7 @@ namespace PrinoVex.Storage.DAL
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetDatabaseConnectionString()
         {
-            return "Data Source=SysData.sqlite;Version=3;";
+            return "Data Source=" + GetDataBaseFileName() + ";Version=3;";
         }
 
         /// <summary>
@@ -163,6 +390,9 @@ namespace PrinoVex.Storage.DAL
                 rowsInserted = command.ExecuteNonQuery();
                 command = new SQLiteCommand(query3, _sqliteConnectionInstance);
                 rowsInserted = command.ExecuteNonQuery();
+                command = new SQLiteCommand(GetQueryForCreateIndexes(), _sqliteConnectionInstance);
+                rowsInserted = command.ExecuteNonQuery();
+                schemaCreationSts = true;
             }
             return schemaCreationSts;
         }
@@ -289,7 +519,10 @@ namespace PrinoVex.Storage.DAL
                 "Name TEXT," +
                 "DataRunAttributeStartIndex BIGINT," +
                 "ShortName TEXT," +
-                "SizeOnDisk BIGINT)";
+                "SizeOnDisk BIGINT," +
+                "VMReaderStream BIGINT," +
+                "ReaderStream BIGINT," +
+                "DataRunAttributeKey TEXT)";
         }
 
         /// <summary>
@@ -311,6 +544,9 @@ namespace PrinoVex.Storage.DAL
                     Int64 previousIndex = -1;
                     Int64 nextIndex = -1;
                     for (int i = 0, cnt = datarunAttribute.Count; i < cnt; i++)
+                        datarunAttribute[i].Index = _dataRunAttributeIndex++;
+                    _dataRunAttributeKey = (datarunAttribute.Count > 0) ? Convert.ToString(datarunAttribute[0].Index) : Convert.ToString(-1);
+                    for (int i = 0, cnt = datarunAttribute.Count; i < cnt; i++)
                     {
                         if ((i - 1) >= 0)
                             previousIndex = datarunAttribute[i - 1].Index;
@@ -322,10 +558,12 @@ namespace PrinoVex.Storage.DAL
                             nextIndex = -1;
                         datarunAttribute[i].PreviousIndex = previousIndex;
                         datarunAttribute[i].NextIndex = nextIndex;
-                        GetQueryForInsertDataRunAttributeTable(datarunAttribute[i]);
+                        Insert(datarunAttribute[i]);
                     }
-                    Int64 dataRunAttributeStartIndex = datarunAttribute[0].Index;
-                    return "INSERT INTO SysFile(ActualSize," +
+                    Int64 dataRunAttributeStartIndex = (datarunAttribute.Count > 0) ? datarunAttribute[0].Index : -1;
+                }
+            }
+            return "INSERT INTO SysFile(ActualSize," +
                     "Attributes," +
                     "Created," +
                     "IsDeleted," +
@@ -340,7 +578,10 @@ namespace PrinoVex.Storage.DAL
                     "Name," +
                     "DataRunAttributeStartIndex," +
                     "ShortName," +
-                    "SizeOnDisk)" +
+                    "SizeOnDisk," +
+                    "VMReaderStream," +
+                    "ReaderStream," +
+                    "DataRunAttributeKey)" +
                     "VALUES(" +
                     "@ActualSize," +
                     "@Attributes," +
@@ -357,14 +598,11 @@ namespace PrinoVex.Storage.DAL
                     "@Name," +
                     "@DataRunAttributeStartIndex," +
                     "@ShortName," +
-                    "@SizeOnDisk" +
+                    "@SizeOnDisk," +
+                    "@VMReaderStream," +
+                    "@ReaderStream," +
+                    "@DataRunAttributeKey" +
                     ")";
-                }
-                else
-                    return null;
-            }
-            else
-                return null;
         }
 
         /// <summary>
@@ -383,15 +621,18 @@ namespace PrinoVex.Storage.DAL
             command.Parameters.AddWithValue("@FileNodeNumber", currentFile.FileID.FileNodeNumber);
             command.Parameters.AddWithValue("@ParentFolderNodeNumber", currentFile.FileID.ParentFolderID.FolderNodeNumber);
             command.Parameters.AddWithValue("@PartitionID", currentFile.FileID.ParentFolderID.PartitionID.PartitionIdOrOffset);
-            command.Parameters.AddWithValue("@ReaderID", Convert.ToString(currentFile.FileID.ParentFolderID.PartitionID.ReaderId));
-            command.Parameters.AddWithValue("@FolderPath", Convert.ToString(currentFile.FolderPath));
+            command.Parameters.AddWithValue("@ReaderID", Convert.ToString(currentFile.FileID.ParentFolderID.PartitionID.ReaderId) ?? String.Empty);
+            command.Parameters.AddWithValue("@FolderPath", Convert.ToString(currentFile.FolderPath) ?? String.Empty);
             command.Parameters.AddWithValue("@IsDataResident", (currentFile.IsDataResident == true ? 1 : 0));
             command.Parameters.AddWithValue("@LastAccess", currentFile.LastAccess);
             command.Parameters.AddWithValue("@Modified", currentFile.Modified);
-            command.Parameters.AddWithValue("@Name", Convert.ToString(currentFile.Name));
+            command.Parameters.AddWithValue("@Name", Convert.ToString(currentFile.Name) ?? String.Empty);
             command.Parameters.AddWithValue("@DataRunAttributeStartIndex", (datarunAttribute != null && datarunAttribute.Count > 0) ? (object)datarunAttribute[0].Index : null);
-            command.Parameters.AddWithValue("@ShortName", Convert.ToString(currentFile.ShortName));
+            command.Parameters.AddWithValue("@ShortName", Convert.ToString(currentFile.ShortName) ?? String.Empty);
             command.Parameters.AddWithValue("@SizeOnDisk", currentFile.SizeOnDisk);
+            command.Parameters.AddWithValue("@VMReaderStream", (datarunAttribute != null) ? null : currentFile.VMReaderStream);
+            command.Parameters.AddWithValue("@ReaderStream", currentFile.ReaderStream);
+            command.Parameters.AddWithValue("@DataRunAttributeKey", (datarunAttribute != null) ? _dataRunAttributeKey : Convert.ToString(-1));
         }
 
         /// <summary>
@@ -412,7 +653,8 @@ namespace PrinoVex.Storage.DAL
                 "LastAccess DATETIME," +
                 "Modified DATETIME," +
                 "Name TEXT," +
-                "ShortName TEXT)";
+                "ShortName TEXT," +
+                "ContainItems BOOLEAN)";
         }
 
         /// <summary>
@@ -434,7 +676,8 @@ namespace PrinoVex.Storage.DAL
                 "LastAccess," +
                 "Modified," +
                 "Name," +
-                "ShortName)" +
+                "ShortName," +
+                "ContainItems)" +
                 "VALUES(" +
                 "@Attributes," +
                 "@Created," +
@@ -447,7 +690,8 @@ namespace PrinoVex.Storage.DAL
                 "@LastAccess," +
                 "@Modified," +
                 "@Name," +
-                "@ShortName" +
+                "@ShortName," +
+                "@ContainItems" +
                 ")";
         }
 
@@ -465,12 +709,13 @@ namespace PrinoVex.Storage.DAL
             command.Parameters.AddWithValue("@FolderNodeNumber", currentFolder.FolderID.FolderNodeNumber);
             command.Parameters.AddWithValue("@ParentFolderNodeNumber", Convert.ToString(currentFolder.ParentFolderID));
             command.Parameters.AddWithValue("@PartitionID", currentFolder.FolderID.PartitionID.PartitionIdOrOffset);
-            command.Parameters.AddWithValue("@ReaderID", Convert.ToString(currentFolder.FolderID.PartitionID.ReaderId));
-            command.Parameters.AddWithValue("@FolderPath", Convert.ToString(currentFolder.FolderPath));
+            command.Parameters.AddWithValue("@ReaderID", Convert.ToString(currentFolder.FolderID.PartitionID.ReaderId) ?? String.Empty);
+            command.Parameters.AddWithValue("@FolderPath", Convert.ToString(currentFolder.FolderPath) ?? String.Empty);
             command.Parameters.AddWithValue("@LastAccess", currentFolder.LastAccess);
             command.Parameters.AddWithValue("@Modified", currentFolder.Modified);
-            command.Parameters.AddWithValue("@Name", Convert.ToString(currentFolder.Name));
-            command.Parameters.AddWithValue("@ShortName", Convert.ToString(currentFolder.ShortName));
+            command.Parameters.AddWithValue("@Name", Convert.ToString(currentFolder.Name) ?? String.Empty);
+            command.Parameters.AddWithValue("@ShortName", Convert.ToString(currentFolder.ShortName) ?? String.Empty);
+            command.Parameters.AddWithValue("@ContainItems", (currentFolder.ContainItems == true ? 1 : 0));
         }
 
         /// <summary>
@@ -487,7 +732,8 @@ namespace PrinoVex.Storage.DAL
                 "ClusterLength BIGINT," +
                 "PreviousIndex BIGINT," +
                 "NextIndex BIGINT," +
-                "OffsetRealtiveToPreviousOperation INT)";
+                "OffsetRealtiveToPreviousOperation INT," +
+                "DataRunAttributeKey TEXT)";
         }
 
         /// <summary>
@@ -506,7 +752,8 @@ namespace PrinoVex.Storage.DAL
                 "ClusterLength," +
                 "PreviousIndex," +
                 "NextIndex," +
-                "OffsetRealtiveToPreviousOperation)" +
+                "OffsetRealtiveToPreviousOperation," +
+                "DataRunAttributeKey)" +
                 "VALUES(" +
                 "@StartIndex," +
                 "@LogicalVCNOffsetInCluster," +
@@ -515,7 +762,8 @@ namespace PrinoVex.Storage.DAL
                 "@ClusterLength," +
                 "@PreviousIndex," +
                 "@NextIndex," +
-                "@OffsetRealtiveToPreviousOperation" +
+                "@OffsetRealtiveToPreviousOperation," +
+                "@DataRunAttributeKey" +
                 ")";
         }
 
@@ -535,6 +783,120 @@ namespace PrinoVex.Storage.DAL
             command.Parameters.AddWithValue("@PreviousIndex", dataRunAttribute.PreviousIndex);
             command.Parameters.AddWithValue("@NextIndex", dataRunAttribute.NextIndex);
             command.Parameters.AddWithValue("@OffsetRealtiveToPreviousOperation", (Int32)dataRunAttribute.OffsetRealtiveToPreviousOperation);
+            command.Parameters.AddWithValue("@DataRunAttributeKey", _dataRunAttributeKey);
+        }
+
+        /// <summary>
+        /// Gets the query to create the indexes the selects use
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetQueryForCreateIndexes()
+        {
+            return "CREATE INDEX SysFileFileNodeNumber ON SysFile(FileNodeNumber);" +
+                "CREATE INDEX SysFileParentFolderNodeNumber ON SysFile(ParentFolderNodeNumber);" +
+                "CREATE INDEX SysFolderFolderNodeNumber ON SysFolder(FolderNodeNumber);" +
+                "CREATE INDEX DataRunAttributeKey ON DataRunAttribute(DataRunAttributeKey)";
+        }
+
+        /// <summary>
+        /// Gets the query to select sysfile rows in the order the StorageReader reads them
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetQueryForSelectSysFileTable()
+        {
+            return "SELECT ActualSize," +
+                "Attributes," +
+                "Created," +
+                "IsDeleted," +
+                "FileNodeNumber," +
+                "ParentFolderNodeNumber," +
+                "PartitionID," +
+                "ReaderID," +
+                "FolderPath," +
+                "IsDataResident," +
+                "LastAccess," +
+                "Modified," +
+                "Name," +
+                "VMReaderStream," +
+                "ShortName," +
+                "SizeOnDisk," +
+                "ReaderStream," +
+                "DataRunAttributeKey" +
+                " FROM SysFile";
+        }
+
+        /// <summary>
+        /// Gets the query to select sysfolder rows in the order the StorageReader reads them
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetQueryForSelectSysFolderTable()
+        {
+            return "SELECT Attributes," +
+                "Created," +
+                "IsDeleted," +
+                "FolderNodeNumber," +
+                "ParentFolderNodeNumber," +
+                "PartitionID," +
+                "ReaderID," +
+                "FolderPath," +
+                "LastAccess," +
+                "Modified," +
+                "Name," +
+                "ShortName," +
+                "ContainItems" +
+                " FROM SysFolder";
+        }
+
+        /// <summary>
+        /// Adds the values of a file identifier to a command
+        /// </summary>
+        /// <param name="command"></param>
+        /// <param name="fileID"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void AddFileIDParameters(SQLiteCommand command, FileID fileID)
+        {
+            command.Parameters.AddWithValue("@FileNodeNumber", fileID.FileNodeNumber);
+            AddFolderIDParameters(command, fileID.ParentFolderID);
+        }
+
+        /// <summary>
+        /// Adds the values of a folder identifier to a command
+        /// </summary>
+        /// <param name="command"></param>
+        /// <param name="folderID"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void AddFolderIDParameters(SQLiteCommand command, FolderID folderID)
+        {
+            command.Parameters.AddWithValue("@ParentFolderNodeNumber", folderID.FolderNodeNumber);
+            command.Parameters.AddWithValue("@PartitionID", folderID.PartitionID.PartitionIdOrOffset);
+            command.Parameters.AddWithValue("@ReaderID", Convert.ToString(folderID.PartitionID.ReaderId) ?? String.Empty);
+        }
+
+        /// <summary>
+        /// Fills a data set with the rows of a select command
+        /// </summary>
+        /// <param name="command"></param>
+        /// <returns>the rows in Tables[0]</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private DataSet GetDataSet(SQLiteCommand command)
+        {
+            DataSet dataSet = new DataSet();
+            using (SQLiteDataAdapter dataAdapter = new SQLiteDataAdapter(command))
+                dataAdapter.Fill(dataSet);
+            return dataSet;
+        }
+
+        /// <summary>
+        /// Begins the pending transaction of Insert and Delete if none is open
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void BeginTransaction()
+        {
+            if (_sqliteTransactionInstance == null)
+                _sqliteTransactionInstance = _sqliteConnectionInstance.BeginTransaction();
         }
 
         #endregion private supporting functions

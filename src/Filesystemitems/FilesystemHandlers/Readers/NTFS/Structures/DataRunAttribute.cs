@@ -22,6 +22,11 @@ namespace PrinoVex.Storage.Core.NTFS
         {
             realtiveAdd = 0,
             relativeMinus,
+            None,
+            Add = realtiveAdd,
+            ePlus = realtiveAdd,
+            Reverse = relativeMinus,
+            eMinus = relativeMinus,
         }
 
         #endregion
@@ -99,6 +104,26 @@ namespace PrinoVex.Storage.Core.NTFS
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { _OffsetRealtiveToPreviousOperation = value; }
         }
+
+        /// <summary>
+        /// Gets or sets the index of the data run (its key in the database).
+        /// </summary>
+        public long Index { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        /// <summary>
+        /// Gets or sets the index of the previous data run of the file.
+        /// </summary>
+        public long PreviousIndex { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        /// <summary>
+        /// Gets or sets the index of the next data run of the file.
+        /// </summary>
+        public long NextIndex { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        /// <summary>
+        /// Gets or sets the data runs collected with this data run.
+        /// </summary>
+        public List<DataRunAttribute> DataRuns { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
 
 #endregion
     }

@@ -8,7 +8,6 @@ using PrinoVex.Storage.IO;
 using CDT.FileSystemReader;
 using CDT.FileSystemItems;
 using PrinoVex.IO;
-using CDT.Utility;
 #endregion
 
 namespace PrinoVex.Storage

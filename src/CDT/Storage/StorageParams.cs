@@ -1,0 +1,9 @@
+namespace CDT.Storage
+{
+    /// <summary>
+    /// Parameters with which the host creates a storage reader.
+    /// </summary>
+    public class StorageParams
+    {
+    }
+}

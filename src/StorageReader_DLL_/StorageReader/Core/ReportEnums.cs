@@ -1,0 +1,45 @@
+namespace PrinoVex.Storage
+{
+    /// <summary>
+    /// Index of each CSV report of the FAT32 reader in its array of CSV writers.
+    /// </summary>
+    public enum CSVFiles
+    {
+        /// <summary>Items that failed to be read; the only report the reader's one-writer array holds.</summary>
+        FailedItems = 0,
+        /// <summary>All folders found.</summary>
+        AllFolders = 1,
+        /// <summary>Folders found more than once.</summary>
+        DuplicateFolders = 2,
+        /// <summary>Folders whose parent was not found yet.</summary>
+        PendingFolders = 3,
+        /// <summary>All files found.</summary>
+        AllFiles = 4,
+        /// <summary>Files found more than once.</summary>
+        DuplicateFiles = 5,
+        /// <summary>Files whose parent was not found yet.</summary>
+        PendingFiles = 6
+    }
+
+    /// <summary>
+    /// Index of each CSV report of the APFS reader in its array of CSV writers.
+    /// </summary>
+    public enum ReportTypes
+    {
+        /// <summary>Folder nodes found.</summary>
+        FolderNodes = 0,
+        /// <summary>File nodes found.</summary>
+        FileNodes = 1
+    }
+
+    /// <summary>
+    /// Index of each CSV report of the RAW reader in its array of CSV writers.
+    /// </summary>
+    public enum ProcessedReportType
+    {
+        /// <summary>Folders processed.</summary>
+        Folder = 0,
+        /// <summary>Files processed.</summary>
+        File = 1
+    }
+}
