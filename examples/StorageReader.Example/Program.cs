@@ -138,7 +138,8 @@ namespace StorageReader.Example
                 {
                     byte[] buffer;
                     int length;
-                    while ((length = p_objReader.Read(file.FileID, out buffer, written, 0)) > 0)
+                    // Resident data comes back whole on every call: stop at the file's size.
+                    while (written < file.ActualSize && (length = p_objReader.Read(file.FileID, out buffer, written, 0)) > 0)
                     {
                         output.Write(buffer, 0, length);
                         written += length;

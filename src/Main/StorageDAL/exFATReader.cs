@@ -1137,7 +1137,7 @@ namespace PrinoVex.Storage
         // Parameters - previousNode.....nameLength..........fileSize................name
         //              Return from Recursive call. and previous Recursive call.
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool ReadAllEntries(ref byte[] buffer, long parentNodeNumber, uint currentClusterNumber, bool isDeleted = false, bool isOtherCluster = false, object previousNode = null, byte previousNameLength = 0, uint previousClusterAddressOfFirstDataBlock = 0, long previousDataLength = -1, string previousName = "")
+        private bool ReadAllEntries(ref byte[] buffer, long parentNodeNumber, uint currentClusterNumber, bool isDeleted = false, bool isOtherCluster = false, object previousNode = null, byte previousNameLength = 0, uint previousClusterAddressOfFirstDataBlock = 0, long previousDataLength = -1, string previousName = "", byte previousFlag = 0x00)
         {
             bool isSuccess = true;
             if (buffer != null && buffer.Length != 0)
@@ -1148,7 +1148,7 @@ namespace PrinoVex.Storage
                 uint clusterAddressOfFirstDataBlock = previousClusterAddressOfFirstDataBlock;
                 long dataLength = previousDataLength;
                 string name = previousName;
-                byte flag = 0x00;
+                byte flag = previousFlag;
 
                 while (iterator + 32 <= buffer.Length)
                 {
@@ -1207,6 +1207,8 @@ namespace PrinoVex.Storage
                             if (!isValidEntry)
                                 flag |= 0x04;
                         }
+                        else if (nameLength > 0 && name.Length >= nameLength) // The set's last name entry ends the chunk.
+                            flag |= 0x04;
                     }
 
                     #endregion
@@ -1276,7 +1278,7 @@ namespace PrinoVex.Storage
                         {
                             isSuccess = _sysStorageReaderInstance.Read(out buffer, diskOffset, (int)(_currentPartitionInfo.BytesPerCluster));
                             if (isSuccess)
-                                ReadAllEntries(ref buffer, parentNodeNumber, nextClusterNumber, isDeleted, true, currentNode, nameLength, clusterAddressOfFirstDataBlock, dataLength, name);
+                                ReadAllEntries(ref buffer, parentNodeNumber, nextClusterNumber, isDeleted, true, currentNode, nameLength, clusterAddressOfFirstDataBlock, dataLength, name, flag);
 
                         }
                     }
