@@ -79,6 +79,63 @@ namespace PrinoVex.Storage.Tests.Helpers
             File.Delete(volume);
         }
 
+        // Partition tables: several partitions per image, each file system written at its own start sector.
+
+        /// <summary>
+        /// Writes a sparse image of the given size and the partition table of the sfdisk script (lines of
+        /// start=, size=, type=) on it.
+        /// </summary>
+        internal static void MakeTable(string p_strImage, int p_intSizeInMiB, string p_strScript)
+        {
+            File.Delete(p_strImage);
+            using (FileStream stream = File.Create(p_strImage))
+                stream.SetLength(p_intSizeInMiB * 1024L * 1024L);
+            string script = Path.GetTempFileName();
+            File.WriteAllText(script, p_strScript);
+            Run("/bin/sh", "-c \"sfdisk -q '" + p_strImage + "' < '" + script + "'\"");
+            File.Delete(script);
+        }
+
+        /// <summary>
+        /// Writes a FAT32 file system (one sector a cluster; 34 MiB or more) at the start sector, holding
+        /// \Docs\p_strFileName with the label as its text.
+        /// </summary>
+        internal static void PutFat32(string p_strImage, long p_longStartSector, long p_longSectors, string p_strLabel, string p_strFileName)
+        {
+            Run("mkfs.fat", "-F 32 -s 1 -n " + p_strLabel + " --offset " + p_longStartSector + " " + p_strImage + " " + p_longSectors / 2);
+            string volume = p_strImage + "@@" + p_longStartSector * 512;
+            string file = Path.Combine(Path.GetTempPath(), p_strFileName);
+            File.WriteAllText(file, p_strLabel);
+            Run("mmd", "-i " + volume + " ::/Docs");
+            Run("mcopy", "-i " + volume + " " + file + " ::/Docs/" + p_strFileName);
+            File.Delete(file);
+        }
+
+        /// <summary>
+        /// Writes an NTFS file system (a fresh serial number each) at the start sector, holding p_strFileName in
+        /// its root with the label as its text.
+        /// </summary>
+        internal static void PutNtfs(string p_strImage, long p_longStartSector, long p_longSectors, string p_strLabel, string p_strFileName)
+        {
+            string volume = p_strImage + ".volume";
+            File.Delete(volume);
+            using (FileStream stream = File.Create(volume))
+                stream.SetLength(p_longSectors * 512);
+            Run("mkntfs", "-q -F -L " + p_strLabel + " -p " + p_longStartSector + " -S 63 -H 255 " + volume);
+            Run("ntfslabel", "-q --new-serial " + volume);
+            string file = Path.Combine(Path.GetTempPath(), p_strFileName);
+            File.WriteAllText(file, p_strLabel);
+            Run("ntfscp", "-q " + volume + " " + file + " " + p_strFileName);
+            File.Delete(file);
+            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
+            using (FileStream source = File.OpenRead(volume))
+            {
+                target.Position = p_longStartSector * 512;
+                source.CopyTo(target);
+            }
+            File.Delete(volume);
+        }
+
         /// <summary>
         /// Removes the databases that earlier scans left in the working folder.
         /// </summary>

@@ -13,9 +13,9 @@ namespace PrinoVex.Storage.Tests.Helpers
     internal static class LdmImageWriter
     {
         internal const int SectorSize = 512;
-        internal const long DiskSectors = 8192;
+        internal const long DiskSectors = 16384;
         internal const long PrivateRegionStart = DiskSectors - 2048;
-        internal const long ExtentSizeLBA = 2048;
+        internal const long ExtentSizeLBA = 8192;
         internal const string VolumeName = "Volume1 on a dynamic disk, long enough to span two VBLKs";
         internal static readonly Guid DiskGuid = new Guid("1b77da20-c717-11d0-a5be-00a0c91db73c");
 

@@ -242,7 +242,7 @@ namespace PrinoVex.Storage
                             p_PartitionInfo.PartitionID.PartitionIdOrOffset = p_PartitionInfo.Offset;
 
                             entryStartOffset += 8;
-                            p_PartitionInfo.TotalSpace = (BitConverter.ToInt64(dataBuffer, entryStartOffset) * 512) - p_PartitionInfo.Offset;
+                            p_PartitionInfo.TotalSpace = ((BitConverter.ToInt64(dataBuffer, entryStartOffset) + 1) * 512) - p_PartitionInfo.Offset;
                             entryStartOffset += 8;
                             entryStartOffset += 8;
                             byte[] p_PartitionNameUnicode = new byte[72];

@@ -307,7 +307,7 @@ namespace PrinoVex.Storage
                                     }
                                 }
 
-                                if (partitionInformation.FileSystemType == FileSystemType.Extended13H)
+                                if (IsPartitionTypeExtended(partitionInformation.FileSystemType))
                                     Extended13HBlock_OffsetInSector = partitionInformation.OffsetInSectors;
 
                                 if (dataBuffer[index] == (byte)FileSystemType.Gpt)
@@ -347,6 +347,7 @@ namespace PrinoVex.Storage
                                     dataBuffer[index] == (byte)FileSystemType.Linux ||
                                     dataBuffer[index] == (byte)FileSystemType.LinuxSwap ||
                                     dataBuffer[index] == (byte)FileSystemType.Fat32 ||
+                                    dataBuffer[index] == (byte)FileSystemType.FAT32_Extended ||
                                     dataBuffer[index] == (byte)FileSystemType.LinuxLVM ||
                                     dataBuffer[index] == (byte)FileSystemType.FSListedInExtendedRecordDetailGroup7) //Include all  the details who are listed in the Extended block
                                 {
