@@ -177,13 +177,13 @@ namespace PrinoVex.Storage
                                         // the string comparision would fail for non English strings.
                                         // Hence compare it with the First value in the enumeration which always corresponds to the "Everything" which is what we want here.
                                         // Also if the number of values in the enumeration is increased, then this would fail to give desired results.
-                                        if (!p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.EVERYTHING)))
+                                        if (!p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.EVERYTHING)))
                                         {
-                                            if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.CREATIONTIME)))
+                                            if (p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.CREATIONTIME)))
                                                 p_objDate = p_objFile.Created;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.MODIFIEDTIME)))
+                                            else if (p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.MODIFIEDTIME)))
                                                 p_objDate = p_objFile.Modified;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.LASTACCESS)))
+                                            else if (p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.LASTACCESS)))
                                                 p_objDate = p_objFile.LastAccess;
                                             if (p_objDate >= p_objSearchReaderParams.From && p_objDate <= p_objSearchReaderParams.To)
                                             {
@@ -218,13 +218,13 @@ namespace PrinoVex.Storage
                                         // the string comparision would fail for non English strings.
                                         // Hence compare it with the First value in the enumeration which always corresponds to the "Everything" which is what we want here.
                                         // Also if the number of values in the enumeration is increased, then this would fail to give desired results.
-                                        if (!p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.EVERYTHING)))
+                                        if (!p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.EVERYTHING)))
                                         {
-                                            if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.CREATIONTIME)))
+                                            if (p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.CREATIONTIME)))
                                                 p_objDate = p_objEDBFile.Created;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.MODIFIEDTIME)))
+                                            else if (p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.MODIFIEDTIME)))
                                                 p_objDate = p_objEDBFile.Modified;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.LASTACCESS)))
+                                            else if (p_objSearchReaderParams.FilterType.ToString().ToUpper().Equals(Enum.GetName(typeof(SearchFilterType), SearchFilterType.LASTACCESS)))
                                                 p_objDate = p_objEDBFile.LastAccess;
                                             if (p_objDate >= p_objSearchReaderParams.From && p_objDate <= p_objSearchReaderParams.To)
                                             {
@@ -754,6 +754,7 @@ namespace PrinoVex.Storage
             if (_allRNodeNumbers != null)
                 _allRNodeNumbers.Clear();
             _allRNodeNumbers = null;        
+            GC.SuppressFinalize(this);
         }
 
         private enum RecordType : int

@@ -127,6 +127,8 @@ namespace PrinoVex.Storage
                         current.eFileFoundEvent += new DelFileFound(this.FileSystemReader_eFileFoundEvent);
                         current.eFolderFoundEvent += new DelFolderFound(this.FileSystemReader_eFolderFoundEvent);
                         current.eUpdatePercent += new UpdatePercent(this.FileSystemReader_eUpdatePercent);
+                        this._DALInstance = DataAccessLayerClass.Instance();
+                        this._DALInstance.CreateDataBase(new PartitionId(current.ReaderID, current.PartitionOffset.ToString()), p_objScanParams.ScanType);
                         if (p_objScanParams.ScanType == ScanType.NormalScan)
                         {
                             current.NormalScan(p_objScanParams);

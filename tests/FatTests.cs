@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CDT.FileSystemItems;
+using CDT.FileSystemReader;
+using CDT.Storage;
+using PrinoVex.Storage.Core.NTFS;
+using PrinoVex.Storage.Tests.Helpers;
+using Xunit;
+
+namespace PrinoVex.Storage.Tests
+{
+    /// <summary>
+    /// FAT16 and FAT32 through the factory, as the host drives them: scan, browse, details, recover, search, reopen, stop.
+    /// </summary>
+    [Collection("PhysicalDrive0 image")]
+    public class FatTests
+    {
+        private readonly List<SysFolder> m_listFolders = new List<SysFolder>();
+        private readonly List<SysFile> m_listFiles = new List<SysFile>();
+
+        private IStorageReader Open()
+        {
+            IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams());
+            reader.eFolderFound += folder => m_listFolders.Add(folder);
+            reader.eFileFound += file => m_listFiles.Add(file);
+            return reader;
+        }
+
+        private static bool Scan(IStorageReader p_objReader, PartitionInfo p_objPartition)
+        {
+            return p_objReader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = p_objPartition, ScanType = ScanType.NormalScan });
+        }
+
+        private static byte[] ReadAll(IStorageReader p_objReader, FileID p_objFileID)
+        {
+            MemoryStream recovered = new MemoryStream();
+            byte[] buffer;
+            int length;
+            while ((length = p_objReader.Read(p_objFileID, out buffer, recovered.Length, 0)) > 0)
+                recovered.Write(buffer, 0, length);
+            return recovered.ToArray();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ScanAndDispose()
+        {
+            using (IStorageReader reader = Open())
+                Assert.True(Scan(reader, reader.GetPartitions().Single()));
+        }
+
+        private SysFile File(string p_strName)
+        {
+            return m_listFiles.Single(file => file.Name == p_strName);
+        }
+
+        private SysFolder Folder(string p_strName)
+        {
+            return m_listFolders.Single(folder => folder.Name == p_strName);
+        }
+
+        private static void Clean()
+        {
+            DiskImages.DeleteDatabases();
+            System.IO.File.Delete("disk0.img");
+            System.IO.File.Delete("disk1.img");
+        }
+
+        [Theory]
+        [InlineData(16, "1616ABCD")]
+        [InlineData(32, "3232ABCD")]
+        public void NormalScanRaisesAndStoresTheTreeThenListsDetailsAndRecoversEachFile(int p_intFatSize, string p_strSerial)
+        {
+            Clean();
+            Dictionary<string, byte[]> contents = FatImages.MakeFatTree("disk0.img", p_intFatSize, p_strSerial);
+            try
+            {
+                using (IStorageReader reader = Open())
+                {
+                    // J3: every folder and file reaches the host with its name, path, size, dates and deleted flag.
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
+                    Assert.Equal(new[] { "?ELDIR", "DIR1", "DIR2", "Orphan-Folder", "Partition(FAT" + p_intFatSize + ")", "Sub" },
+                        m_listFolders.Select(folder => folder.Name).OrderBy(name => name, StringComparer.Ordinal));
+                    Assert.True(Folder("?ELDIR").Deleted);
+                    Assert.False(Folder("Sub").Deleted);
+                    Assert.EndsWith(@"\DIR1\Sub", Folder("Sub").FolderPath);
+                    Assert.Equal(contents.Keys.Concat(new[] { "?4.BIN" }).OrderBy(name => name, StringComparer.Ordinal),
+                        m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
+                    foreach (string name in contents.Keys)
+                    {
+                        SysFile file = File(name);
+                        DateTime stamp = name == "FRAG.BIN" ? FatImages.FragmentedStamp : FatImages.Stamp;
+                        Assert.Equal(contents[name].Length, file.ActualSize);
+                        Assert.Equal(name.StartsWith("?") || name.StartsWith("Gone"), file.Deleted);
+                        Assert.Equal(stamp, file.Created);
+                        Assert.Equal(stamp, file.Modified);
+                        Assert.Equal(stamp.Date, file.LastAccess);
+                    }
+                    Assert.EndsWith(@"\DIR1\LongFileName_Multi.bin", File("LongFileName_Multi.bin").FolderPath);
+                    Assert.EndsWith(@"\DIR1\Sub\DEEP.TXT", File("DEEP.TXT").FolderPath);
+                    Assert.EndsWith(@"\?ELDIR\?NNER.TXT", File("?NNER.TXT").FolderPath);
+                    Assert.True(System.IO.File.Exists("SysData_" + p_strSerial + "_1048576_NormalScan.sqlite"));
+
+                    // The long-named file spans clusters; the fragmented one has a gap between its clusters.
+                    List<DataRunAttribute> runs = (List<DataRunAttribute>)File("FRAG.BIN").VMReaderStream;
+                    Assert.Contains(runs.Skip(1).Zip(runs, (run, previous) => run.VCNOffset - (previous.VCNOffset + previous.ClusterLength)), gap => gap != 0);
+                    Assert.True(((List<DataRunAttribute>)File("LongFileName_Multi.bin").VMReaderStream).Count > 1);
+
+                    // J7: a folder's files come from the database.
+                    List<SysFile> scanned = m_listFiles.ToList();
+                    m_listFiles.Clear();
+                    Assert.True(reader.GetFolderFiles(Folder("DIR2").FolderID));
+                    Assert.Equal(new[] { "?4.BIN", "FRAG.BIN", "S1.BIN", "S3.BIN" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
+
+                    // J8: details by id; J9: each file's bytes as they were copied in.
+                    SysFile[] details = reader.GetFiles(scanned.Select(file => file.FileID).ToArray());
+                    Assert.Equal(scanned.Select(file => file.Name + " " + file.ActualSize), details.Select(file => file.Name + " " + file.ActualSize));
+                    foreach (SysFile file in details.Where(file => contents.ContainsKey(file.Name)))
+                        Assert.Equal(contents[file.Name], ReadAll(reader, file.FileID));
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Theory]
+        [InlineData(16, "1616ABCD")]
+        [InlineData(32, "3232ABCD")]
+        public void AfterDisposeASecondScanReplaysTheFoldersFromTheDatabaseAndRecoversFromIt(int p_intFatSize, string p_strSerial)
+        {
+            Clean();
+            Dictionary<string, byte[]> contents = FatImages.MakeFatTree("disk0.img", p_intFatSize, p_strSerial);
+            try
+            {
+                // J14: the first reader is disposed before the second is made; its finalizer must not run later.
+                ScanAndDispose();
+                List<string> firstFolders = m_listFolders.Select(folder => folder.FolderPath).ToList();
+                m_listFolders.Clear();
+                m_listFiles.Clear();
+
+                // J6: the folders come back from the database, the files only when a folder is listed.
+                using (IStorageReader reader = Open())
+                {
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
+                    Assert.Equal(firstFolders.OrderBy(path => path), m_listFolders.Select(folder => folder.FolderPath).OrderBy(path => path));
+                    Assert.Empty(m_listFiles);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    Assert.True(reader.GetFolderFiles(Folder("DIR2").FolderID));
+                    Assert.Equal(contents["FRAG.BIN"], ReadAll(reader, File("FRAG.BIN").FileID));
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void GetFolderFilesOutsideDataBaseModeRaisesTheFilesTheReaderFound()
+        {
+            Clean();
+            FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
+            try
+            {
+                using (IStorageReader reader = Open())
+                {
+                    ConfigurationSettings.IsDataBaseMode = false;
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
+                    SysFile scanned = File("DEEP.TXT");
+                    m_listFiles.Clear();
+
+                    Assert.True(reader.GetFolderFiles(Folder("Sub").FolderID));
+
+                    Assert.Same(scanned, m_listFiles.Single());
+                }
+            }
+            finally
+            {
+                ConfigurationSettings.IsDataBaseMode = true;
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void ScanWithoutAPartitionScansAndStoresEveryPartition()
+        {
+            Clean();
+            FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
+            FatImages.MakeFatTree("disk1.img", 32, "3232ABCD");
+            try
+            {
+                List<PartitionInfo> found = new List<PartitionInfo>();
+                using (IStorageReader reader = Open())
+                {
+                    reader.ePartitionFound += partition => found.Add(partition);
+                    reader.GetPartitions();
+
+                    Assert.True(reader.Scan(new FSReaderScanParams { ScanType = ScanType.NormalScan }));
+
+                    Assert.Equal(new[] { "TEST16", "TEST32" }, found.Select(partition => partition.PartitionLabel).OrderBy(label => label));
+                    Assert.Contains(m_listFolders, folder => folder.Name == "Partition(FAT16)");
+                    Assert.Contains(m_listFolders, folder => folder.Name == "Partition(FAT32)");
+                    Assert.Equal(20, m_listFiles.Count);
+                }
+                m_listFolders.Clear();
+                m_listFiles.Clear();
+                using (IStorageReader reader = Open())
+                {
+                    Assert.True(Scan(reader, reader.GetPartitions().Single(partition => partition.PartitionLabel == "TEST16")));
+                    Assert.Equal(6, m_listFolders.Count);
+                    Assert.Empty(m_listFiles);
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void SearchFindsFilesByNameAndByEachDateWindow()
+        {
+            Clean();
+            FatImages.MakeFatTree("disk0.img", 32, "3232ABCD");
+            try
+            {
+                using (IStorageReader reader = Open())
+                {
+                    List<string> hits = new List<string>();
+                    reader.hp += found => hits.Add(((SysFile)found).Name);
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
+                    DateTime day = FatImages.FragmentedStamp.Date;
+                    Func<SearchFilterType, string, DateTime, DateTime, string> search = (filter, text, from, to) =>
+                    {
+                        hits.Clear();
+                        reader.Search(new SearchReaderParams { FoldersToSearch = m_listFolders.Cast<object>().ToList(), TextToSearch = text, FilterType = filter, From = from, To = to });
+                        return string.Join(",", hits.OrderBy(name => name, StringComparer.Ordinal));
+                    };
+
+                    Assert.Equal("?ONE.TXT,Gone_Long_Name.txt", search(SearchFilterType.EVERYTHING, "one", DateTime.MinValue, DateTime.MinValue));
+                    Assert.Equal("FRAG.BIN", search(SearchFilterType.CREATIONTIME, null, day, day.AddDays(1)));
+                    Assert.Equal("FRAG.BIN", search(SearchFilterType.MODIFIEDTIME, null, day, day.AddDays(1)));
+                    Assert.Equal("FRAG.BIN", search(SearchFilterType.LASTACCESS, null, day, day));
+                    Assert.Equal("", search(SearchFilterType.MODIFIEDTIME, "S1", day, day.AddDays(1)));
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void ProgressClimbsToHundredAndStopScanEndsAScan()
+        {
+            Clean();
+            FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
+            try
+            {
+                using (IStorageReader reader = Open())
+                {
+                    List<int> percents = new List<int>();
+                    reader.eUpdatePercent += percent => percents.Add(percent);
+                    PartitionInfo partition = reader.GetPartitions().Single();
+
+                    Assert.True(Scan(reader, partition));
+
+                    Assert.Equal(100, percents.Last());
+                    Assert.Equal(percents.OrderBy(percent => percent), percents);
+                    Assert.Equal(10, m_listFiles.Count);
+                }
+                Clean();
+                FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
+                m_listFolders.Clear();
+                m_listFiles.Clear();
+                using (IStorageReader reader = Open())
+                {
+                    reader.eFolderFound += folder => { if (folder.Name == "DIR1") reader.StopScan(); };
+
+                    Scan(reader, reader.GetPartitions().Single());
+
+                    Assert.DoesNotContain(m_listFolders, folder => folder.Name == "Sub");
+                    Assert.True(m_listFiles.Count < 10);
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Theory]
+        [InlineData(16)]
+        [InlineData(32)]
+        public void ADirectoryOverSeveralClustersListsEveryLongName(int p_intFatSize)
+        {
+            // 70 long names take 3 entries each: the directory runs over several clusters, its chain read from the FAT.
+            Clean();
+            DiskImages.MakeFat("disk0.img", 40, p_intFatSize, "MANY");
+            string source = Path.Combine(Path.GetTempPath(), "fatmany" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(source);
+            List<string> names = Enumerable.Range(1, 70).Select(number => "Longish File Name number " + number + ".txt").ToList();
+            try
+            {
+                foreach (string name in names)
+                    System.IO.File.WriteAllText(Path.Combine(source, name), name);
+                DiskImages.Run("mmd", "-i disk0.img@@1M ::/BIG");
+                DiskImages.Run("mcopy", "-i disk0.img@@1M " + string.Join(" ", names.Select(name => "'" + Path.Combine(source, name) + "'")) + " ::/BIG/");
+                using (IStorageReader reader = Open())
+                {
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
+
+                    Assert.Equal(names.OrderBy(name => name, StringComparer.Ordinal), m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
+                    Assert.All(m_listFiles, file => Assert.EndsWith(@"\BIG\" + file.Name, file.FolderPath));
+                }
+            }
+            finally
+            {
+                Directory.Delete(source, true);
+                Clean();
+            }
+        }
+    }
+}
