@@ -48,7 +48,7 @@ namespace PrinoVex.Storage
         /// 5 - Pending Files
         /// 6 - Pending Folders
         /// </summary>
-        private CSVWriter[] _csvWriter = new CSVWriter[1];
+        private CSVWriter[] _csvWriter = new CSVWriter[7];
         private Byte[] _fileAllocationTable;
         private Int32 _count = 1;
         private Int32 _noNameFileIterator;
@@ -2238,7 +2238,10 @@ namespace PrinoVex.Storage
             if (ConfigurationSettings.IsErrorReportsGenerated)
             {
 
-                this._csvWriter[0] = new IO.CSVWriter(FAT16Reader.AllCSVReportDirectoryPath + ConfigurationSettings.GetDateTimeForReports() + " " + this.CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(Failed Items).csv");
+                String reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + this.CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
+                this._csvWriter[0] = new IO.CSVWriter(reportPath + "Failed Items).csv");
+                for (Int32 index = 1; index < this._csvWriter.Length; index++)
+                    this._csvWriter[index] = new IO.CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 this._count++;
                 isSuccessful = true;
             }

@@ -126,7 +126,7 @@ namespace PrinoVex.Storage
         /// <summary>
         /// Holds the instance of CSVWriter Object.
         /// </summary>
-        private CSVWriter[] _csvWriter = new CSVWriter[1];
+        private CSVWriter[] _csvWriter = new CSVWriter[7];
 
         /// <summary>
         /// File Allocation table.
@@ -2703,7 +2703,10 @@ namespace PrinoVex.Storage
             bool isSuccess = false;
             if (ConfigurationSettings.IsErrorReportsGenerated)
             {
-                _csvWriter[0] = new CSVWriter(FAT16Reader.AllCSVReportDirectoryPath + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(Failed Items).csv");
+                string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
+                _csvWriter[0] = new CSVWriter(reportPath + "Failed Items).csv");
+                for (int index = 1; index < _csvWriter.Length; index++)
+                    _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
 
                 _count++;
                 isSuccess = true;

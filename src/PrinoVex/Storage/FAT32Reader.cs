@@ -218,7 +218,7 @@ namespace PrinoVex.Storage
             m_lstStrayNTFSFiles = null;
             RegisteredPath = null;
             m_VHDInternalData = null;
-            _csvWriter = new CSVWriter[1];
+            _csvWriter = new CSVWriter[7];
             m_longRawFileOffset = null;
             _fileAllocationTable = null;
             _count = 1;
@@ -2859,8 +2859,11 @@ namespace PrinoVex.Storage
             bool flag = false;
             if (ConfigurationSettings.IsErrorReportsGenerated)
             {
-                _csvWriter[(int)CSVFiles.FailedItems] = new CSVWriter((FAT16Reader.AllCSVReportDirectoryPath) + ConfigurationSettings.GetDateTimeForReports() +
-                    " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(Failed Items).csv");
+                string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() +
+                    " " + CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
+                _csvWriter[(int)CSVFiles.FailedItems] = new CSVWriter(reportPath + "Failed Items).csv");
+                for (int index = (int)CSVFiles.AllFiles; index < _csvWriter.Length; index++)
+                    _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 _count++;
                 flag = true;
 

@@ -29,7 +29,7 @@ namespace PrinoVex.Storage
 
         private PrinoVex.IO.SysStorageReader _sysStorageReaderInstance = null;
 
-        private PrinoVex.Storage.IO.CSVWriter[] _csvWriter = new PrinoVex.Storage.IO.CSVWriter[1];
+        private PrinoVex.Storage.IO.CSVWriter[] _csvWriter = new PrinoVex.Storage.IO.CSVWriter[8];
 
         private HashSet<long> _allFiles = null;
 
@@ -2443,7 +2443,10 @@ namespace PrinoVex.Storage
             bool status = false;
             if (ConfigurationSettings.IsErrorReportsGenerated)
             {
-                _csvWriter[0] = new PrinoVex.Storage.IO.CSVWriter(FAT16Reader.AllCSVReportDirectoryPath + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(Failed Items).csv");
+                string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(";
+                _csvWriter[0] = new PrinoVex.Storage.IO.CSVWriter(reportPath + "Failed Items).csv");
+                for (int index = 1; index < _csvWriter.Length; index++)
+                    _csvWriter[index] = new PrinoVex.Storage.IO.CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 _count++;
                 status = true;
             }

@@ -414,11 +414,27 @@ namespace PrinoVex.Storage
             }
             try
             {
+                IsCSVReportGeneratedForexFAT = bool.Parse(GetSettingValue("IsCSVReportGeneratedForexFAT"));
+            }
+            catch (System.Exception)
+            {
+                IsCSVReportGeneratedForexFAT = false;
+            }
+            try
+            {
                 IsReportGeneratedForOrphans = bool.Parse(GetSettingValue("IsReportGeneratedForOrphans"));
             }
             catch (System.Exception)
             {
                 IsReportGeneratedForOrphans = false;
+            }
+            try
+            {
+                IsErrorReportsGenerated = bool.Parse(GetSettingValue("IsErrorReportsGenerated"));
+            }
+            catch (System.Exception)
+            {
+                IsErrorReportsGenerated = false;
             }
             try
             {

@@ -5,20 +5,20 @@ namespace PrinoVex.Storage
     /// </summary>
     public enum CSVFiles
     {
-        /// <summary>Items that failed to be read; the only report the reader's one-writer array holds.</summary>
+        /// <summary>Items that failed to be read.</summary>
         FailedItems = 0,
-        /// <summary>All folders found.</summary>
-        AllFolders = 1,
-        /// <summary>Folders found more than once.</summary>
-        DuplicateFolders = 2,
-        /// <summary>Folders whose parent was not found yet.</summary>
-        PendingFolders = 3,
         /// <summary>All files found.</summary>
-        AllFiles = 4,
+        AllFiles = 1,
+        /// <summary>All folders found.</summary>
+        AllFolders = 2,
         /// <summary>Files found more than once.</summary>
-        DuplicateFiles = 5,
+        DuplicateFiles = 3,
+        /// <summary>Folders found more than once.</summary>
+        DuplicateFolders = 4,
         /// <summary>Files whose parent was not found yet.</summary>
-        PendingFiles = 6
+        PendingFiles = 5,
+        /// <summary>Folders whose parent was not found yet.</summary>
+        PendingFolders = 6
     }
 
     /// <summary>
