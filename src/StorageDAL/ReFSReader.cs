@@ -1242,7 +1242,7 @@ namespace PrinoVex.Storage
                                 break;
                             }
                             temp.FolderPath = "" + @"\" + _currentPartitionInfo.PartitionLabel + "(" + _currentPartitionInfo.PartitionLetter + ")" +
-                @"\" + @"Partition(ReFS)" + path + @"\" + tempFolder.Name + @"\" + temp.Name;
+                @"\" + @"Partition(ReFS)" + path + @"\" + tempTempFolder.Name + @"\" + tempFolder.Name + @"\" + temp.Name;
                             break;
                         }
                         success = true;

@@ -285,6 +285,7 @@ namespace PrinoVex.Storage
                         if (currentPartition.FileSystemType == FileSystemType.NTFS || (int)currentPartition.FileSystemType == (int)FileSystemType.ReFS ||
                             (int)currentPartition.FileSystemType == (int)FileSystemType.FS_Heinz ||
                             (int)currentPartition.FileSystemType == (int)FileSystemType.FS_APFS ||
+                            currentPartition.FileSystemType == FileSystemType.HFSPlus ||
                             (int)currentPartition.FileSystemType == (int)FileSystemType.FS_Promise ||
                             currentPartition.FileSystemType == FileSystemType.FAT32 ||
                             currentPartition.FileSystemType == FileSystemType.FAT32_Extended ||

@@ -484,12 +484,14 @@ namespace PrinoVex.Storage
                 //Reports the processed folder information to the caller code.
                 foreach (SysFolder folder in _tempAllFolders.Values)
                 {
-                    RaiseMFTEntry(status, folder);
+                    if (!_allFolders.ContainsKey(folder.FolderID.FolderNodeNumber))
+                        RaiseMFTEntry(status, folder);
                 }
                 //Reports the processed file information to the caller code.
                 foreach (SysFile file in _tempAllFiles.Values)
                 {
-                    RaiseMFTEntry(status, file);
+                    if (_allFiles == null || !_allFiles.Contains(file.FileID.FileNodeNumber))
+                        RaiseMFTEntry(status, file);
                 }
             }
             catch (Exception exp)
@@ -800,7 +802,7 @@ namespace PrinoVex.Storage
 
             foreach (SysFile file in _tempAllFiles.Values)
             {
-                if (file.Name.Equals(fileName))
+                if (file.FileID.FileNodeNumber == Utilities.BigEndianConverter.ToUInt32(dataBuffer, currentRecordOffset + 2))
                 {
                     file.FileID.ParentFolderID.FolderNodeNumber = nodeID;
                     RaiseMFTEntry(status, file);
@@ -829,7 +831,7 @@ namespace PrinoVex.Storage
 
             foreach (SysFolder folder in _tempAllFolders.Values)
             {
-                if (folder.Name.Equals(folderName))
+                if (folder.FolderID.FolderNodeNumber == Utilities.BigEndianConverter.ToUInt32(dataBuffer, currentRecordOffset + 2))
                 {
                     folder.ParentFolderID = nodeID;
                     RaiseMFTEntry(status, folder);

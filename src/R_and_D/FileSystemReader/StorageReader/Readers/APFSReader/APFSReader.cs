@@ -694,7 +694,7 @@ namespace PrinoVex.Storage
                             {
                                 break;
                             }
-                            sysFile.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + "(" + this._currentPartitionInfo.PartitionLetter + ")" + @"\Partition(ApFS)" + sPath + @"\" + localSysFolder.Name + @"\" + sysFile.Name;
+                            sysFile.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + "(" + this._currentPartitionInfo.PartitionLetter + ")" + @"\Partition(ApFS)" + sPath + @"\" + localSubSysFolder.Name + @"\" + localSysFolder.Name + @"\" + sysFile.Name;
                             break;                            
                         }
                         sysFilePath = true;
