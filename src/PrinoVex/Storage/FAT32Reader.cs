@@ -218,7 +218,7 @@ namespace PrinoVex.Storage
             m_lstStrayNTFSFiles = null;
             RegisteredPath = null;
             m_VHDInternalData = null;
-            _csvWriter = new CSVWriter[1];
+            _csvWriter = new CSVWriter[7];
             m_longRawFileOffset = null;
             _fileAllocationTable = null;
             _count = 1;
@@ -1252,13 +1252,13 @@ namespace PrinoVex.Storage
             try
             {
                 v_objFile.Created = new DateTime(((v_usDate >> 9) + 1980), ((v_usDate & 0x1E0) >> 5), (v_usDate & 0x1F),
-                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F));
+                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F) * 2);
                 ushort v_adt_dt = BitConverter.ToUInt16(buffer, startIndex + 18);
                 v_objFile.LastAccess = new DateTime(((v_adt_dt >> 9) + 1980), ((v_adt_dt & 0x1E0) >> 5), (v_adt_dt & 0x1F), 0, 0, 0);
                 ushort wt_tm = BitConverter.ToUInt16(buffer, startIndex + 22);
                 ushort wt_dt = BitConverter.ToUInt16(buffer, startIndex + 24);
                 v_objFile.Modified = new DateTime(((wt_dt >> 9) + 1980), ((wt_dt & 0x1E0) >> 5), (wt_dt & 0x1F),
-                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F));
+                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F) * 2);
             }
             catch (Exception ex)
             {
@@ -1325,13 +1325,13 @@ namespace PrinoVex.Storage
                 ushort v_usDate = BitConverter.ToUInt16(buffer, startIndex + 16);
 
                 v_objFolder.Created = new DateTime(((v_usDate >> 9) + 1980), ((v_usDate & 0x1E0) >> 5), (v_usDate & 0x1F),
-                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F));
+                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F) * 2);
                 ushort v_adt_dt = BitConverter.ToUInt16(buffer, startIndex + 18);
                 v_objFolder.LastAccess = new DateTime(((v_adt_dt >> 9) + 1980), ((v_adt_dt & 0x1E0) >> 5), (v_adt_dt & 0x1F), 0, 0, 0);
                 ushort wt_tm = BitConverter.ToUInt16(buffer, startIndex + 22);
                 ushort wt_dt = BitConverter.ToUInt16(buffer, startIndex + 24);
                 v_objFolder.Modified = new DateTime(((wt_dt >> 9) + 1980), ((wt_dt & 0x1E0) >> 5), (wt_dt & 0x1F),
-                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F));
+                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F) * 2);
             }
             catch (Exception ex)
             {
@@ -2859,8 +2859,11 @@ namespace PrinoVex.Storage
             bool flag = false;
             if (ConfigurationSettings.IsErrorReportsGenerated)
             {
-                _csvWriter[(int)CSVFiles.FailedItems] = new CSVWriter((FAT16Reader.AllCSVReportDirectoryPath) + ConfigurationSettings.GetDateTimeForReports() +
-                    " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(Failed Items).csv");
+                string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() +
+                    " " + CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
+                _csvWriter[(int)CSVFiles.FailedItems] = new CSVWriter(reportPath + "Failed Items).csv");
+                for (int index = (int)CSVFiles.AllFiles; index < _csvWriter.Length; index++)
+                    _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 _count++;
                 flag = true;
 

@@ -242,7 +242,7 @@ namespace PrinoVex.Storage
                             p_PartitionInfo.PartitionID.PartitionIdOrOffset = p_PartitionInfo.Offset;
 
                             entryStartOffset += 8;
-                            p_PartitionInfo.TotalSpace = (BitConverter.ToInt64(dataBuffer, entryStartOffset) * 512) - p_PartitionInfo.Offset;
+                            p_PartitionInfo.TotalSpace = ((BitConverter.ToInt64(dataBuffer, entryStartOffset) + 1) * 512) - p_PartitionInfo.Offset;
                             entryStartOffset += 8;
                             entryStartOffset += 8;
                             byte[] p_PartitionNameUnicode = new byte[72];
@@ -285,6 +285,7 @@ namespace PrinoVex.Storage
                         if (currentPartition.FileSystemType == FileSystemType.NTFS || (int)currentPartition.FileSystemType == (int)FileSystemType.ReFS ||
                             (int)currentPartition.FileSystemType == (int)FileSystemType.FS_Heinz ||
                             (int)currentPartition.FileSystemType == (int)FileSystemType.FS_APFS ||
+                            currentPartition.FileSystemType == FileSystemType.HFSPlus ||
                             (int)currentPartition.FileSystemType == (int)FileSystemType.FS_Promise ||
                             currentPartition.FileSystemType == FileSystemType.FAT32 ||
                             currentPartition.FileSystemType == FileSystemType.FAT32_Extended ||
