@@ -318,7 +318,7 @@ namespace PrinoVex.Storage {
                     p_byteBuffer[itr + 2] == 0x00 && p_byteBuffer[itr + 3] == 0x00 &&
                     p_byteBuffer[itr + 4] == 0x00 && p_byteBuffer[itr + 5] == 0x00 &&
                     p_byteBuffer[itr + 6] == 0x00) {
-                        OffsetFromStart = itr + 1;
+                        OffsetFromStart = itr + 2;
                         result = true;
                         break;
                     }
@@ -760,7 +760,7 @@ namespace PrinoVex.Storage {
             try {
                 for (int itr = 1; itr <= p_byteBuffer.Length - 7; itr++) {
                     if (p_byteBuffer[itr] == 0x3C && p_byteBuffer[itr + 1] == 0x2F && p_byteBuffer[itr + 2] == 0x68 && p_byteBuffer[itr + 3] == 0x74 &&
-                        p_byteBuffer[itr + 4] == 0x6D && p_byteBuffer[itr + 5] == 0x6C && p_byteBuffer[itr + 6] == 0x3F) {
+                        p_byteBuffer[itr + 4] == 0x6D && p_byteBuffer[itr + 5] == 0x6C && p_byteBuffer[itr + 6] == 0x3E) {
                         OffsetFromStart = itr + 7;
                         result = true;
                         break;

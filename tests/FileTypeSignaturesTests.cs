@@ -41,6 +41,24 @@ namespace PrinoVex.Storage.Tests
         }
 
         [Fact]
+        public void JpegAndHtmlTrailersEndAfterTheirWholeEndMarker()
+        {
+            byte[] jpeg = Buffer(64, 0xFF, 0xD8, 0xFF, 0xE0);
+            jpeg[40] = 0xFF;
+            jpeg[41] = 0xD9;
+            Assert.True(FileTypeSignatures.IsRawDataFound(ref jpeg, out int fileTypeID));
+            Assert.Equal(5, fileTypeID);
+            Assert.True(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref jpeg, out int end));
+            Assert.Equal(42, end);
+
+            byte[] html = Buffer(64, System.Text.Encoding.ASCII.GetBytes("<html><body>x</body></html>"));
+            Assert.True(FileTypeSignatures.IsRawDataFound(ref html, out fileTypeID));
+            Assert.Equal(26, fileTypeID);
+            Assert.True(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref html, out end));
+            Assert.Equal(27, end);
+        }
+
+        [Fact]
         public void UnknownHeaderIsNoRawData()
         {
             byte[] buffer = Buffer(64, 0x01, 0x02, 0x03, 0x04);

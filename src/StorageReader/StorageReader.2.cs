@@ -754,6 +754,8 @@ namespace PrinoVex.Storage
             if (_allRNodeNumbers != null)
                 _allRNodeNumbers.Clear();
             _allRNodeNumbers = null;        
+            // disposed once: the finalizer must not clear the readers of a reader created since
+            GC.SuppressFinalize(this);
         }
 
         private enum RecordType : int

@@ -1383,7 +1383,7 @@ namespace PrinoVex.Storage
 
             rootFolderId.FolderNodeNumber = -2L;
             rootFolder.FolderID = rootFolderId;
-            rootFolder.ParentFolderID = RootFolderNodeNumberInexFAT;
+            rootFolder.ParentFolderID = _rootDirectoryOffsetFormattedScan;
 
             RaiseFolderFoundEventFormattedScan(rootFolder);
 
@@ -1530,13 +1530,13 @@ namespace PrinoVex.Storage
                 }
                 if (parent.ParentFolderID == _rootDirectoryOffsetFormattedScan) //if no more parent.
                 {
-                    if (parent.FolderID.FolderNodeNumber == 0) //its in root.
+                    if (parent.FolderID.FolderNodeNumber == _rootDirectoryOffsetFormattedScan) //its in root.
                     {
                         file.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\Partition(exFAT)\\" + file.Name;
                     }
                     else
                     {
-                        file.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\Partition(exFAT)\\" + file.Name;
+                        file.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\Partition(exFAT)\\" + parent.Name + @"\" + file.Name;
                     }
                 }
                 else
