@@ -103,6 +103,30 @@ namespace PrinoVex.Storage.Tests
             }
         }
 
+        [Theory]
+        [InlineData(16)]
+        [InlineData(32)]
+        public void FatDirectoryRemainsAfterTheWhole32MiBChunksStayInTheirGenericFolder(int p_intFatSize)
+        {
+            DiskImages.MakeFat(Image, 64, p_intFatSize, "FMT" + p_intFatSize);
+            DiskImages.WriteAt(Image, DiskImages.PartitionOffset + 40 * 1024 * 1024, DiskImages.LostFatDirectory());
+            try
+            {
+                FormattedScan((reader, result) =>
+                {
+                    SysFile lost = result.Files.Single(file => file.Name == "?OST.TXT");
+                    SysFolder folder = result.Folders.Single(found => found.FolderID.FolderNodeNumber == lost.FileID.ParentFolderID.FolderNodeNumber);
+                    Assert.StartsWith("DIR", folder.Name);
+                    Assert.True(folder.Deleted && lost.Deleted);
+                });
+            }
+            finally
+            {
+                File.Delete(Image);
+                DiskImages.DeleteDatabases();
+            }
+        }
+
         [Fact]
         public void FormattedScanOfFatListsNtfsRemainsInItsClusters()
         {

@@ -2135,7 +2135,7 @@ namespace PrinoVex.Storage
                         isSuccessful = this.CreateGenericDirectory(out directoryNodeNumber);
                     if (isSuccessful)
                     {
-                        isSuccessful = this.ReadAllEntriesFormattedScan(ref bufferCluster, -1, 0x02, true, false, false);
+                        isSuccessful = this.ReadAllEntriesFormattedScan(ref bufferCluster, directoryNodeNumber, 0x02, true, false, false);
                     }
                 }
                 index += (Int32)this._currentPartitionInfo.BytesPerCluster;

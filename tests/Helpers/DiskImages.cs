@@ -280,6 +280,30 @@ namespace PrinoVex.Storage.Tests.Helpers
         }
 
         /// <summary>
+        /// The start of a FAT directory cluster that nothing points at: ".", ".." and the deleted 8.3 entry "?OST.TXT"
+        /// (its data at cluster 3, 5 bytes), dated 2026-01-02 12:00.
+        /// </summary>
+        internal static byte[] LostFatDirectory()
+        {
+            byte[] entries = new byte[96];
+            string[] names = { ".          ", "..         ", "\u00E5OST    TXT" };
+            for (int index = 0; index < names.Length; index++)
+            {
+                int entry = 32 * index;
+                for (int character = 0; character < 11; character++)
+                    entries[entry + character] = (byte)names[index][character];
+                entries[entry + 11] = (byte)(index < 2 ? 0x10 : 0x20);
+                foreach (int offset in new[] { 0x0E, 0x16 })
+                    BitConverter.GetBytes((ushort)(12 << 11)).CopyTo(entries, entry + offset);
+                foreach (int offset in new[] { 0x10, 0x12, 0x18 })
+                    BitConverter.GetBytes((ushort)((46 << 9) | (1 << 5) | 2)).CopyTo(entries, entry + offset);
+            }
+            entries[64 + 0x1A] = 3;
+            entries[64 + 0x1C] = 5;
+            return entries;
+        }
+
+        /// <summary>
         /// The first 4 MiB of a bare NTFS volume (4 KiB clusters, $MFT at cluster 4) holding the resident file
         /// "NtfsRemain.txt" with the given content: NTFS remains to write into another file system's free clusters.
         /// </summary>

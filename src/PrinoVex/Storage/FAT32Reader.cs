@@ -2726,7 +2726,7 @@ namespace PrinoVex.Storage
 
                             if (f_boolIsDone)
                             {
-                                f_boolIsDone = ReadAllEntriesFormattedScan(ref v_TempBuffer, -1, 0x2, true, false, false);
+                                f_boolIsDone = ReadAllEntriesFormattedScan(ref v_TempBuffer, f_longRawFileOffset, 0x2, true, false, false);
                                 if (f_boolIsDone)
                                 {
                                     f_boolIsDone = ProcessPendingFoldersFormattedScan(_allPendingFolders, _allPendingFolderClusters);
