@@ -754,6 +754,7 @@ namespace PrinoVex.Storage
             if (_allRNodeNumbers != null)
                 _allRNodeNumbers.Clear();
             _allRNodeNumbers = null;        
+            // disposed once: the finalizer must not clear the readers of a reader created since
             GC.SuppressFinalize(this);
         }
 
