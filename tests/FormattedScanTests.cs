@@ -82,6 +82,8 @@ namespace PrinoVex.Storage.Tests
                             Assert.True(gone.Deleted);
                             Assert.Equal(gone.FolderID.FolderNodeNumber, remains.FileID.ParentFolderID.FolderNodeNumber);
                             Assert.EndsWith(@"\Gone\LongName_b.bin", remains.FolderPath);
+                            if (p_strFileSystem != "exFAT")
+                                Assert.Equal(DiskImages.RemainsModified, remains.Modified);
                         }
 
                         Assert.Contains(result.Folders, folder => folder.Name == "Raw Files" && folder.FolderID.FolderNodeNumber == -2);

@@ -1758,13 +1758,13 @@ namespace PrinoVex.Storage
                 UInt16 time, date;
                 time = BitConverter.ToUInt16(buffer, startIndex + 0x0E);
                 date = BitConverter.ToUInt16(buffer, startIndex + 0x10);
-                file.Created = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, time & 0x1F);
+                file.Created = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, (time & 0x1F) * 2);
                 time = BitConverter.ToUInt16(buffer, startIndex + 0x12);
                 date = BitConverter.ToUInt16(buffer, startIndex + 0x12);
                 file.LastAccess = new DateTime((time >> 9) + 1980, (time & 0x1E0) >> 5, time & 0x1F);
                 time = BitConverter.ToUInt16(buffer, startIndex + 0x16);
                 date = BitConverter.ToUInt16(buffer, startIndex + 0x18);
-                file.Modified = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, time & 0x1F);
+                file.Modified = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, (time & 0x1F) * 2);
             }
             catch (Exception ex)
             {
@@ -1820,12 +1820,12 @@ namespace PrinoVex.Storage
             {
                 UInt16 folderCreationTime = BitConverter.ToUInt16(buffer, startIndex + 0x0E);
                 UInt16 folderCreationDate = BitConverter.ToUInt16(buffer, startIndex + 0x10);
-                folder.Created = new DateTime((folderCreationDate >> 9) + 1980, (folderCreationDate & 0x1E0) >> 5, folderCreationDate & 0x1F, folderCreationTime >> 11, (folderCreationTime & 0x7E0) >> 5, folderCreationTime & 0x1F);
+                folder.Created = new DateTime((folderCreationDate >> 9) + 1980, (folderCreationDate & 0x1E0) >> 5, folderCreationDate & 0x1F, folderCreationTime >> 11, (folderCreationTime & 0x7E0) >> 5, (folderCreationTime & 0x1F) * 2);
                 UInt16 folderLastAccessTime = BitConverter.ToUInt16(buffer, startIndex + 0x12);
                 folder.LastAccess = new DateTime((folderLastAccessTime >> 9) + 1980, (folderLastAccessTime & 0x1E0) >> 5, folderLastAccessTime & 0x1F);
                 UInt16 folderModifiedTime = BitConverter.ToUInt16(buffer, startIndex + 0x16);
                 UInt16 folderModifiedDate = BitConverter.ToUInt16(buffer, startIndex + 0x18);
-                folder.Modified = new DateTime((folderModifiedDate >> 9) + 1980, (folderModifiedDate & 0x1E0) >> 5, folderModifiedDate & 0x1F, folderModifiedTime >> 11, (folderModifiedTime & 0x7E0) >> 5, folderModifiedTime & 0x1F);
+                folder.Modified = new DateTime((folderModifiedDate >> 9) + 1980, (folderModifiedDate & 0x1E0) >> 5, folderModifiedDate & 0x1F, folderModifiedTime >> 11, (folderModifiedTime & 0x7E0) >> 5, (folderModifiedTime & 0x1F) * 2);
             }
             catch (Exception ex)
             {

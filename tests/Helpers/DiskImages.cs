@@ -203,12 +203,18 @@ namespace PrinoVex.Storage.Tests.Helpers
             string volume = MakeFat(p_strImage, 64, p_intFatSize, "FMT" + p_intFatSize);
             string file = Path.GetTempFileName();
             File.WriteAllBytes(file, RemainsFile());
+            File.SetLastWriteTime(file, RemainsModified);
             Run("mmd", "-i " + volume + " ::/Gone");
-            Run("mcopy", "-i " + volume + " " + file + " ::/Gone/LongName_b.bin");
+            Run("mcopy", "-m -i " + volume + " " + file + " ::/Gone/LongName_b.bin");
             Run("mdeltree", "-i " + volume + " ::/Gone");
             File.Delete(file);
             PlaceCarvedFiles(p_strImage, PartitionOffset);
         }
+
+        /// <summary>
+        /// The modification time of the deleted file "LongName_b.bin" on FAT: FAT keeps seconds in units of two.
+        /// </summary>
+        internal static readonly DateTime RemainsModified = new DateTime(2021, 3, 4, 5, 6, 46);
 
         /// <summary>
         /// The content of the deleted file "LongName_b.bin".

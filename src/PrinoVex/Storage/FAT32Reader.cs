@@ -2287,13 +2287,13 @@ namespace PrinoVex.Storage
             try
             {
                 v_objFile.Created = new DateTime(((v_usDate >> 9) + 1980), ((v_usDate & 0x1E0) >> 5), (v_usDate & 0x1F),
-                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F));
+                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F) * 2);
                 ushort v_adt_dt = BitConverter.ToUInt16(buffer, startIndex + 18);
                 v_objFile.LastAccess = new DateTime(((v_adt_dt >> 9) + 1980), ((v_adt_dt & 0x1E0) >> 5), (v_adt_dt & 0x1F), 0, 0, 0);
                 ushort wt_tm = BitConverter.ToUInt16(buffer, startIndex + 22);
                 ushort wt_dt = BitConverter.ToUInt16(buffer, startIndex + 24);
                 v_objFile.Modified = new DateTime(((wt_dt >> 9) + 1980), ((wt_dt & 0x1E0) >> 5), (wt_dt & 0x1F),
-                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F));
+                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F) * 2);
             }
             catch (Exception ex)
             {
@@ -2377,13 +2377,13 @@ namespace PrinoVex.Storage
             try
             {
                 v_objFolder.Created = new DateTime(((v_usDate >> 9) + 1980), ((v_usDate & 0x1E0) >> 5), (v_usDate & 0x1F),
-                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F));
+                    (v_usTime >> 11), ((v_usTime & 0x7E0) >> 5), (v_usTime & 0x1F) * 2);
                 ushort v_adt_dt = BitConverter.ToUInt16(buffer, startIndex + 18);
                 v_objFolder.LastAccess = new DateTime(((v_adt_dt >> 9) + 1980), ((v_adt_dt & 0x1E0) >> 5), (v_adt_dt & 0x1F), 0, 0, 0);
                 ushort wt_tm = BitConverter.ToUInt16(buffer, startIndex + 22);
                 ushort wt_dt = BitConverter.ToUInt16(buffer, startIndex + 24);
                 v_objFolder.Modified = new DateTime(((wt_dt >> 9) + 1980), ((wt_dt & 0x1E0) >> 5), (wt_dt & 0x1F),
-                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F));
+                    (wt_tm >> 11), ((wt_tm & 0x7E0) >> 5), (wt_tm & 0x1F) * 2);
             }
             catch (Exception ex)
             {
