@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CDT.FileSystemItems;
-using CDT.FileSystemReader;
 using CDT.Storage;
 using PrinoVex.Storage.Tests.Helpers;
 using Xunit;
@@ -11,7 +9,7 @@ using Xunit;
 namespace PrinoVex.Storage.Tests
 {
     [Collection("PhysicalDrive0 image")]
-    public class CsvReportTests
+    public class CsvReportTests : ScanHost
     {
         /// <summary>
         /// With the report settings on, a normal scan of a FAT32 and of an NTFS partition writes each report under the
@@ -23,13 +21,12 @@ namespace PrinoVex.Storage.Tests
             // A reader left by an earlier test clears the readers' shared partition table when it is finalized.
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            string content = Path.GetFullPath("report-content.txt");
-            File.WriteAllText(content, "report");
+            byte[] content = System.Text.Encoding.ASCII.GetBytes("report");
             string fat = DiskImages.MakeFat("disk0.img", 40, 32, "FATVOL");
             DiskImages.Run("mmd", "-i " + fat + " ::/Docs");
-            DiskImages.Run("mcopy", "-i " + fat + " " + content + " ::/a.txt");
-            DiskImages.Run("mcopy", "-i " + fat + " " + content + " ::/Docs/b.txt");
-            DiskImages.MakeNtfs("disk1.img", 8, "NTFSVOL", volume => DiskImages.Run("ntfscp", volume + " " + content + " c.txt"));
+            FatImages.Copy(fat, "::/a.txt", content);
+            FatImages.Copy(fat, "::/Docs/b.txt", content);
+            DiskImages.MakeNtfs("disk1.img", 8, "NTFSVOL", volume => NtfsImages.Copy(volume, "c.txt", content));
             DiskImages.DeleteDatabases();
             if (Directory.Exists("Reports"))
                 Directory.Delete("Reports", true);
@@ -37,33 +34,25 @@ namespace PrinoVex.Storage.Tests
                 ConfigurationSettings.IsCSVReportGeneratedForNTFS, ConfigurationSettings.IsReportGeneratedForOrphans };
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
                     ConfigurationSettings.IsErrorReportsGenerated = true;
                     ConfigurationSettings.IsCSVReportGeneratedForFAT32 = true;
                     ConfigurationSettings.IsCSVReportGeneratedForNTFS = true;
                     ConfigurationSettings.IsReportGeneratedForOrphans = true;
-                    List<SysFolder> folders = new List<SysFolder>();
-                    List<SysFile> files = new List<SysFile>();
-                    reader.eFolderFound += folder => folders.Add(folder);
-                    reader.eFileFound += file => files.Add(file);
                     PartitionInfo[] partitions = reader.GetPartitions();
 
                     foreach (FileSystemType type in new[] { FileSystemType.FAT32, FileSystemType.NTFS })
                     {
-                        folders.Clear();
-                        files.Clear();
-                        Assert.True(reader.Scan(new FSReaderScanParams
-                        {
-                            CurrentPartitionInfoToScan = partitions.Single(partition => partition.FileSystemType == type),
-                            ScanType = ScanType.NormalScan
-                        }));
+                        m_listFolders.Clear();
+                        m_listFiles.Clear();
+                        Assert.True(Scan(reader, partitions.Single(partition => partition.FileSystemType == type)));
                         string[] reports = Directory.GetFiles("Reports", "*.csv");
 
-                        Assert.Contains(files, file => file.Name.ToLower() == "b.txt" || file.Name == "c.txt");
-                        Assert.Equal(new[] { "Name , Path , Message" }.Concat(folders.Select(folder => folder.Name + "," + folder.FolderPath + ",")),
+                        Assert.Contains(m_listFiles, file => file.Name.ToLower() == "b.txt" || file.Name == "c.txt");
+                        Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFolders.Select(folder => folder.Name + "," + folder.FolderPath + ",")),
                             File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Folders).csv"))));
-                        Assert.Equal(new[] { "Name , Path , Message" }.Concat(files.Select(file => file.Name + "," + file.FileID.FileNodeNumber + "," +
+                        Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFiles.Select(file => file.Name + "," + file.FileID.FileNodeNumber + "," +
                             file.FileID.ParentFolderID.FolderNodeNumber + "," + file.FolderPath)),
                             File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Files).csv"))));
                         Assert.Equal(new[] { "Name , Path , Message" }, File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Failed Items).csv"))));
@@ -79,10 +68,7 @@ namespace PrinoVex.Storage.Tests
                 ConfigurationSettings.IsCSVReportGeneratedForFAT32 = saved[1];
                 ConfigurationSettings.IsCSVReportGeneratedForNTFS = saved[2];
                 ConfigurationSettings.IsReportGeneratedForOrphans = saved[3];
-                File.Delete(content);
-                File.Delete("disk0.img");
-                File.Delete("disk1.img");
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
                 if (Directory.Exists("Reports"))
                     Directory.Delete("Reports", true);
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -17,55 +16,14 @@ namespace PrinoVex.Storage.Tests
     /// then the entry sets that cross a folder's cluster boundary.
     /// </summary>
     [Collection("PhysicalDrive0 image")]
-    public class ExFatTests
+    public class ExFatTests : ScanHost
     {
         private const string LongName = "A rather long file name for the exFAT test.txt";
-
-        private readonly List<SysFolder> m_listFolders = new List<SysFolder>();
-        private readonly List<SysFile> m_listFiles = new List<SysFile>();
-
-        private IStorageReader Open()
-        {
-            IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams());
-            reader.eFolderFound += folder => m_listFolders.Add(folder);
-            reader.eFileFound += file => m_listFiles.Add(file);
-            return reader;
-        }
-
-        private static bool Scan(IStorageReader p_objReader, PartitionInfo p_objPartition)
-        {
-            return p_objReader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = p_objPartition, ScanType = ScanType.NormalScan });
-        }
-
-        /// <summary>
-        /// Reads a file's chunks as the host does, up to its size.
-        /// </summary>
-        internal static byte[] ReadAll(IStorageReader p_objReader, SysFile p_objFile)
-        {
-            MemoryStream recovered = new MemoryStream();
-            byte[] buffer;
-            int length;
-            while (recovered.Length < p_objFile.ActualSize && (length = p_objReader.Read(p_objFile.FileID, out buffer, recovered.Length, 0)) > 0)
-                recovered.Write(buffer, 0, length);
-            return recovered.ToArray();
-        }
-
-        private SysFile File(string p_strName)
-        {
-            return m_listFiles.Single(file => file.Name == p_strName);
-        }
-
-        private static void Clean()
-        {
-            DiskImages.DeleteDatabases();
-            System.IO.File.Delete("disk0.img");
-            System.IO.File.Delete("disk1.img");
-        }
 
         [Fact]
         public void GetPartitionsListsExFatAndNtfsPartitionsWithTheirReaderLabelAndSize()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             ExFatImageWriter.Make("disk0.img", 8, "EXFATVOL", writer => { });
             DiskImages.MakeNtfs("disk1.img", 17, "NTFSVOL", null);
             try
@@ -91,14 +49,14 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
         [Fact]
         public void NormalScanRaisesAndStoresTheTreeThenListsDetailsAndRecoversEachFile()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>
             {
                 { "readme.txt", Encoding.ASCII.GetBytes("readme of the exFAT volume\n") },
@@ -132,13 +90,13 @@ namespace PrinoVex.Storage.Tests
                         Assert.Equal(ExFatImageWriter.Stamp, file.Modified);
                         Assert.Equal(ExFatImageWriter.Stamp, file.LastAccess);
                     }
-                    Assert.EndsWith(@"\Partition(exFAT)\Docs\" + LongName, File(LongName).FolderPath);
-                    Assert.EndsWith(@"\Partition(exFAT)\readme.txt", File("readme.txt").FolderPath);
+                    Assert.EndsWith(@"\Partition(exFAT)\Docs\" + LongName, FileNamed(LongName).FolderPath);
+                    Assert.EndsWith(@"\Partition(exFAT)\readme.txt", FileNamed("readme.txt").FolderPath);
 
                     // J7: the folder's files come from the database.
                     List<SysFile> scanned = m_listFiles.ToList();
                     m_listFiles.Clear();
-                    Assert.True(reader.GetFolderFiles(m_listFolders.Single(folder => folder.Name == "Docs").FolderID));
+                    Assert.True(reader.GetFolderFiles(FolderNamed("Docs").FolderID));
                     Assert.Equal(new[] { LongName, "old.bin" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
 
                     // J8: details by id; J9: each file's bytes, the deleted one's too.
@@ -150,14 +108,14 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
         [Fact]
         public void EntrySetsEndingAtOrCrossingAFolderClusterEndKeepTheirNames()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("entry set data\n", 300)));
             List<string> names = new List<string>();
             ExFatImageWriter.Make("disk0.img", 8, "EXFATVOL", writer =>
@@ -184,12 +142,12 @@ namespace PrinoVex.Storage.Tests
 
                     Assert.Equal(names.OrderBy(name => name, StringComparer.Ordinal), m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
                     foreach (string name in names.Where(name => name.Length > 15))
-                        Assert.Equal(data, ReadAll(reader, File(name)));
+                        Assert.Equal(data, ReadAll(reader, FileNamed(name)));
                 }
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
     }

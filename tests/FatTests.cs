@@ -15,34 +15,8 @@ namespace PrinoVex.Storage.Tests
     /// FAT16 and FAT32 through the factory, as the host drives them: scan, browse, details, recover, search, reopen, stop.
     /// </summary>
     [Collection("PhysicalDrive0 image")]
-    public class FatTests
+    public class FatTests : ScanHost
     {
-        private readonly List<SysFolder> m_listFolders = new List<SysFolder>();
-        private readonly List<SysFile> m_listFiles = new List<SysFile>();
-
-        private IStorageReader Open()
-        {
-            IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams());
-            reader.eFolderFound += folder => m_listFolders.Add(folder);
-            reader.eFileFound += file => m_listFiles.Add(file);
-            return reader;
-        }
-
-        private static bool Scan(IStorageReader p_objReader, PartitionInfo p_objPartition)
-        {
-            return p_objReader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = p_objPartition, ScanType = ScanType.NormalScan });
-        }
-
-        private static byte[] ReadAll(IStorageReader p_objReader, FileID p_objFileID)
-        {
-            MemoryStream recovered = new MemoryStream();
-            byte[] buffer;
-            int length;
-            while ((length = p_objReader.Read(p_objFileID, out buffer, recovered.Length, 0)) > 0)
-                recovered.Write(buffer, 0, length);
-            return recovered.ToArray();
-        }
-
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ScanAndDispose()
         {
@@ -50,29 +24,12 @@ namespace PrinoVex.Storage.Tests
                 Assert.True(Scan(reader, reader.GetPartitions().Single()));
         }
 
-        private SysFile File(string p_strName)
-        {
-            return m_listFiles.Single(file => file.Name == p_strName);
-        }
-
-        private SysFolder Folder(string p_strName)
-        {
-            return m_listFolders.Single(folder => folder.Name == p_strName);
-        }
-
-        private static void Clean()
-        {
-            DiskImages.DeleteDatabases();
-            System.IO.File.Delete("disk0.img");
-            System.IO.File.Delete("disk1.img");
-        }
-
         [Theory]
         [InlineData(16, "1616ABCD")]
         [InlineData(32, "3232ABCD")]
         public void NormalScanRaisesAndStoresTheTreeThenListsDetailsAndRecoversEachFile(int p_intFatSize, string p_strSerial)
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             Dictionary<string, byte[]> contents = FatImages.MakeFatTree("disk0.img", p_intFatSize, p_strSerial);
             try
             {
@@ -82,14 +39,14 @@ namespace PrinoVex.Storage.Tests
                     Assert.True(Scan(reader, reader.GetPartitions().Single()));
                     Assert.Equal(new[] { "?ELDIR", "DIR1", "DIR2", "Orphan-Folder", "Partition(FAT" + p_intFatSize + ")", "Sub" },
                         m_listFolders.Select(folder => folder.Name).OrderBy(name => name, StringComparer.Ordinal));
-                    Assert.True(Folder("?ELDIR").Deleted);
-                    Assert.False(Folder("Sub").Deleted);
-                    Assert.EndsWith(@"\DIR1\Sub", Folder("Sub").FolderPath);
+                    Assert.True(FolderNamed("?ELDIR").Deleted);
+                    Assert.False(FolderNamed("Sub").Deleted);
+                    Assert.EndsWith(@"\DIR1\Sub", FolderNamed("Sub").FolderPath);
                     Assert.Equal(contents.Keys.Concat(new[] { "?4.BIN" }).OrderBy(name => name, StringComparer.Ordinal),
                         m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
                     foreach (string name in contents.Keys)
                     {
-                        SysFile file = File(name);
+                        SysFile file = FileNamed(name);
                         DateTime stamp = name == "FRAG.BIN" ? FatImages.FragmentedStamp : FatImages.Stamp;
                         Assert.Equal(contents[name].Length, file.ActualSize);
                         Assert.Equal(name.StartsWith("?") || name.StartsWith("Gone"), file.Deleted);
@@ -97,32 +54,32 @@ namespace PrinoVex.Storage.Tests
                         Assert.Equal(stamp, file.Modified);
                         Assert.Equal(stamp.Date, file.LastAccess);
                     }
-                    Assert.EndsWith(@"\DIR1\LongFileName_Multi.bin", File("LongFileName_Multi.bin").FolderPath);
-                    Assert.EndsWith(@"\DIR1\Sub\DEEP.TXT", File("DEEP.TXT").FolderPath);
-                    Assert.EndsWith(@"\?ELDIR\?NNER.TXT", File("?NNER.TXT").FolderPath);
-                    Assert.True(System.IO.File.Exists("SysData_" + p_strSerial + "_1048576_NormalScan.sqlite"));
+                    Assert.EndsWith(@"\DIR1\LongFileName_Multi.bin", FileNamed("LongFileName_Multi.bin").FolderPath);
+                    Assert.EndsWith(@"\DIR1\Sub\DEEP.TXT", FileNamed("DEEP.TXT").FolderPath);
+                    Assert.EndsWith(@"\?ELDIR\?NNER.TXT", FileNamed("?NNER.TXT").FolderPath);
+                    Assert.True(File.Exists("SysData_" + p_strSerial + "_1048576_NormalScan.sqlite"));
 
                     // The long-named file spans clusters; the fragmented one has a gap between its clusters.
-                    List<DataRunAttribute> runs = (List<DataRunAttribute>)File("FRAG.BIN").VMReaderStream;
+                    List<DataRunAttribute> runs = (List<DataRunAttribute>)FileNamed("FRAG.BIN").VMReaderStream;
                     Assert.Contains(runs.Skip(1).Zip(runs, (run, previous) => run.VCNOffset - (previous.VCNOffset + previous.ClusterLength)), gap => gap != 0);
-                    Assert.True(((List<DataRunAttribute>)File("LongFileName_Multi.bin").VMReaderStream).Count > 1);
+                    Assert.True(((List<DataRunAttribute>)FileNamed("LongFileName_Multi.bin").VMReaderStream).Count > 1);
 
                     // J7: a folder's files come from the database.
                     List<SysFile> scanned = m_listFiles.ToList();
                     m_listFiles.Clear();
-                    Assert.True(reader.GetFolderFiles(Folder("DIR2").FolderID));
+                    Assert.True(reader.GetFolderFiles(FolderNamed("DIR2").FolderID));
                     Assert.Equal(new[] { "?4.BIN", "FRAG.BIN", "S1.BIN", "S3.BIN" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
 
                     // J8: details by id; J9: each file's bytes as they were copied in.
                     SysFile[] details = reader.GetFiles(scanned.Select(file => file.FileID).ToArray());
                     Assert.Equal(scanned.Select(file => file.Name + " " + file.ActualSize), details.Select(file => file.Name + " " + file.ActualSize));
                     foreach (SysFile file in details.Where(file => contents.ContainsKey(file.Name)))
-                        Assert.Equal(contents[file.Name], ReadAll(reader, file.FileID));
+                        Assert.Equal(contents[file.Name], ReadAll(reader, file));
                 }
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -131,7 +88,7 @@ namespace PrinoVex.Storage.Tests
         [InlineData(32, "3232ABCD")]
         public void AfterDisposeASecondScanReplaysTheFoldersFromTheDatabaseAndRecoversFromIt(int p_intFatSize, string p_strSerial)
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             Dictionary<string, byte[]> contents = FatImages.MakeFatTree("disk0.img", p_intFatSize, p_strSerial);
             try
             {
@@ -149,20 +106,20 @@ namespace PrinoVex.Storage.Tests
                     Assert.Empty(m_listFiles);
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
-                    Assert.True(reader.GetFolderFiles(Folder("DIR2").FolderID));
-                    Assert.Equal(contents["FRAG.BIN"], ReadAll(reader, File("FRAG.BIN").FileID));
+                    Assert.True(reader.GetFolderFiles(FolderNamed("DIR2").FolderID));
+                    Assert.Equal(contents["FRAG.BIN"], ReadAll(reader, FileNamed("FRAG.BIN")));
                 }
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
         [Fact]
         public void GetFolderFilesOutsideDataBaseModeRaisesTheFilesTheReaderFound()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
             try
             {
@@ -170,10 +127,10 @@ namespace PrinoVex.Storage.Tests
                 {
                     ConfigurationSettings.IsDataBaseMode = false;
                     Assert.True(Scan(reader, reader.GetPartitions().Single()));
-                    SysFile scanned = File("DEEP.TXT");
+                    SysFile scanned = FileNamed("DEEP.TXT");
                     m_listFiles.Clear();
 
-                    Assert.True(reader.GetFolderFiles(Folder("Sub").FolderID));
+                    Assert.True(reader.GetFolderFiles(FolderNamed("Sub").FolderID));
 
                     Assert.Same(scanned, m_listFiles.Single());
                 }
@@ -181,14 +138,14 @@ namespace PrinoVex.Storage.Tests
             finally
             {
                 ConfigurationSettings.IsDataBaseMode = true;
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
         [Fact]
         public void ScanWithoutAPartitionScansAndStoresEveryPartition()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
             FatImages.MakeFatTree("disk1.img", 32, "3232ABCD");
             try
@@ -217,14 +174,14 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
         [Fact]
         public void SearchFindsFilesByNameAndByEachDateWindow()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             FatImages.MakeFatTree("disk0.img", 32, "3232ABCD");
             try
             {
@@ -250,14 +207,14 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
         [Fact]
         public void ProgressClimbsToHundredAndStopScanEndsAScan()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
             try
             {
@@ -273,7 +230,7 @@ namespace PrinoVex.Storage.Tests
                     Assert.Equal(percents.OrderBy(percent => percent), percents);
                     Assert.Equal(10, m_listFiles.Count);
                 }
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
                 FatImages.MakeFatTree("disk0.img", 16, "1616ABCD");
                 m_listFolders.Clear();
                 m_listFiles.Clear();
@@ -289,7 +246,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -299,7 +256,7 @@ namespace PrinoVex.Storage.Tests
         public void ADirectoryOverSeveralClustersListsEveryLongName(int p_intFatSize)
         {
             // 70 long names take 3 entries each: the directory runs over several clusters, its chain read from the FAT.
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             DiskImages.MakeFat("disk0.img", 40, p_intFatSize, "MANY");
             string source = Path.Combine(Path.GetTempPath(), "fatmany" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(source);
@@ -307,7 +264,7 @@ namespace PrinoVex.Storage.Tests
             try
             {
                 foreach (string name in names)
-                    System.IO.File.WriteAllText(Path.Combine(source, name), name);
+                    File.WriteAllText(Path.Combine(source, name), name);
                 DiskImages.Run("mmd", "-i disk0.img@@1M ::/BIG");
                 DiskImages.Run("mcopy", "-i disk0.img@@1M " + string.Join(" ", names.Select(name => "'" + Path.Combine(source, name) + "'")) + " ::/BIG/");
                 using (IStorageReader reader = Open())
@@ -321,7 +278,7 @@ namespace PrinoVex.Storage.Tests
             finally
             {
                 Directory.Delete(source, true);
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
     }

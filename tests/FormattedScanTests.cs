@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CDT.FileSystemItems;
 using CDT.FileSystemReader;
@@ -10,48 +9,32 @@ using Xunit;
 namespace PrinoVex.Storage.Tests
 {
     [Collection("PhysicalDrive0 image")]
-    public class FormattedScanTests
+    public class FormattedScanTests : ScanHost
     {
         private const string Image = "disk0.img";
 
-        private class ScanResult
-        {
-            internal readonly List<SysFolder> Folders = new List<SysFolder>();
-            internal readonly List<SysFile> Files = new List<SysFile>();
-        }
-
         /// <summary>
-        /// Creates a reader through the factory, runs a formatted scan of the first partition of disk0.img and hands the
-        /// reader and what it raised to p_actionCheck.
+        /// Creates a reader through the factory, runs a formatted scan of the first partition of disk0.img (what an
+        /// earlier scan raised forgotten) and hands the reader to p_actionCheck.
         /// </summary>
-        private static void FormattedScan(System.Action<IStorageReader, ScanResult> p_actionCheck)
+        private void FormattedScan(System.Action<IStorageReader> p_actionCheck)
         {
             DiskImages.DeleteDatabases();
-            ScanResult result = new ScanResult();
-            using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+            m_listFolders.Clear();
+            m_listFiles.Clear();
+            using (IStorageReader reader = Open())
             {
-                reader.eFolderFound += folder => result.Folders.Add(folder);
-                reader.eFileFound += file => result.Files.Add(file);
-                PartitionInfo partition = reader.GetPartitions()[0];
-                Assert.True(reader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = partition, ScanType = ScanType.FormattedScan }));
-                p_actionCheck(reader, result);
+                Assert.True(Scan(reader, reader.GetPartitions()[0], ScanType.FormattedScan));
+                p_actionCheck(reader);
             }
         }
 
         /// <summary>
         /// Reads a found file's bytes as the host does: its details by id (GetFiles), then Read chunk by chunk.
         /// </summary>
-        private static byte[] ReadAll(IStorageReader p_objReader, SysFile p_objFile)
+        private static byte[] ReadAllFromDetails(IStorageReader p_objReader, SysFile p_objFile)
         {
-            FileID fileID = p_objReader.GetFiles(new[] { p_objFile.FileID })[0].FileID;
-            using (MemoryStream output = new MemoryStream())
-            {
-                byte[] buffer;
-                int length;
-                while ((length = p_objReader.Read(fileID, out buffer, output.Length, 0)) > 0)
-                    output.Write(buffer, 0, length);
-                return output.ToArray();
-            }
+            return ReadAll(p_objReader, p_objReader.GetFiles(new[] { p_objFile.FileID })[0]);
         }
 
         [Theory]
@@ -71,14 +54,14 @@ namespace PrinoVex.Storage.Tests
             {
                 for (int scan = 0; scan < 2; scan++)
                 {
-                    FormattedScan((reader, result) =>
+                    FormattedScan(reader =>
                     {
-                        SysFile remains = result.Files.Single(file => file.Name == "LongName_b.bin");
+                        SysFile remains = FileNamed("LongName_b.bin");
                         Assert.True(remains.Deleted);
-                        Assert.Equal(DiskImages.RemainsFile(), ReadAll(reader, remains));
+                        Assert.Equal(DiskImages.RemainsFile(), ReadAllFromDetails(reader, remains));
                         if (p_strFileSystem != "NTFS")
                         {
-                            SysFolder gone = result.Folders.Single(folder => folder.Name == "Gone");
+                            SysFolder gone = FolderNamed("Gone");
                             Assert.True(gone.Deleted);
                             Assert.Equal(gone.FolderID.FolderNodeNumber, remains.FileID.ParentFolderID.FolderNodeNumber);
                             Assert.EndsWith(@"\Gone\LongName_b.bin", remains.FolderPath);
@@ -86,22 +69,21 @@ namespace PrinoVex.Storage.Tests
                                 Assert.Equal(DiskImages.RemainsModified, remains.Modified);
                         }
 
-                        Assert.Contains(result.Folders, folder => folder.Name == "Raw Files" && folder.FolderID.FolderNodeNumber == -2);
+                        Assert.Contains(m_listFolders, folder => folder.Name == "Raw Files" && folder.FolderID.FolderNodeNumber == -2);
                         foreach (KeyValuePair<string, byte[]> carved in DiskImages.CarvedFiles())
                         {
-                            SysFile file = result.Files.Single(found => found.FolderPath.Contains(@"\Raw Files\" + carved.Key + @"\"));
-                            SysFolder folder = result.Folders.Single(found => found.FolderID.FolderNodeNumber == file.FileID.ParentFolderID.FolderNodeNumber);
+                            SysFile file = m_listFiles.Single(found => found.FolderPath.Contains(@"\Raw Files\" + carved.Key + @"\"));
+                            SysFolder folder = m_listFolders.Single(found => found.FolderID.FolderNodeNumber == file.FileID.ParentFolderID.FolderNodeNumber);
                             Assert.Equal(carved.Key, folder.Name);
                             Assert.Equal(-2, folder.ParentFolderID);
-                            Assert.Equal(carved.Value, ReadAll(reader, file));
+                            Assert.Equal(carved.Value, ReadAllFromDetails(reader, file));
                         }
                     });
                 }
             }
             finally
             {
-                File.Delete(Image);
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -114,18 +96,17 @@ namespace PrinoVex.Storage.Tests
             DiskImages.WriteAt(Image, DiskImages.PartitionOffset + 40 * 1024 * 1024, DiskImages.LostFatDirectory());
             try
             {
-                FormattedScan((reader, result) =>
+                FormattedScan(reader =>
                 {
-                    SysFile lost = result.Files.Single(file => file.Name == "?OST.TXT");
-                    SysFolder folder = result.Folders.Single(found => found.FolderID.FolderNodeNumber == lost.FileID.ParentFolderID.FolderNodeNumber);
+                    SysFile lost = FileNamed("?OST.TXT");
+                    SysFolder folder = m_listFolders.Single(found => found.FolderID.FolderNodeNumber == lost.FileID.ParentFolderID.FolderNodeNumber);
                     Assert.StartsWith("DIR", folder.Name);
                     Assert.True(folder.Deleted && lost.Deleted);
                 });
             }
             finally
             {
-                File.Delete(Image);
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -136,12 +117,12 @@ namespace PrinoVex.Storage.Tests
             DiskImages.WriteAt(Image, DiskImages.PartitionOffset + 12 * 1024 * 1024, DiskImages.NtfsRemains("ntfs remains\n"));
             try
             {
-                FormattedScan((reader, result) =>
+                FormattedScan(reader =>
                 {
-                    SysFile remains = result.Files.Single(file => file.Name == "NtfsRemain.txt");
+                    SysFile remains = FileNamed("NtfsRemain.txt");
                     Assert.Contains(@"\Partition(NTFS)\NtfsRemain.txt", remains.FolderPath);
                     Assert.Equal(13, remains.ActualSize);
-                    Assert.Contains(result.Folders, folder => folder.FolderPath.EndsWith(@"\Partition(NTFS)"));
+                    Assert.Contains(m_listFolders, folder => folder.FolderPath.EndsWith(@"\Partition(NTFS)"));
                     byte[] buffer;
                     Assert.Equal(13, reader.Read(reader.GetFiles(new[] { remains.FileID })[0].FileID, out buffer, 0, 0));
                     Assert.Equal("ntfs remains\n", System.Text.Encoding.ASCII.GetString(buffer));
@@ -149,8 +130,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete(Image);
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
     }

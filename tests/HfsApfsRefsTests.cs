@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CDT.FileSystemItems;
 using CDT.FileSystemReader;
@@ -14,11 +13,8 @@ namespace PrinoVex.Storage.Tests
     /// The HFS+, APFS and ReFS readers through the factory, as the host drives them: partitions, scans and reads.
     /// </summary>
     [Collection("PhysicalDrive0 image")]
-    public class HfsApfsRefsTests : IDisposable
+    public class HfsApfsRefsTests : ScanHost, IDisposable
     {
-        private readonly List<SysFolder> m_listFolders = new List<SysFolder>();
-        private readonly List<SysFile> m_listFiles = new List<SysFile>();
-
         public HfsApfsRefsTests()
         {
             DiskImages.DeleteDatabases();
@@ -26,15 +22,14 @@ namespace PrinoVex.Storage.Tests
 
         public void Dispose()
         {
-            File.Delete("disk0.img");
-            DiskImages.DeleteDatabases();
+            DiskImages.DeleteImagesAndDatabases();
         }
 
         [Fact]
         public void HfsPlusPartitionInGptIsListedWithTheVolumeNameAndBlockSize()
         {
             MacAndReFSImages.MakeHfsPlus("disk0.img");
-            using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+            using (IStorageReader reader = Open())
             {
                 PartitionInfo partition = reader.GetPartitions().Single();
 
@@ -64,7 +59,7 @@ namespace PrinoVex.Storage.Tests
             Assert.Equal(dirB.FolderID.FolderNodeNumber, inB.FileID.ParentFolderID.FolderNodeNumber);
             Assert.NotEqual(inA.FileID.FileNodeNumber, inB.FileID.FileNodeNumber);
             Assert.Equal(MacAndReFSImages.HfsFiles().Count, m_listFiles.Count);
-            SysFile deep = m_listFiles.Single(file => file.Name == "deep.bin");
+            SysFile deep = FileNamed("deep.bin");
             Assert.Equal(root + @"\dirA\sub\deep.bin", deep.FolderPath);
             Assert.InRange(deep.Modified, start, DateTime.UtcNow.AddMinutes(1));
             Assert.InRange(deep.Created, start, DateTime.UtcNow.AddMinutes(1));
@@ -95,7 +90,7 @@ namespace PrinoVex.Storage.Tests
                 foreach (SysFile file in m_listFiles.ToList())
                 {
                     string path = file.FolderPath.Substring(file.FolderPath.IndexOf(@"\" + MacAndReFSImages.HfsLabel + @"\") + MacAndReFSImages.HfsLabel.Length + 2);
-                    Assert.Equal(expected[path.Replace('\\', '/')], ReadAll(reader, file.FileID));
+                    Assert.Equal(expected[path.Replace('\\', '/')], ReadAll(reader, file));
                     read++;
                 }
             }));
@@ -106,7 +101,7 @@ namespace PrinoVex.Storage.Tests
         public void ApfsPartitionInGptIsListedWithTheContainersBlockSize()
         {
             MacAndReFSImages.MakeApfs("disk0.img");
-            using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+            using (IStorageReader reader = Open())
             {
                 PartitionInfo partition = reader.GetPartitions().Single();
 
@@ -133,7 +128,7 @@ namespace PrinoVex.Storage.Tests
         public void ReFSPartitionInMbrIsListedWithTheLabelOfItsVolumeInformationTable()
         {
             MacAndReFSImages.MakeReFS("disk0.img");
-            using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+            using (IStorageReader reader = Open())
             {
                 PartitionInfo partition = reader.GetPartitions().Single();
 
@@ -162,12 +157,9 @@ namespace PrinoVex.Storage.Tests
         /// </summary>
         private bool Scan(ScanType p_enumScanType, Action<IStorageReader> p_actionAfter)
         {
-            using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+            using (IStorageReader reader = Open())
             {
-                reader.eFolderFound += folder => m_listFolders.Add(folder);
-                reader.eFileFound += file => m_listFiles.Add(file);
-                PartitionInfo partition = reader.GetPartitions().Single();
-                bool scanned = reader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = partition, ScanType = p_enumScanType });
+                bool scanned = Scan(reader, reader.GetPartitions().Single(), p_enumScanType);
                 if (p_actionAfter != null)
                     p_actionAfter(reader);
                 return scanned;
@@ -179,16 +171,6 @@ namespace PrinoVex.Storage.Tests
             SysFile carved = m_listFiles.Single(file => file.FolderPath.Contains(p_strRawFiles));
             Assert.Equal(MacAndReFSImages.Pdf().Length, carved.ActualSize);
             Assert.Contains(m_listFolders, folder => folder.FolderPath + @"\" + carved.Name == carved.FolderPath);
-        }
-
-        private static byte[] ReadAll(IStorageReader p_objReader, FileID p_objFileID)
-        {
-            List<byte> bytes = new List<byte>();
-            byte[] buffer;
-            int length;
-            while ((length = p_objReader.Read(p_objFileID, out buffer, bytes.Count, 0)) > 0)
-                bytes.AddRange(buffer.Take(length));
-            return bytes.ToArray();
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using CDT.FileSystemItems;
-using CDT.FileSystemReader;
 using CDT.Storage;
 using PrinoVex.Storage.Core.NTFS;
 using PrinoVex.Storage.Tests.Helpers;
@@ -16,78 +15,61 @@ namespace PrinoVex.Storage.Tests
     /// resident, non-resident, fragmented and deleted data; then the data-run rule for a run that goes back.
     /// </summary>
     [Collection("PhysicalDrive0 image")]
-    public class NtfsTests
+    public class NtfsTests : ScanHost
     {
-        private readonly List<SysFolder> m_listFolders = new List<SysFolder>();
-        private readonly List<SysFile> m_listFiles = new List<SysFile>();
-
-        private static void Clean()
-        {
-            DiskImages.DeleteDatabases();
-            System.IO.File.Delete("disk0.img");
-        }
-
-        private SysFile File(string p_strName)
-        {
-            return m_listFiles.Single(file => file.Name == p_strName);
-        }
-
         [Fact]
         public void NormalScanNamesRecycledFilesThenListsDetailsAndRecoversEachFile()
         {
-            Clean();
+            DiskImages.DeleteImagesAndDatabases();
             Dictionary<string, byte[]> contents = NtfsImages.MakeNtfsTree("disk0.img");
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
-                    reader.eFolderFound += folder => m_listFolders.Add(folder);
-                    reader.eFileFound += file => m_listFiles.Add(file);
-
                     // J3: folders and files, the deleted one included; J12: the $R file under its name from the $I entry,
                     // the $I file itself no longer listed.
-                    Assert.True(reader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = reader.GetPartitions().Single(), ScanType = ScanType.NormalScan }));
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
                     Assert.Equal(new[] { "$Extend", "$RECYCLE.BIN", "Docs", "Orphan-Folder", "Partition (NTFS)", "S-1-5-21-1-2-3-1001" },
                         m_listFolders.Select(folder => folder.Name).OrderBy(name => name, StringComparer.Ordinal));
                     Assert.Equal(contents.Keys.Concat(new[] { "fill0.bin", "fill1.bin" }).OrderBy(name => name, StringComparer.Ordinal),
                         m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
-                    Assert.EndsWith(@"\Partition(NTFS)\$RECYCLE.BIN\S-1-5-21-1-2-3-1001\report.txt", File("report.txt").FolderPath);
-                    Assert.EndsWith(@"\Partition(NTFS)\Docs\note.txt", File("note.txt").FolderPath);
-                    Assert.True(File("gone.bin").Deleted);
-                    Assert.False(File("big.bin").Deleted);
+                    Assert.EndsWith(@"\Partition(NTFS)\$RECYCLE.BIN\S-1-5-21-1-2-3-1001\report.txt", FileNamed("report.txt").FolderPath);
+                    Assert.EndsWith(@"\Partition(NTFS)\Docs\note.txt", FileNamed("note.txt").FolderPath);
+                    Assert.True(FileNamed("gone.bin").Deleted);
+                    Assert.False(FileNamed("big.bin").Deleted);
                     foreach (string name in contents.Keys)
                     {
-                        Assert.Equal(contents[name].Length, File(name).ActualSize);
-                        Assert.InRange(File(name).Created, DateTime.Now.AddHours(-1), DateTime.Now);
-                        Assert.Equal(File(name).Created, File(name).Modified);
+                        Assert.Equal(contents[name].Length, FileNamed(name).ActualSize);
+                        Assert.InRange(FileNamed(name).Created, DateTime.Now.AddHours(-1), DateTime.Now);
+                        Assert.Equal(FileNamed(name).Created, FileNamed(name).Modified);
                     }
 
                     // Resident data lies in the MFT record, note.txt's across byte 510, which the update sequence covers;
                     // frag.bin's second run lies before its first.
-                    Assert.True(File("small.txt").IsDataResident);
-                    Assert.True(File("note.txt").IsDataResident);
-                    Assert.True((int)File("note.txt").VMReaderStream + File("note.txt").ActualSize > 512);
-                    Assert.False(File("big.bin").IsDataResident);
-                    List<DataRunAttribute> runs = (List<DataRunAttribute>)File("frag.bin").VMReaderStream;
+                    Assert.True(FileNamed("small.txt").IsDataResident);
+                    Assert.True(FileNamed("note.txt").IsDataResident);
+                    Assert.True((int)FileNamed("note.txt").VMReaderStream + FileNamed("note.txt").ActualSize > 512);
+                    Assert.False(FileNamed("big.bin").IsDataResident);
+                    List<DataRunAttribute> runs = (List<DataRunAttribute>)FileNamed("frag.bin").VMReaderStream;
                     Assert.Equal(2, runs.Count);
                     Assert.True(runs[1].VCNOffset < runs[0].VCNOffset);
 
                     // J7: the folder's files come from the database.
                     List<SysFile> scanned = m_listFiles.Where(file => contents.ContainsKey(file.Name)).ToList();
                     m_listFiles.Clear();
-                    Assert.True(reader.GetFolderFiles(m_listFolders.Single(folder => folder.Name == "Docs").FolderID));
+                    Assert.True(reader.GetFolderFiles(FolderNamed("Docs").FolderID));
                     Assert.Equal(new[] { "gone.bin", "note.txt" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
 
                     // J8: details by id; J9: each file's bytes, resident, non-resident, fragmented, deleted and recycled.
                     SysFile[] details = reader.GetFiles(scanned.Select(file => file.FileID).ToArray());
                     Assert.Equal(scanned.Select(file => file.Name + " " + file.ActualSize + " " + file.Created), details.Select(file => file.Name + " " + file.ActualSize + " " + file.Created));
                     foreach (SysFile file in details)
-                        Assert.Equal(contents[file.Name], ExFatTests.ReadAll(reader, file));
+                        Assert.Equal(contents[file.Name], ReadAll(reader, file));
                 }
             }
             finally
             {
-                Clean();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -128,7 +110,7 @@ namespace PrinoVex.Storage.Tests
                 BytesPerCluster = 4096,
                 PartitionID = new PartitionId { ReaderId = "CAFEBABE", PartitionIdOrOffset = DiskImages.PartitionOffset }
             };
-            using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+            using (IStorageReader reader = Open())
             {
                 NTFSReader ntfsReader = new NTFSReader((StorageReader)reader, partition, null);
                 object node;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CDT.FileSystemItems;
-using CDT.FileSystemReader;
 using CDT.Storage;
 using PrinoVex.Storage.Tests.Helpers;
 using Xunit;
@@ -14,7 +13,7 @@ namespace PrinoVex.Storage.Tests
     /// and a normal scan of a partition that the table gives.
     /// </summary>
     [Collection("PhysicalDrive0 image")]
-    public class PartitionTableTests
+    public class PartitionTableTests : ScanHost
     {
         private const long MiB = 1024 * 1024;
 
@@ -25,14 +24,12 @@ namespace PrinoVex.Storage.Tests
         }
 
         /// <summary>
-        /// Runs a normal scan of the partition and returns the names of the files it raised.
+        /// Runs a normal scan of the partition with a reader made by Open and returns the names of the files it raised.
         /// </summary>
-        private static List<string> ScanFileNames(IStorageReader p_objReader, PartitionInfo p_objPartition)
+        private List<string> ScanFileNames(IStorageReader p_objReader, PartitionInfo p_objPartition)
         {
-            List<string> names = new List<string>();
-            p_objReader.eFileFound += file => names.Add(file.Name);
-            Assert.True(p_objReader.Scan(new FSReaderScanParams { CurrentPartitionInfoToScan = p_objPartition, ScanType = ScanType.NormalScan }));
-            return names;
+            Assert.True(Scan(p_objReader, p_objPartition));
+            return m_listFiles.Select(file => file.Name).ToList();
         }
 
         private static void AssertPartition(PartitionInfo p_objPartition, FileSystemType p_enumType, long p_longOffset, long p_longSize)
@@ -57,7 +54,7 @@ namespace PrinoVex.Storage.Tests
             DiskImages.PutNtfs("disk0.img", 100352, 8192, "NTFS6", "ntfs6.txt");
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
                     PartitionInfo[] partitions = GetPartitions(reader);
 
@@ -72,8 +69,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete("disk0.img");
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -87,7 +83,7 @@ namespace PrinoVex.Storage.Tests
             DiskImages.PutNtfs("disk0.img", 71680, 8192, "GPTNTFS", "gptntfs.txt");
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
                     PartitionInfo[] partitions = GetPartitions(reader);
 
@@ -100,8 +96,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete("disk0.img");
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -117,7 +112,7 @@ namespace PrinoVex.Storage.Tests
             DiskImages.PutNtfs("disk0.img", volumeOffset / 512, LdmImageWriter.ExtentSizeLBA, "DYNVOL", "dynamic.txt");
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
                     PartitionInfo partition = GetPartitions(reader).Single();
 
@@ -128,8 +123,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete("disk0.img");
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -141,7 +135,7 @@ namespace PrinoVex.Storage.Tests
             DiskImages.PutFat32("disk0.img", 0, 40 * 2048, "BAREFAT", "bare.txt");
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
                     PartitionInfo partition = GetPartitions(reader).Single();
 
@@ -152,8 +146,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete("disk0.img");
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
 
@@ -166,7 +159,7 @@ namespace PrinoVex.Storage.Tests
             File.WriteAllBytes("disk0.img", image);
             try
             {
-                using (IStorageReader reader = new StorageReaderFactory().CreateInstance(new StorageParams()))
+                using (IStorageReader reader = Open())
                 {
                     PartitionInfo partition = GetPartitions(reader).Single();
 
@@ -177,8 +170,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete("disk0.img");
-                DiskImages.DeleteDatabases();
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
     }

@@ -34,8 +34,7 @@ namespace PrinoVex.Storage.Tests
             }
             finally
             {
-                File.Delete("disk0.img");
-                File.Delete("disk1.img");
+                DiskImages.DeleteImagesAndDatabases();
             }
         }
     }

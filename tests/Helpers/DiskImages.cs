@@ -37,23 +37,42 @@ namespace PrinoVex.Storage.Tests.Helpers
         /// </summary>
         internal static void MakeMbr(string p_strImage, int p_intSizeInMiB, string p_strType)
         {
-            File.Delete(p_strImage);
-            using (FileStream stream = File.Create(p_strImage))
-                stream.SetLength(p_intSizeInMiB * 1024L * 1024L);
-            string script = Path.GetTempFileName();
-            File.WriteAllText(script, "label: dos\nstart=2048, type=" + p_strType + "\n");
-            Run("/bin/sh", "-c \"sfdisk -q '" + p_strImage + "' < '" + script + "'\"");
-            File.Delete(script);
+            MakeTable(p_strImage, p_intSizeInMiB, "label: dos\nstart=2048, type=" + p_strType + "\n");
         }
 
         /// <summary>
-        /// A FAT image (FAT32 with type b, FAT16 with type 4) whose partition is reached by mtools as image@@1M.
+        /// Makes an empty file of the given size (sparse), in place of any earlier one.
         /// </summary>
-        internal static string MakeFat(string p_strImage, int p_intSizeInMiB, int p_intFatSize, string p_strLabel)
+        internal static void MakeEmptyFile(string p_strFile, long p_longBytes)
+        {
+            using (FileStream stream = File.Create(p_strFile))
+                stream.SetLength(p_longBytes);
+        }
+
+        /// <summary>
+        /// Copies a bare volume into the image at the offset, then deletes the volume.
+        /// </summary>
+        internal static void PutVolume(string p_strVolume, string p_strImage, long p_longOffset)
+        {
+            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
+            using (FileStream source = File.OpenRead(p_strVolume))
+            {
+                target.Position = p_longOffset;
+                source.CopyTo(target);
+            }
+            File.Delete(p_strVolume);
+        }
+
+        /// <summary>
+        /// A FAT image (FAT32 with type b, FAT16 with type 4) whose partition is reached by mtools as image@@1M; the
+        /// volume serial number is p_strSerial (8 hex digits) when given.
+        /// </summary>
+        internal static string MakeFat(string p_strImage, int p_intSizeInMiB, int p_intFatSize, string p_strLabel, string p_strSerial = null)
         {
             MakeMbr(p_strImage, p_intSizeInMiB, p_intFatSize == 32 ? "b" : "4");
             long blocks = (p_intSizeInMiB - 1) * 1024L;
-            Run("mkfs.fat", "-F " + p_intFatSize + " -n " + p_strLabel + " --offset 2048 " + p_strImage + " " + blocks);
+            string serial = p_strSerial != null ? " -i " + p_strSerial : "";
+            Run("mkfs.fat", "-F " + p_intFatSize + " -n " + p_strLabel + serial + " --offset 2048 " + p_strImage + " " + blocks);
             return p_strImage + "@@1M";
         }
 
@@ -64,19 +83,11 @@ namespace PrinoVex.Storage.Tests.Helpers
         {
             MakeMbr(p_strImage, p_intSizeInMiB, "7");
             string volume = p_strImage + ".volume";
-            File.Delete(volume);
-            using (FileStream stream = File.Create(volume))
-                stream.SetLength((p_intSizeInMiB - 1) * 1024L * 1024L);
+            MakeEmptyFile(volume, (p_intSizeInMiB - 1) * 1024L * 1024L);
             Run("mkntfs", "-q -F -L " + p_strLabel + " -p 2048 -S 63 -H 255 " + volume);
             if (p_actionFill != null)
                 p_actionFill(volume);
-            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
-            using (FileStream source = File.OpenRead(volume))
-            {
-                target.Position = PartitionOffset;
-                source.CopyTo(target);
-            }
-            File.Delete(volume);
+            PutVolume(volume, p_strImage, PartitionOffset);
         }
 
         // Partition tables: several partitions per image, each file system written at its own start sector.
@@ -87,9 +98,7 @@ namespace PrinoVex.Storage.Tests.Helpers
         /// </summary>
         internal static void MakeTable(string p_strImage, int p_intSizeInMiB, string p_strScript)
         {
-            File.Delete(p_strImage);
-            using (FileStream stream = File.Create(p_strImage))
-                stream.SetLength(p_intSizeInMiB * 1024L * 1024L);
+            MakeEmptyFile(p_strImage, p_intSizeInMiB * 1024L * 1024L);
             string script = Path.GetTempFileName();
             File.WriteAllText(script, p_strScript);
             Run("/bin/sh", "-c \"sfdisk -q '" + p_strImage + "' < '" + script + "'\"");
@@ -104,11 +113,8 @@ namespace PrinoVex.Storage.Tests.Helpers
         {
             Run("mkfs.fat", "-F 32 -s 1 -n " + p_strLabel + " --offset " + p_longStartSector + " " + p_strImage + " " + p_longSectors / 2);
             string volume = p_strImage + "@@" + p_longStartSector * 512;
-            string file = Path.Combine(Path.GetTempPath(), p_strFileName);
-            File.WriteAllText(file, p_strLabel);
             Run("mmd", "-i " + volume + " ::/Docs");
-            Run("mcopy", "-i " + volume + " " + file + " ::/Docs/" + p_strFileName);
-            File.Delete(file);
+            FatImages.Copy(volume, "::/Docs/" + p_strFileName, System.Text.Encoding.ASCII.GetBytes(p_strLabel));
         }
 
         /// <summary>
@@ -118,22 +124,11 @@ namespace PrinoVex.Storage.Tests.Helpers
         internal static void PutNtfs(string p_strImage, long p_longStartSector, long p_longSectors, string p_strLabel, string p_strFileName)
         {
             string volume = p_strImage + ".volume";
-            File.Delete(volume);
-            using (FileStream stream = File.Create(volume))
-                stream.SetLength(p_longSectors * 512);
+            MakeEmptyFile(volume, p_longSectors * 512);
             Run("mkntfs", "-q -F -L " + p_strLabel + " -p " + p_longStartSector + " -S 63 -H 255 " + volume);
             Run("ntfslabel", "-q --new-serial " + volume);
-            string file = Path.Combine(Path.GetTempPath(), p_strFileName);
-            File.WriteAllText(file, p_strLabel);
-            Run("ntfscp", "-q " + volume + " " + file + " " + p_strFileName);
-            File.Delete(file);
-            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
-            using (FileStream source = File.OpenRead(volume))
-            {
-                target.Position = p_longStartSector * 512;
-                source.CopyTo(target);
-            }
-            File.Delete(volume);
+            NtfsImages.Copy(volume, p_strFileName, System.Text.Encoding.ASCII.GetBytes(p_strLabel));
+            PutVolume(volume, p_strImage, p_longStartSector * 512);
         }
 
         // ---- Formatted scan: images with directory remains and whole files that nothing points at ----
@@ -174,10 +169,27 @@ namespace PrinoVex.Storage.Tests.Helpers
         internal static void WriteAt(string p_strImage, long p_longOffset, byte[] p_byteData)
         {
             using (FileStream stream = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
-            {
-                stream.Position = p_longOffset;
-                stream.Write(p_byteData, 0, p_byteData.Length);
-            }
+                WriteAt(stream, p_longOffset, p_byteData);
+        }
+
+        /// <summary>
+        /// Writes bytes at an offset of an open image or volume.
+        /// </summary>
+        internal static void WriteAt(FileStream p_objStream, long p_longOffset, byte[] p_byteData)
+        {
+            p_objStream.Position = p_longOffset;
+            p_objStream.Write(p_byteData, 0, p_byteData.Length);
+        }
+
+        /// <summary>
+        /// Reads p_intCount bytes at an offset of an open image or volume.
+        /// </summary>
+        internal static byte[] ReadAt(FileStream p_objStream, long p_longOffset, int p_intCount)
+        {
+            byte[] buffer = new byte[p_intCount];
+            p_objStream.Position = p_longOffset;
+            p_objStream.Read(buffer, 0, p_intCount);
+            return buffer;
         }
 
         /// <summary>
@@ -201,13 +213,9 @@ namespace PrinoVex.Storage.Tests.Helpers
         internal static void MakeFormattedFat(string p_strImage, int p_intFatSize)
         {
             string volume = MakeFat(p_strImage, 64, p_intFatSize, "FMT" + p_intFatSize);
-            string file = Path.GetTempFileName();
-            File.WriteAllBytes(file, RemainsFile());
-            File.SetLastWriteTime(file, RemainsModified);
             Run("mmd", "-i " + volume + " ::/Gone");
-            Run("mcopy", "-m -i " + volume + " " + file + " ::/Gone/LongName_b.bin");
+            FatImages.Copy(volume, "::/Gone/LongName_b.bin", RemainsFile(), RemainsModified);
             Run("mdeltree", "-i " + volume + " ::/Gone");
-            File.Delete(file);
             PlaceCarvedFiles(p_strImage, PartitionOffset);
         }
 
@@ -235,30 +243,11 @@ namespace PrinoVex.Storage.Tests.Helpers
         {
             MakeNtfs(p_strImage, 64, "FMTNTFS", volume =>
             {
-                string file = Path.GetTempFileName();
-                File.WriteAllBytes(file, RemainsFile());
-                Run("ntfscp", "-f " + volume + " " + file + " LongName_b.bin");
-                File.Delete(file);
-                ClearNtfsInUseFlag(volume, 64);
+                NtfsImages.Copy(volume, "LongName_b.bin", RemainsFile());
+                using (FileStream stream = new FileStream(volume, FileMode.Open, FileAccess.ReadWrite))
+                    NtfsImages.Delete(stream, "LongName_b.bin");
             });
             PlaceCarvedFiles(p_strImage, PartitionOffset);
-        }
-
-        /// <summary>
-        /// Marks an MFT record (1 KiB records, contiguous $MFT) of a bare NTFS volume as deleted.
-        /// </summary>
-        internal static void ClearNtfsInUseFlag(string p_strVolume, int p_intRecord)
-        {
-            using (FileStream stream = new FileStream(p_strVolume, FileMode.Open, FileAccess.ReadWrite))
-            {
-                byte[] boot = new byte[512];
-                stream.Read(boot, 0, boot.Length);
-                long record = BitConverter.ToInt64(boot, 0x30) * BitConverter.ToUInt16(boot, 0x0B) * boot[0x0D] + p_intRecord * 1024L;
-                stream.Position = record + 0x16;
-                int flags = stream.ReadByte();
-                stream.Position = record + 0x16;
-                stream.WriteByte((byte)(flags & ~1));
-            }
         }
 
         /// <summary>
@@ -268,78 +257,9 @@ namespace PrinoVex.Storage.Tests.Helpers
         /// </summary>
         internal static void MakeFormattedExFat(string p_strImage)
         {
-            MakeMbr(p_strImage, 64, "7");
-            string volume = p_strImage + ".volume";
-            File.Delete(volume);
-            using (FileStream stream = File.Create(volume))
-                stream.SetLength(63 * 1024L * 1024L);
-            Run("mkfs.exfat", "-L FMTEXFAT " + volume);
-            byte[] boot = new byte[512];
-            using (FileStream stream = File.OpenRead(volume))
-                stream.Read(boot, 0, boot.Length);
-            long bytesPerSector = 1L << boot[108];
-            long bytesPerCluster = bytesPerSector << boot[109];
-            long heap = BitConverter.ToUInt32(boot, 88) * bytesPerSector;
-            Func<uint, long> clusterOffset = cluster => heap + (cluster - 2) * bytesPerCluster;
-            long root = clusterOffset(BitConverter.ToUInt32(boot, 96));
-            byte[] rootCluster = new byte[bytesPerCluster];
-            using (FileStream stream = File.OpenRead(volume))
-            {
-                stream.Position = root;
-                stream.Read(rootCluster, 0, rootCluster.Length);
-            }
-            int free = 0;
-            while (rootCluster[free] != 0)
-                free += 32;
-            byte[] data = RemainsFile();
-            WriteAt(volume, root + free, ExFatEntrySet("Gone", 0x10, 100, bytesPerCluster));
-            WriteAt(volume, clusterOffset(100), ExFatEntrySet("LongName_b.bin", 0x20, 101, data.Length));
-            WriteAt(volume, clusterOffset(101), data);
-            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
-            using (FileStream source = File.OpenRead(volume))
-            {
-                target.Position = PartitionOffset;
-                source.CopyTo(target);
-            }
-            File.Delete(volume);
+            ExFatImageWriter.Make(p_strImage, 63, "FMTEXFAT", writer =>
+                writer.AddFile(writer.AddFolder(writer.RootCluster, "Gone", 1, true), "LongName_b.bin", RemainsFile(), true));
             PlaceCarvedFiles(p_strImage, PartitionOffset);
-        }
-
-        /// <summary>
-        /// A deleted exFAT entry set (0x05 file, 0x40 stream extension, 0x41 names) with its set checksum and name hash.
-        /// </summary>
-        internal static byte[] ExFatEntrySet(string p_strName, ushort p_ushortAttributes, uint p_uintFirstCluster, long p_longSize)
-        {
-            int nameEntries = (p_strName.Length + 14) / 15;
-            byte[] set = new byte[32 * (2 + nameEntries)];
-            set[0] = 0x05;
-            set[1] = (byte)(1 + nameEntries);
-            BitConverter.GetBytes(p_ushortAttributes).CopyTo(set, 4);
-            uint timestamp = (46u << 25) | (1u << 21) | (2u << 16) | (12u << 11); // 2026-01-02 12:00:00
-            for (int offset = 8; offset <= 16; offset += 4)
-                BitConverter.GetBytes(timestamp).CopyTo(set, offset);
-            set[32] = 0x40;
-            set[33] = 0x03;
-            set[35] = (byte)p_strName.Length;
-            ushort hash = 0;
-            foreach (byte value in System.Text.Encoding.Unicode.GetBytes(p_strName.ToUpperInvariant()))
-                hash = (ushort)(((hash << 15) | (hash >> 1)) + value);
-            BitConverter.GetBytes(hash).CopyTo(set, 36);
-            BitConverter.GetBytes(p_longSize).CopyTo(set, 40);
-            BitConverter.GetBytes(p_uintFirstCluster).CopyTo(set, 52);
-            BitConverter.GetBytes(p_longSize).CopyTo(set, 56);
-            byte[] name = System.Text.Encoding.Unicode.GetBytes(p_strName);
-            for (int index = 0; index < nameEntries; index++)
-            {
-                set[64 + 32 * index] = 0x41;
-                Array.Copy(name, 30 * index, set, 64 + 32 * index + 2, Math.Min(30, name.Length - 30 * index));
-            }
-            ushort checksum = 0;
-            for (int index = 0; index < set.Length; index++)
-                if (index != 2 && index != 3)
-                    checksum = (ushort)(((checksum << 15) | (checksum >> 1)) + set[index]);
-            BitConverter.GetBytes(checksum).CopyTo(set, 2);
-            return set;
         }
 
         /// <summary>
@@ -373,15 +293,11 @@ namespace PrinoVex.Storage.Tests.Helpers
         internal static byte[] NtfsRemains(string p_strContent)
         {
             string volume = Path.GetTempFileName();
-            string file = Path.GetTempFileName();
-            using (FileStream stream = File.Create(volume))
-                stream.SetLength(4 * 1024 * 1024);
+            MakeEmptyFile(volume, 4 * 1024 * 1024);
             Run("mkntfs", "-q -F -c 4096 -L REMAINS " + volume);
-            File.WriteAllText(file, p_strContent);
-            Run("ntfscp", "-f " + volume + " " + file + " NtfsRemain.txt");
+            NtfsImages.Copy(volume, "NtfsRemain.txt", System.Text.Encoding.ASCII.GetBytes(p_strContent));
             byte[] remains = File.ReadAllBytes(volume);
             File.Delete(volume);
-            File.Delete(file);
             return remains;
         }
 
@@ -392,6 +308,16 @@ namespace PrinoVex.Storage.Tests.Helpers
         {
             foreach (string file in Directory.GetFiles(Environment.CurrentDirectory, "SysData*.sqlite"))
                 File.Delete(file);
+        }
+
+        /// <summary>
+        /// Removes the disk images (disk0.img, disk1.img) and the databases that the tests leave in the working folder.
+        /// </summary>
+        internal static void DeleteImagesAndDatabases()
+        {
+            DeleteDatabases();
+            File.Delete("disk0.img");
+            File.Delete("disk1.img");
         }
     }
 }

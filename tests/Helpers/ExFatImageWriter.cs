@@ -33,31 +33,23 @@ namespace PrinoVex.Storage.Tests.Helpers
         {
             DiskImages.MakeMbr(p_strImage, p_intVolumeInMiB + 1, "7");
             string volume = p_strImage + ".volume";
-            File.Delete(volume);
-            using (FileStream stream = File.Create(volume))
-                stream.SetLength(p_intVolumeInMiB * 1024L * 1024L);
+            DiskImages.MakeEmptyFile(volume, p_intVolumeInMiB * 1024L * 1024L);
             DiskImages.Run("mkfs.exfat", "-L " + p_strLabel + " " + volume);
             using (ExFatImageWriter writer = new ExFatImageWriter(volume))
                 p_actionFill(writer);
-            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
-            using (FileStream source = File.OpenRead(volume))
-            {
-                target.Position = DiskImages.PartitionOffset;
-                source.CopyTo(target);
-            }
-            File.Delete(volume);
+            DiskImages.PutVolume(volume, p_strImage, DiskImages.PartitionOffset);
         }
 
         private ExFatImageWriter(string p_strVolume)
         {
             m_objVolume = new FileStream(p_strVolume, FileMode.Open, FileAccess.ReadWrite);
-            byte[] boot = Read(0, 512);
+            byte[] boot = DiskImages.ReadAt(m_objVolume, 0, 512);
             int bytesPerSector = 1 << boot[108];
             m_intBytesPerCluster = bytesPerSector << boot[109];
             m_lngFatOffset = BitConverter.ToUInt32(boot, 80) * (long)bytesPerSector;
             m_lngClusterHeapOffset = BitConverter.ToUInt32(boot, 88) * (long)bytesPerSector;
             RootCluster = BitConverter.ToUInt32(boot, 96);
-            byte[] root = Read(ClusterOffset(RootCluster), m_intBytesPerCluster);
+            byte[] root = DiskImages.ReadAt(m_objVolume, ClusterOffset(RootCluster), m_intBytesPerCluster);
             int entry = 0;
             while (root[entry] != 0x81)
                 entry += 32;
@@ -67,20 +59,20 @@ namespace PrinoVex.Storage.Tests.Helpers
 
         /// <summary>
         /// Adds a folder of p_intClusters clusters, each one cluster apart from the next, chained through the FAT;
-        /// returns its first cluster.
+        /// returns its first cluster. A deleted folder's entry set is marked deleted and its clusters free.
         /// </summary>
-        internal uint AddFolder(uint p_uintParentCluster, string p_strName, int p_intClusters = 1)
+        internal uint AddFolder(uint p_uintParentCluster, string p_strName, int p_intClusters = 1, bool p_isDeleted = false)
         {
             uint first = m_uintNextFreeCluster;
             for (int index = 0; index < p_intClusters; index++)
             {
                 uint cluster = first + (uint)(2 * index);
-                Write(ClusterOffset(cluster), new byte[m_intBytesPerCluster]);
-                SetAllocated(cluster, true);
-                Write(m_lngFatOffset + 4L * cluster, BitConverter.GetBytes(index + 1 < p_intClusters ? cluster + 2 : 0xFFFFFFFF));
+                DiskImages.WriteAt(m_objVolume, ClusterOffset(cluster), new byte[m_intBytesPerCluster]);
+                SetAllocated(cluster, !p_isDeleted);
+                DiskImages.WriteAt(m_objVolume, m_lngFatOffset + 4L * cluster, BitConverter.GetBytes(index + 1 < p_intClusters ? cluster + 2 : 0xFFFFFFFF));
             }
             m_uintNextFreeCluster = first + (uint)(2 * p_intClusters);
-            AddEntrySet(p_uintParentCluster, EntrySet(p_strName, 0x10, first, (long)p_intClusters * m_intBytesPerCluster, false, false));
+            AddEntrySet(p_uintParentCluster, EntrySet(p_strName, 0x10, first, (long)p_intClusters * m_intBytesPerCluster, false, p_isDeleted));
             return first;
         }
 
@@ -96,7 +88,7 @@ namespace PrinoVex.Storage.Tests.Helpers
             {
                 first = m_uintNextFreeCluster;
                 m_uintNextFreeCluster += (uint)clusters;
-                Write(ClusterOffset(first), p_btData);
+                DiskImages.WriteAt(m_objVolume, ClusterOffset(first), p_btData);
                 for (uint cluster = first; cluster < first + clusters; cluster++)
                     SetAllocated(cluster, !p_isDeleted);
             }
@@ -158,7 +150,7 @@ namespace PrinoVex.Storage.Tests.Helpers
         {
             uint cluster = p_uintFolderCluster;
             int entry = 0;
-            while (Read(ClusterOffset(cluster) + entry, 1)[0] != 0)
+            while (DiskImages.ReadAt(m_objVolume, ClusterOffset(cluster) + entry, 1)[0] != 0)
                 Next(ref cluster, ref entry);
             for (int index = 0; index < p_btSet.Length; index += 32)
             {
@@ -174,35 +166,21 @@ namespace PrinoVex.Storage.Tests.Helpers
             if (p_intEntry == m_intBytesPerCluster)
             {
                 p_intEntry = 0;
-                p_uintCluster = BitConverter.ToUInt32(Read(m_lngFatOffset + 4L * p_uintCluster, 4), 0);
+                p_uintCluster = BitConverter.ToUInt32(DiskImages.ReadAt(m_objVolume, m_lngFatOffset + 4L * p_uintCluster, 4), 0);
             }
         }
 
         private void SetAllocated(uint p_uintCluster, bool p_isAllocated)
         {
             long offset = ClusterOffset(m_uintBitmapCluster) + (p_uintCluster - 2) / 8;
-            byte bits = Read(offset, 1)[0];
+            byte bits = DiskImages.ReadAt(m_objVolume, offset, 1)[0];
             byte bit = (byte)(1 << (int)((p_uintCluster - 2) % 8));
-            Write(offset, new[] { p_isAllocated ? (byte)(bits | bit) : (byte)(bits & ~bit) });
+            DiskImages.WriteAt(m_objVolume, offset, new[] { p_isAllocated ? (byte)(bits | bit) : (byte)(bits & ~bit) });
         }
 
         private long ClusterOffset(uint p_uintCluster)
         {
             return m_lngClusterHeapOffset + (p_uintCluster - 2L) * m_intBytesPerCluster;
-        }
-
-        private byte[] Read(long p_lngOffset, int p_intCount)
-        {
-            byte[] buffer = new byte[p_intCount];
-            m_objVolume.Position = p_lngOffset;
-            m_objVolume.Read(buffer, 0, p_intCount);
-            return buffer;
-        }
-
-        private void Write(long p_lngOffset, byte[] p_btData)
-        {
-            m_objVolume.Position = p_lngOffset;
-            m_objVolume.Write(p_btData, 0, p_btData.Length);
         }
 
         public void Dispose()

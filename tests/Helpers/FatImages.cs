@@ -26,45 +26,32 @@ namespace PrinoVex.Storage.Tests.Helpers
         /// </summary>
         internal static Dictionary<string, byte[]> MakeFatTree(string p_strImage, int p_intFatSize, string p_strSerial)
         {
-            DiskImages.MakeMbr(p_strImage, 40, p_intFatSize == 32 ? "b" : "4");
-            DiskImages.Run("mkfs.fat", "-F " + p_intFatSize + " -n TEST" + p_intFatSize + " -i " + p_strSerial + " --offset 2048 " + p_strImage + " " + 39 * 1024);
-            string volume = p_strImage + "@@1M";
-            string source = Path.Combine(Path.GetTempPath(), "fattree" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(source);
+            string volume = DiskImages.MakeFat(p_strImage, 40, p_intFatSize, "TEST" + p_intFatSize, p_strSerial);
             Random random = new Random(p_intFatSize);
             Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
-            Func<string, int, DateTime, string> write = (name, size, time) =>
+            Action<string, string, int, DateTime> write = (folder, name, size, time) =>
             {
                 byte[] bytes = new byte[size];
                 random.NextBytes(bytes);
-                string path = Path.Combine(source, name);
-                File.WriteAllBytes(path, bytes);
-                File.SetLastWriteTime(path, time);
                 contents[name] = bytes;
-                return "'" + path + "'";
+                Copy(volume, folder + name, bytes, time);
             };
-            try
-            {
-                DiskImages.Run("mmd", "-i " + volume + " ::/DIR1 ::/DIR1/Sub ::/DIR2");
-                DiskImages.Run("mcopy", "-m -i " + volume + " " + write("ROOT.TXT", 700, Stamp) + " ::/");
-                DiskImages.Run("mcopy", "-m -i " + volume + " " + write("LongFileName_Multi.bin", 10000, Stamp) + " ::/DIR1/");
-                DiskImages.Run("mcopy", "-m -i " + volume + " " + write("DEEP.TXT", 5, Stamp) + " ::/DIR1/Sub/");
-                for (int index = 1; index <= 4; index++)
-                    DiskImages.Run("mcopy", "-m -i " + volume + " " + write("S" + index + ".BIN", 1500, Stamp) + " ::/DIR2/");
-                DiskImages.Run("mdel", "-i " + volume + " ::/DIR2/S2.BIN ::/DIR2/S4.BIN");
-                if (p_intFatSize == 32)
-                    ResetNextFreeCluster(p_strImage);
-                DiskImages.Run("mcopy", "-m -i " + volume + " " + write("FRAG.BIN", 9000, FragmentedStamp) + " ::/DIR2/");
-                DiskImages.Run("mcopy", "-m -i " + volume + " " + write("GONE.TXT", 3000, Stamp) + " " + write("Gone_Long_Name.txt", 2100, Stamp) + " ::/");
-                DiskImages.Run("mmd", "-i " + volume + " ::/DELDIR");
-                DiskImages.Run("mcopy", "-m -i " + volume + " " + write("INNER.TXT", 2500, Stamp) + " ::/DELDIR/");
-                DiskImages.Run("mdel", "-i " + volume + " ::/GONE.TXT ::/Gone_Long_Name.txt");
-                DiskImages.Run("mdeltree", "-i " + volume + " ::/DELDIR");
-            }
-            finally
-            {
-                Directory.Delete(source, true);
-            }
+            DiskImages.Run("mmd", "-i " + volume + " ::/DIR1 ::/DIR1/Sub ::/DIR2");
+            write("::/", "ROOT.TXT", 700, Stamp);
+            write("::/DIR1/", "LongFileName_Multi.bin", 10000, Stamp);
+            write("::/DIR1/Sub/", "DEEP.TXT", 5, Stamp);
+            for (int index = 1; index <= 4; index++)
+                write("::/DIR2/", "S" + index + ".BIN", 1500, Stamp);
+            DiskImages.Run("mdel", "-i " + volume + " ::/DIR2/S2.BIN ::/DIR2/S4.BIN");
+            if (p_intFatSize == 32)
+                ResetNextFreeCluster(p_strImage);
+            write("::/DIR2/", "FRAG.BIN", 9000, FragmentedStamp);
+            write("::/", "GONE.TXT", 3000, Stamp);
+            write("::/", "Gone_Long_Name.txt", 2100, Stamp);
+            DiskImages.Run("mmd", "-i " + volume + " ::/DELDIR");
+            write("::/DELDIR/", "INNER.TXT", 2500, Stamp);
+            DiskImages.Run("mdel", "-i " + volume + " ::/GONE.TXT ::/Gone_Long_Name.txt");
+            DiskImages.Run("mdeltree", "-i " + volume + " ::/DELDIR");
             contents["?ONE.TXT"] = contents["GONE.TXT"];
             contents["?NNER.TXT"] = contents["INNER.TXT"];
             contents.Remove("GONE.TXT");
@@ -75,17 +62,28 @@ namespace PrinoVex.Storage.Tests.Helpers
         }
 
         /// <summary>
+        /// Copies the bytes into the FAT volume (mtools' image@@offset) as p_strPath ("::/Folder/NAME"), modified at
+        /// p_dtModified when given, else now.
+        /// </summary>
+        internal static void Copy(string p_strVolume, string p_strPath, byte[] p_btData, DateTime? p_dtModified = null)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, p_btData);
+            if (p_dtModified.HasValue)
+                File.SetLastWriteTime(file, p_dtModified.Value);
+            DiskImages.Run("mcopy", (p_dtModified.HasValue ? "-m " : "") + "-i " + p_strVolume + " " + file + " \"" + p_strPath + "\"");
+            File.Delete(file);
+        }
+
+        /// <summary>
         /// Sets the FAT32 FSInfo "next free cluster" hint back to 2, so that mtools fills the freed clusters first.
         /// </summary>
         private static void ResetNextFreeCluster(string p_strImage)
         {
             using (FileStream stream = new FileStream(p_strImage, FileMode.Open, FileAccess.ReadWrite))
             {
-                byte[] sector = new byte[2];
-                stream.Position = DiskImages.PartitionOffset + 0x30;
-                stream.Read(sector, 0, 2);
-                stream.Position = DiskImages.PartitionOffset + BitConverter.ToUInt16(sector, 0) * 512L + 492;
-                stream.Write(BitConverter.GetBytes(2), 0, 4);
+                long fsInfo = DiskImages.PartitionOffset + BitConverter.ToUInt16(DiskImages.ReadAt(stream, DiskImages.PartitionOffset + 0x30, 2), 0) * 512L;
+                DiskImages.WriteAt(stream, fsInfo + 492, BitConverter.GetBytes(2));
             }
         }
     }

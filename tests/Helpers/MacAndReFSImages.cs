@@ -60,7 +60,7 @@ namespace PrinoVex.Storage.Tests.Helpers
                     long start = BigEndian(image, entry + 8) * 512;
                     long length = BigEndian(image, entry + 12) * 512;
                     MakeGpt(p_strImage, 40, HfsPartitionSectors, "48465300-0000-11AA-AA11-00306543ECAC", GptName);
-                    Write(p_strImage, DiskImages.PartitionOffset, image.Skip((int)start).Take((int)length).ToArray());
+                    DiskImages.WriteAt(p_strImage, DiskImages.PartitionOffset, image.Skip((int)start).Take((int)length).ToArray());
                     return;
                 }
                 throw new InvalidOperationException("xorriso wrote no Apple_HFS partition");
@@ -81,8 +81,7 @@ namespace PrinoVex.Storage.Tests.Helpers
             string container = Path.Combine(Path.GetTempPath(), "apfs-" + Guid.NewGuid().ToString("N"));
             try
             {
-                using (FileStream stream = File.Create(container))
-                    stream.SetLength(128L * 1024 * 1024);
+                DiskImages.MakeEmptyFile(container, 128L * 1024 * 1024);
                 DiskImages.Run("mkapfs", "-L MACAPFS " + container);
                 MakeGpt(p_strImage, 130, 128L * 1024 * 1024 / 512, "7C3457EF-0000-11AA-AA11-00306543ECAC", GptName);
                 // Only the blocks mkapfs wrote are copied, so the image stays sparse.
@@ -91,14 +90,10 @@ namespace PrinoVex.Storage.Tests.Helpers
                 {
                     byte[] block = new byte[4096];
                     for (long offset = 0; source.Read(block, 0, block.Length) == block.Length; offset += block.Length)
-                    {
-                        if (block.All(value => value == 0))
-                            continue;
-                        target.Position = DiskImages.PartitionOffset + offset;
-                        target.Write(block, 0, block.Length);
-                    }
+                        if (!block.All(value => value == 0))
+                            DiskImages.WriteAt(target, DiskImages.PartitionOffset + offset, block);
                 }
-                Write(p_strImage, DiskImages.PartitionOffset + ApfsBlockOfPdf * 4096, Pdf());
+                DiskImages.WriteAt(p_strImage, DiskImages.PartitionOffset + ApfsBlockOfPdf * 4096, Pdf());
             }
             finally
             {
@@ -140,7 +135,7 @@ namespace PrinoVex.Storage.Tests.Helpers
             Put(volume, (int)ReFSClusterOfPdf * cluster, Pdf());
 
             DiskImages.MakeMbr(p_strImage, 40, "7");
-            Write(p_strImage, DiskImages.PartitionOffset, volume);
+            DiskImages.WriteAt(p_strImage, DiskImages.PartitionOffset, volume);
         }
 
         /// <summary>
@@ -154,13 +149,7 @@ namespace PrinoVex.Storage.Tests.Helpers
 
         private static void MakeGpt(string p_strImage, int p_intSizeInMiB, long p_lngSectors, string p_strType, string p_strName)
         {
-            File.Delete(p_strImage);
-            using (FileStream stream = File.Create(p_strImage))
-                stream.SetLength(p_intSizeInMiB * 1024L * 1024L);
-            string script = Path.GetTempFileName();
-            File.WriteAllText(script, "label: gpt\nstart=2048, size=" + p_lngSectors + ", type=" + p_strType + ", name=" + p_strName + "\n");
-            DiskImages.Run("/bin/sh", "-c \"sfdisk -q '" + p_strImage + "' < '" + script + "'\"");
-            File.Delete(script);
+            DiskImages.MakeTable(p_strImage, p_intSizeInMiB, "label: gpt\nstart=2048, size=" + p_lngSectors + ", type=" + p_strType + ", name=" + p_strName + "\n");
         }
 
         /// <summary>
@@ -221,15 +210,6 @@ namespace PrinoVex.Storage.Tests.Helpers
         private static void Put(byte[] p_btTarget, int p_intOffset, byte[] p_btValue)
         {
             Array.Copy(p_btValue, 0, p_btTarget, p_intOffset, p_btValue.Length);
-        }
-
-        private static void Write(string p_strImage, long p_lngOffset, byte[] p_btData)
-        {
-            using (FileStream target = new FileStream(p_strImage, FileMode.Open, FileAccess.Write))
-            {
-                target.Position = p_lngOffset;
-                target.Write(p_btData, 0, p_btData.Length);
-            }
         }
     }
 }

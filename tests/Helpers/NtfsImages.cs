@@ -128,17 +128,20 @@ namespace PrinoVex.Storage.Tests.Helpers
         private static void MakeFolder(FileStream p_objVolume, string p_strName)
         {
             long record = Find(p_objVolume, p_strName);
-            byte[] flags = ReadAt(p_objVolume, record + 0x16, 1);
+            byte[] flags = DiskImages.ReadAt(p_objVolume, record + 0x16, 1);
             flags[0] |= 0x02;
-            WriteAt(p_objVolume, record + 0x16, flags);
+            DiskImages.WriteAt(p_objVolume, record + 0x16, flags);
         }
 
-        private static void Delete(FileStream p_objVolume, string p_strName)
+        /// <summary>
+        /// Marks the MFT record whose $FILE_NAME is p_strName as deleted: its in-use flag cleared, its data left in place.
+        /// </summary>
+        internal static void Delete(FileStream p_objVolume, string p_strName)
         {
             long record = Find(p_objVolume, p_strName);
-            byte[] flags = ReadAt(p_objVolume, record + 0x16, 1);
+            byte[] flags = DiskImages.ReadAt(p_objVolume, record + 0x16, 1);
             flags[0] &= 0xFE;
-            WriteAt(p_objVolume, record + 0x16, flags);
+            DiskImages.WriteAt(p_objVolume, record + 0x16, flags);
         }
 
         /// <summary>
@@ -149,9 +152,9 @@ namespace PrinoVex.Storage.Tests.Helpers
             long record = Find(p_objVolume, p_strName);
             long folder = Find(p_objVolume, p_strFolder);
             byte[] reference = new byte[8];
-            BitConverter.GetBytes(BitConverter.ToUInt32(ReadAt(p_objVolume, folder + 0x2C, 4), 0)).CopyTo(reference, 0);
-            Array.Copy(ReadAt(p_objVolume, folder + 0x10, 2), 0, reference, 6, 2);
-            WriteAt(p_objVolume, FileNameContent(p_objVolume, record), reference);
+            BitConverter.GetBytes(BitConverter.ToUInt32(DiskImages.ReadAt(p_objVolume, folder + 0x2C, 4), 0)).CopyTo(reference, 0);
+            Array.Copy(DiskImages.ReadAt(p_objVolume, folder + 0x10, 2), 0, reference, 6, 2);
+            DiskImages.WriteAt(p_objVolume, FileNameContent(p_objVolume, record), reference);
         }
 
         /// <summary>
@@ -159,16 +162,16 @@ namespace PrinoVex.Storage.Tests.Helpers
         /// </summary>
         private static long Find(FileStream p_objVolume, string p_strName)
         {
-            byte[] boot = ReadAt(p_objVolume, 0, 512);
+            byte[] boot = DiskImages.ReadAt(p_objVolume, 0, 512);
             long mft = BitConverter.ToInt64(boot, 0x30) * BitConverter.ToUInt16(boot, 11) * boot[13];
             for (long record = mft + 16 * 1024; ; record += 1024)
             {
-                if (Encoding.ASCII.GetString(ReadAt(p_objVolume, record, 4)) != "FILE")
+                if (Encoding.ASCII.GetString(DiskImages.ReadAt(p_objVolume, record, 4)) != "FILE")
                     throw new InvalidOperationException(p_strName + " has no MFT record");
                 long content = FileNameContent(p_objVolume, record);
                 if (content < 0)
                     continue;
-                byte[] name = ReadAt(p_objVolume, content + 66, 2 * ReadAt(p_objVolume, content + 64, 1)[0]);
+                byte[] name = DiskImages.ReadAt(p_objVolume, content + 66, 2 * DiskImages.ReadAt(p_objVolume, content + 64, 1)[0]);
                 if (Encoding.Unicode.GetString(name) == p_strName)
                     return record;
             }
@@ -176,29 +179,15 @@ namespace PrinoVex.Storage.Tests.Helpers
 
         private static long FileNameContent(FileStream p_objVolume, long p_lngRecord)
         {
-            long attribute = p_lngRecord + BitConverter.ToUInt16(ReadAt(p_objVolume, p_lngRecord + 0x14, 2), 0);
+            long attribute = p_lngRecord + BitConverter.ToUInt16(DiskImages.ReadAt(p_objVolume, p_lngRecord + 0x14, 2), 0);
             uint type;
-            while ((type = BitConverter.ToUInt32(ReadAt(p_objVolume, attribute, 4), 0)) != 0x30)
+            while ((type = BitConverter.ToUInt32(DiskImages.ReadAt(p_objVolume, attribute, 4), 0)) != 0x30)
             {
                 if (type == 0xFFFFFFFF)
                     return -1;
-                attribute += BitConverter.ToUInt32(ReadAt(p_objVolume, attribute + 4, 4), 0);
+                attribute += BitConverter.ToUInt32(DiskImages.ReadAt(p_objVolume, attribute + 4, 4), 0);
             }
-            return attribute + BitConverter.ToUInt16(ReadAt(p_objVolume, attribute + 0x14, 2), 0);
-        }
-
-        private static byte[] ReadAt(FileStream p_objVolume, long p_lngOffset, int p_intCount)
-        {
-            byte[] buffer = new byte[p_intCount];
-            p_objVolume.Position = p_lngOffset;
-            p_objVolume.Read(buffer, 0, p_intCount);
-            return buffer;
-        }
-
-        private static void WriteAt(FileStream p_objVolume, long p_lngOffset, byte[] p_btData)
-        {
-            p_objVolume.Position = p_lngOffset;
-            p_objVolume.Write(p_btData, 0, p_btData.Length);
+            return attribute + BitConverter.ToUInt16(DiskImages.ReadAt(p_objVolume, attribute + 0x14, 2), 0);
         }
     }
 }
