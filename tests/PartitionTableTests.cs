@@ -128,6 +128,30 @@ namespace PrinoVex.Storage.Tests
         }
 
         [Fact]
+        public void MbrListsAFat16PrimaryPartitionOfType0x0E()
+        {
+            // The FAT16 LBA type is read by FAT16Reader like type 0x04.
+            DiskImages.MakeMbr("disk0.img", 40, "e");
+            DiskImages.Run("mkfs.fat", "-F 16 -n FAT16LBA --offset 2048 disk0.img " + 39 * 1024);
+            FatImages.Copy("disk0.img@@1M", "::/LBA.TXT", new byte[] { 1, 2, 3 });
+            try
+            {
+                using (IStorageReader reader = Open())
+                {
+                    PartitionInfo partition = GetPartitions(reader).Single();
+
+                    AssertPartition(partition, FileSystemType.FS_FAT16_N, 2048 * 512, 39 * MiB);
+                    Assert.Equal("FAT16LBA", partition.PartitionLabel);
+                    Assert.Contains("LBA.TXT", ScanFileNames(reader, partition));
+                }
+            }
+            finally
+            {
+                DiskImages.DeleteImagesAndDatabases();
+            }
+        }
+
+        [Fact]
         public void VolumeWithoutPartitionTableIsOnePartitionFromSectorZero()
         {
             using (FileStream stream = File.Create("disk0.img"))
