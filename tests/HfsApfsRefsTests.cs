@@ -42,6 +42,23 @@ namespace PrinoVex.Storage.Tests
         }
 
         [Fact]
+        public void HfsPlusPartitionInMbrOfTypeAFIsListedWithTheVolumeNameAndScanned()
+        {
+            MacAndReFSImages.MakeHfsPlus("disk0.img", true);
+            using (IStorageReader reader = Open())
+            {
+                PartitionInfo partition = reader.GetPartitions().Single();
+
+                Assert.Equal(FileSystemType.HFSPlus, partition.FileSystemType);
+                Assert.Equal(MacAndReFSImages.HfsLabel, partition.PartitionLabel);
+                Assert.Equal(DiskImages.PartitionOffset, partition.Offset);
+                Assert.Equal(MacAndReFSImages.HfsPartitionSectors * 512, partition.TotalSpace);
+                Assert.True(Scan(reader, partition));
+            }
+            Assert.Equal(@"\" + MacAndReFSImages.HfsLabel + @"()\Partition(HFS+)\" + MacAndReFSImages.HfsLabel + @"\top.txt", FileNamed("top.txt").FolderPath);
+        }
+
+        [Fact]
         public void HfsPlusNormalScanRaisesEachFolderAndFileUnderItsOwnParent()
         {
             MacAndReFSImages.MakeHfsPlus("disk0.img");

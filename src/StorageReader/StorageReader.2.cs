@@ -60,7 +60,7 @@ namespace PrinoVex.Storage
                                 FileSystemType? currentFileSystemType = GetFileSystemType(p_arrBoot);
                                 currentPartitionInfo.FileSystemType = (FileSystemType)currentFileSystemType;
                                 currentPartitionInfo.BootSector = p_arrBoot;
-                                if (currentPartitionInfo.FileSystemType == FileSystemType.FileSystemTypeReFS)
+                                if (currentPartitionInfo.FileSystemType == FileSystemType.FileSystemTypeReFS || currentPartitionInfo.FileSystemType == FileSystemType.HFSPlus)
                                     blnIsValid = true;
                             }
                             if (blnIsValid && p_arrBoot != null && p_arrBoot.Length == 512 * 3 && (!(currentPartitionInfo.FileSystemType != FileSystemType.FileSystemTypeFAT32 && currentPartitionInfo.FileSystemType != FileSystemType.FileSystemTypeNTFS && currentPartitionInfo.FileSystemType != FileSystemType.FileSystemTypeExFAT && currentPartitionInfo.FileSystemType != FileSystemType.FileSystemTypeFAT16B) || currentPartitionInfo.FileSystemType == FileSystemType.FileSystemTypeReFS))

@@ -9,7 +9,8 @@ namespace PrinoVex.Storage.Tests.Helpers
     /// <summary>
     /// Makes disk images with an HFS+ volume (xorriso), an APFS container (mkapfs) or the minimal ReFS structure that
     /// ReFSReader reads (built here, no formatter exists), each in a partition at 1 MiB that leads GetPartitions to its
-    /// reader: HFS+ and APFS in a GPT (their type comes from the volume's signature), ReFS in an MBR entry of type 7.
+    /// reader: HFS+ and APFS in a GPT (their type comes from the volume's signature), HFS+ also in an MBR entry of type
+    /// 0xAF, ReFS in an MBR entry of type 7.
     /// </summary>
     internal static class MacAndReFSImages
     {
@@ -36,9 +37,10 @@ namespace PrinoVex.Storage.Tests.Helpers
         }
 
         /// <summary>
-        /// An image with a GPT whose one partition holds the HFS+ volume that xorriso writes for HfsFiles.
+        /// An image with a GPT (or, with p_blnInMbr, an MBR entry of type 0xAF) whose one partition holds the HFS+ volume
+        /// that xorriso writes for HfsFiles.
         /// </summary>
-        internal static void MakeHfsPlus(string p_strImage)
+        internal static void MakeHfsPlus(string p_strImage, bool p_blnInMbr = false)
         {
             string source = Path.Combine(Path.GetTempPath(), "hfs-" + Guid.NewGuid().ToString("N"));
             string iso = source + ".iso";
@@ -59,7 +61,10 @@ namespace PrinoVex.Storage.Tests.Helpers
                         continue;
                     long start = BigEndian(image, entry + 8) * 512;
                     long length = BigEndian(image, entry + 12) * 512;
-                    MakeGpt(p_strImage, 40, HfsPartitionSectors, "48465300-0000-11AA-AA11-00306543ECAC", GptName);
+                    if (p_blnInMbr)
+                        DiskImages.MakeTable(p_strImage, 40, "label: dos\nstart=2048, size=" + HfsPartitionSectors + ", type=af\n");
+                    else
+                        MakeGpt(p_strImage, 40, HfsPartitionSectors, "48465300-0000-11AA-AA11-00306543ECAC", GptName);
                     DiskImages.WriteAt(p_strImage, DiskImages.PartitionOffset, image.Skip((int)start).Take((int)length).ToArray());
                     return;
                 }
