@@ -1,3 +1,6 @@
+// Stand-in for a device query (the drive's rotation-rate query), which a disk image or a block device opened as a file
+// cannot answer.
+
 using System.Runtime.CompilerServices;
 
 namespace CDT.Utilities
