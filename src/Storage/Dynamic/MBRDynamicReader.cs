@@ -36,9 +36,10 @@ namespace Storage.Dynamic.MBR
         /// <summary>
         /// method to get dynamic partition based on MBR 
         /// </summary>
+        /// <param name="privateHeaderOffset">offset of the PRIVHEAD in bytes where it is not at its MBR place (GPT dynamic disk)</param>
         /// <returns>List of partion entries </returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static List<PartitionInfo> getDynamicPartition(SysStorageReader sysStorageReaderInstance)
+        internal static List<PartitionInfo> getDynamicPartition(SysStorageReader sysStorageReaderInstance, long privateHeaderOffset = -1)
         {
             List<PartitionInfo> partitionTable = new List<PartitionInfo>();
             DynamicHeadersReading dynamicHeaderReadingInstance = null;
@@ -56,7 +57,8 @@ namespace Storage.Dynamic.MBR
             {
                 //Read dynamic disk headers information
                 dynamicHeaderReadingInstance = new DynamicHeadersReading();
-                privateHeader = dynamicHeaderReadingInstance.PrivateHeaderReading(sysStorageReaderInstance);
+                privateHeader = privateHeaderOffset < 0 ? dynamicHeaderReadingInstance.PrivateHeaderReading(sysStorageReaderInstance)
+                    : dynamicHeaderReadingInstance.PrivateHeaderReading(sysStorageReaderInstance, privateHeaderOffset);
                 tocBlock = dynamicHeaderReadingInstance.TOCBlockReading(sysStorageReaderInstance, privateHeader);
                 volumeManagerDBHeader = dynamicHeaderReadingInstance.VolumeManagerDatabaseHeaderReading(sysStorageReaderInstance, privateHeader, tocBlock);
 

@@ -2,13 +2,9 @@ using CDT.FileSystemItems;
 using log4net;
 using PrinoVex.IO;
 using PrinoVex.Storage;
-using Storage.Dynamic.Blocks;
-using Storage.Dynamic.Database;
-using Storage.Dynamic.Database.Records;
-using Storage.Dynamic.Volumes;
+using Storage.Dynamic.MBR;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Utilities;
@@ -72,67 +68,14 @@ namespace Storage.Dynamic.GPT
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<PartitionInfo> getDynamicPartition(SysStorageReader sysStorageReaderInstance)
         {
-            List<PartitionInfo> partitionTable = new List<PartitionInfo>();
-            try
+            long privateHeaderOffset = GetPrivateHeaderOffset(sysStorageReaderInstance);
+            if (privateHeaderOffset < 0)
             {
-                long privateHeaderOffset = GetPrivateHeaderOffset(sysStorageReaderInstance);
-                if (privateHeaderOffset < 0)
-                {
-                    LoggerInstance.Error("LDM metadata partition not found");
-                    return partitionTable;
-                }
-
-                //Read dynamic disk headers information
-                DynamicHeadersReading dynamicHeaderReadingInstance = new DynamicHeadersReading();
-                PrivateHeader privateHeader = dynamicHeaderReadingInstance.PrivateHeaderReading(sysStorageReaderInstance, privateHeaderOffset);
-                TocBlock tocBlock = dynamicHeaderReadingInstance.TOCBlockReading(sysStorageReaderInstance, privateHeader);
-                VolumeManagerDatabaseHeader volumeManagerDBHeader = dynamicHeaderReadingInstance.VolumeManagerDatabaseHeaderReading(sysStorageReaderInstance, privateHeader, tocBlock);
-
-                //Read dynamic disk database
-                List<DatabasesRecord> dbRecordList = dynamicHeaderReadingInstance.DatabaseRecordReading(sysStorageReaderInstance, privateHeader, tocBlock, volumeManagerDBHeader);
-                if (dbRecordList == null)
-                    return partitionTable;
-
-                List<VolumeRecord> volumeRecords = dbRecordList.OfType<VolumeRecord>().ToList();
-                List<DiskRecord> diskRecords = dbRecordList.OfType<DiskRecord>().ToList();
-                List<ComponentRecord> componentRecords = dbRecordList.OfType<ComponentRecord>().ToList();
-                List<ExtentRecord> extentRecords = dbRecordList.OfType<ExtentRecord>().ToList();
-                HashSet<long> partitionOffsets = new HashSet<long>();
-
-                foreach (VolumeRecord volumeRecord in volumeRecords)
-                {
-                    PartitionInfo partitionInfo = null;
-                    List<ComponentRecord> vComponentRecords = VolumeManagerDatabase.FindComponentsByVolumeID(volumeRecord.Id, componentRecords);
-                    if (vComponentRecords.Count == 0)
-                    {
-                        LoggerInstance.Error("No component record for volume " + volumeRecord.Name);
-                        continue;
-                    }
-
-                    // the first component (plex) is read, as on MBR dynamic disks
-                    ComponentRecord componentRecord = vComponentRecords[0];
-                    if (componentRecord.ExtentLayout == ExtentLayoutName.Concatenated)
-                    {
-                        if (componentRecord.NumberOfExtents == 1)
-                            SimpleVolume.GetSimpleVolume(componentRecord, volumeRecord, extentRecords, diskRecords, privateHeader, ref partitionInfo, ref partitionOffsets, ref partitionTable, sysStorageReaderInstance);
-                        else
-                            SpannedVolume.GetSpannedVolume(componentRecord, volumeRecord, extentRecords, diskRecords, privateHeader, ref partitionInfo, ref partitionOffsets, ref partitionTable, sysStorageReaderInstance);
-                    }
-                    else if (componentRecord.ExtentLayout == ExtentLayoutName.Stripe)
-                    {
-                        StripedVolume.GetStripedVolume(componentRecord, volumeRecord, extentRecords, diskRecords, privateHeader, ref partitionInfo, ref partitionOffsets, ref partitionTable, sysStorageReaderInstance);
-                    }
-                    else
-                    {
-                        LoggerInstance.Error("unsupported volume layout " + componentRecord.ExtentLayout + " : " + volumeRecord.Name);
-                    }
-                }
+                LoggerInstance.Error("LDM metadata partition not found");
+                return new List<PartitionInfo>();
             }
-            catch (Exception exp)
-            {
-                LoggerInstance.Error("getDynamicPartition (GPT) : " + exp);
-            }
-            return partitionTable;
+            // past the PRIVHEAD, the LDM database is read as on an MBR dynamic disk
+            return MBRDynamicReader.getDynamicPartition(sysStorageReaderInstance, privateHeaderOffset);
         }
 
         /// <summary>
