@@ -64,12 +64,12 @@ namespace PrinoVex.Storage.Tests.Helpers
         }
 
         /// <summary>
-        /// A FAT image (FAT32 with type b, FAT16 with type 4) whose partition is reached by mtools as image@@1M; the
+        /// A FAT image (FAT32 with type b, FAT16 with type 6) whose partition is reached by mtools as image@@1M; the
         /// volume serial number is p_strSerial (8 hex digits) when given.
         /// </summary>
         internal static string MakeFat(string p_strImage, int p_intSizeInMiB, int p_intFatSize, string p_strLabel, string p_strSerial = null)
         {
-            MakeMbr(p_strImage, p_intSizeInMiB, p_intFatSize == 32 ? "b" : "4");
+            MakeMbr(p_strImage, p_intSizeInMiB, p_intFatSize == 32 ? "b" : "6");
             long blocks = (p_intSizeInMiB - 1) * 1024L;
             string serial = p_strSerial != null ? " -i " + p_strSerial : "";
             Run("mkfs.fat", "-F " + p_intFatSize + " -n " + p_strLabel + serial + " --offset 2048 " + p_strImage + " " + blocks);

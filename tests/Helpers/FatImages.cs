@@ -17,7 +17,7 @@ namespace PrinoVex.Storage.Tests.Helpers
         internal static readonly DateTime FragmentedStamp = new DateTime(2019, 7, 8, 9, 10, 58);
 
         /// <summary>
-        /// Writes the image (FAT16 in a type 4 partition, FAT32 in a type b partition, from 1 MiB) and returns the bytes
+        /// Writes the image (FAT16 in a type 6 partition, FAT32 in a type b partition, from 1 MiB) and returns the bytes
         /// of each file whose data is still on the volume, by the name the reader gives it:
         /// ROOT.TXT; DIR1\LongFileName_Multi.bin; DIR1\Sub\DEEP.TXT; DIR2\S1.BIN, S3.BIN and FRAG.BIN, which fills the
         /// clusters of the deleted S2.BIN and goes on past S3.BIN; the deleted DIR1\GONE.TXT ("?ONE.TXT") and

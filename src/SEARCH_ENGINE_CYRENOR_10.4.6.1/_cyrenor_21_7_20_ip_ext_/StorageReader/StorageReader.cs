@@ -349,6 +349,7 @@ namespace PrinoVex.Storage
                                     dataBuffer[index] == (byte)FileSystemType.Fat32 ||
                                     dataBuffer[index] == (byte)FileSystemType.FAT32_Extended ||
                                     dataBuffer[index] == (byte)FileSystemType.FS_FAT16_N ||
+                                    dataBuffer[index] == (byte)FileSystemType.FileSystemTypeFAT16B ||
                                     dataBuffer[index] == (byte)FileSystemType.HFSPlus ||
                                     dataBuffer[index] == (byte)FileSystemType.LinuxLVM ||
                                     dataBuffer[index] == (byte)FileSystemType.FSListedInExtendedRecordDetailGroup7) //Include all  the details who are listed in the Extended block
