@@ -13,7 +13,9 @@ namespace PrinoVex.Storage.Tests
     {
         /// <summary>
         /// With the report settings on, a normal scan of a FAT32 and of an NTFS partition writes each report under the
-        /// Reports folder: a header, then one row per folder and per file that the scan raised.
+        /// Reports folder: a header, then one row per folder and per file that the scan raised. The NTFS scan runs with
+        /// its CSV setting on and the error reports off: it writes its scan reports and no Failed Items report; so does
+        /// an HFS+ scan, whose rows the NTFS setting turns on.
         /// </summary>
         [Fact]
         public void NormalScanWritesEachReportUnderReportsFolderWhenSettingsTurnThemOn()
@@ -32,6 +34,24 @@ namespace PrinoVex.Storage.Tests
                 Directory.Delete("Reports", true);
             bool[] saved = { ConfigurationSettings.IsErrorReportsGenerated, ConfigurationSettings.IsCSVReportGeneratedForFAT32,
                 ConfigurationSettings.IsCSVReportGeneratedForNTFS, ConfigurationSettings.IsReportGeneratedForOrphans };
+            Action<IStorageReader, PartitionInfo, bool> scanAndCheckReports = (reader, partition, errorReports) =>
+            {
+                m_listFolders.Clear();
+                m_listFiles.Clear();
+                ConfigurationSettings.IsErrorReportsGenerated = errorReports;
+                Assert.True(Scan(reader, partition));
+                string[] reports = Directory.GetFiles("Reports", "*.csv");
+
+                Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFolders.Select(folder => folder.Name + "," + folder.FolderPath + ",")),
+                    File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Folders).csv"))));
+                Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFiles.Select(file => file.Name + "," + file.FileID.FileNodeNumber + "," +
+                    file.FileID.ParentFolderID.FolderNodeNumber + "," + file.FolderPath)),
+                    File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Files).csv"))));
+                if (errorReports)
+                    Assert.Equal(new[] { "Name , Path , Message" }, File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Failed Items).csv"))));
+                Assert.Equal(7, reports.Length);
+                Directory.Delete("Reports", true);
+            };
             try
             {
                 using (IStorageReader reader = Open())
@@ -42,25 +62,21 @@ namespace PrinoVex.Storage.Tests
                     ConfigurationSettings.IsReportGeneratedForOrphans = true;
                     PartitionInfo[] partitions = reader.GetPartitions();
 
-                    foreach (FileSystemType type in new[] { FileSystemType.FAT32, FileSystemType.NTFS })
-                    {
-                        m_listFolders.Clear();
-                        m_listFiles.Clear();
-                        Assert.True(Scan(reader, partitions.Single(partition => partition.FileSystemType == type)));
-                        string[] reports = Directory.GetFiles("Reports", "*.csv");
-
-                        Assert.Contains(m_listFiles, file => file.Name.ToLower() == "b.txt" || file.Name == "c.txt");
-                        Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFolders.Select(folder => folder.Name + "," + folder.FolderPath + ",")),
-                            File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Folders).csv"))));
-                        Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFiles.Select(file => file.Name + "," + file.FileID.FileNodeNumber + "," +
-                            file.FileID.ParentFolderID.FolderNodeNumber + "," + file.FolderPath)),
-                            File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Files).csv"))));
-                        Assert.Equal(new[] { "Name , Path , Message" }, File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Failed Items).csv"))));
-                        Assert.Equal(type == FileSystemType.FAT32 ? 7 : 8, reports.Length);
-                        Directory.Delete("Reports", true);
-                    }
-                    Assert.Empty(Directory.GetFiles(".", "*Scan Report*"));
+                    scanAndCheckReports(reader, partitions.Single(partition => partition.FileSystemType == FileSystemType.FAT32), true);
+                    Assert.Contains(m_listFiles, file => file.Name.ToLower() == "b.txt");
+                    scanAndCheckReports(reader, partitions.Single(partition => partition.FileSystemType == FileSystemType.NTFS), false);
+                    Assert.Contains(m_listFiles, file => file.Name == "c.txt");
                 }
+                DiskImages.DeleteImagesAndDatabases();
+                MacAndReFSImages.MakeHfsPlus("disk0.img", true);
+                using (IStorageReader reader = Open())
+                {
+                    ConfigurationSettings.IsCSVReportGeneratedForNTFS = true;
+                    ConfigurationSettings.IsReportGeneratedForOrphans = true;
+                    scanAndCheckReports(reader, reader.GetPartitions().Single(), false);
+                    Assert.Equal(MacAndReFSImages.HfsFiles().Count, m_listFiles.Count);
+                }
+                Assert.Empty(Directory.GetFiles(".", "*Scan Report*"));
             }
             finally
             {

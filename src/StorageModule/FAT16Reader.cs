@@ -139,7 +139,7 @@ namespace PrinoVex.Storage
             this._storageReaderInstance = storageReaderInstance;
             this._currentPartitionInfo = currentPartitionInfo;
             this._sysStorageReaderInstance = sysStorageReaderInstance;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForFAT16)
                 this.CreateCSVReports();
             this._nodeIterator = 1;
         }
@@ -2235,13 +2235,15 @@ namespace PrinoVex.Storage
         {
             Boolean isSuccessful = false;
 
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForFAT16)
             {
 
                 String reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + this.CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
-                this._csvWriter[0] = new IO.CSVWriter(reportPath + "Failed Items).csv");
-                for (Int32 index = 1; index < this._csvWriter.Length; index++)
-                    this._csvWriter[index] = new IO.CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
+                if (ConfigurationSettings.IsErrorReportsGenerated)
+                    this._csvWriter[0] = new IO.CSVWriter(reportPath + "Failed Items).csv");
+                if (ConfigurationSettings.IsCSVReportGeneratedForFAT16)
+                    for (Int32 index = 1; index < this._csvWriter.Length; index++)
+                        this._csvWriter[index] = new IO.CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 this._count++;
                 isSuccessful = true;
             }

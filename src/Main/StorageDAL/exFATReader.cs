@@ -333,7 +333,7 @@ namespace PrinoVex.Storage
             _currentPartitionInfo = currentPartitionInfo;
             _sysStorageReaderInstance = sysStorageReaderInstance;
 
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForexFAT)
                 CreateCSVReports();
 
             _nodeIterator = 1;
@@ -1688,7 +1688,7 @@ namespace PrinoVex.Storage
                     }
                 }
 
-                if (ConfigurationSettings.IsCSVReportGeneratedForFAT32)
+                if (ConfigurationSettings.IsCSVReportGeneratedForexFAT)
                 {
                     if (isFolderProcessed)
                     {
@@ -1814,7 +1814,7 @@ namespace PrinoVex.Storage
                     }
                 }
 
-                if (ConfigurationSettings.IsCSVReportGeneratedForFAT32)
+                if (ConfigurationSettings.IsCSVReportGeneratedForexFAT)
                 {
                     if (isFileProcessed)
                     {
@@ -2703,12 +2703,14 @@ namespace PrinoVex.Storage
         private bool CreateCSVReports()
         {
             bool isSuccess = false;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForexFAT)
             {
                 string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
-                _csvWriter[0] = new CSVWriter(reportPath + "Failed Items).csv");
-                for (int index = 1; index < _csvWriter.Length; index++)
-                    _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
+                if (ConfigurationSettings.IsErrorReportsGenerated)
+                    _csvWriter[0] = new CSVWriter(reportPath + "Failed Items).csv");
+                if (ConfigurationSettings.IsCSVReportGeneratedForexFAT)
+                    for (int index = 1; index < _csvWriter.Length; index++)
+                        _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
 
                 _count++;
                 isSuccess = true;

@@ -239,7 +239,7 @@ namespace PrinoVex.Storage
             _currentPartitionInfo = currentPartitionInfo;
             _sysStorageReaderInstance = sysStorageReaderInstance;
 
-            if (ConfigurationSettings.IsCSVReportGeneratedForFAT32)
+            if (ConfigurationSettings.IsCSVReportGeneratedForFAT32 || ConfigurationSettings.IsErrorReportsGenerated)
                 CreateCSVReports();
 
             _nodeIterator = 1;
@@ -2857,13 +2857,15 @@ namespace PrinoVex.Storage
         private bool CreateCSVReports()
         {
             bool flag = false;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForFAT32)
             {
                 string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() +
                     " " + CurrentPartitionInfo.PartitionLabel + " - Scan Report(";
-                _csvWriter[(int)CSVFiles.FailedItems] = new CSVWriter(reportPath + "Failed Items).csv");
-                for (int index = (int)CSVFiles.AllFiles; index < _csvWriter.Length; index++)
-                    _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
+                if (ConfigurationSettings.IsErrorReportsGenerated)
+                    _csvWriter[(int)CSVFiles.FailedItems] = new CSVWriter(reportPath + "Failed Items).csv");
+                if (ConfigurationSettings.IsCSVReportGeneratedForFAT32)
+                    for (int index = (int)CSVFiles.AllFiles; index < _csvWriter.Length; index++)
+                        _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 _count++;
                 flag = true;
 

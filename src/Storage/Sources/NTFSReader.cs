@@ -212,7 +212,7 @@ namespace PrinoVex.Storage
         {
 
             _isStopScan = false;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForNTFS || ConfigurationSettings.IsReportGeneratedForOrphans)
             {
                 CreateCSVReports();
 
@@ -2441,12 +2441,14 @@ namespace PrinoVex.Storage
         private bool CreateCSVReports()
         {
             bool status = false;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForNTFS || ConfigurationSettings.IsReportGeneratedForOrphans)
             {
                 string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(";
-                _csvWriter[0] = new PrinoVex.Storage.IO.CSVWriter(reportPath + "Failed Items).csv");
+                if (ConfigurationSettings.IsErrorReportsGenerated)
+                    _csvWriter[0] = new PrinoVex.Storage.IO.CSVWriter(reportPath + "Failed Items).csv");
                 for (int index = 1; index < _csvWriter.Length; index++)
-                    _csvWriter[index] = new PrinoVex.Storage.IO.CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
+                    if ((ConfigurationSettings.ReportIndex)index == ConfigurationSettings.ReportIndex.Orphans ? ConfigurationSettings.IsReportGeneratedForOrphans : ConfigurationSettings.IsCSVReportGeneratedForNTFS)
+                        _csvWriter[index] = new PrinoVex.Storage.IO.CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 _count++;
                 status = true;
             }

@@ -39,7 +39,7 @@ namespace PrinoVex.Storage
         long _currentBytesRead;
         long _mftNodeNumber = System.UInt32.MaxValue;
         int _count = 1;
-        CSVWriter[] _csvWriter = new CSVWriter[1];
+        CSVWriter[] _csvWriter = new CSVWriter[8];
         HashSet<long> _allFiles;
         int _noNameFileNameIter;
         volatile bool _isStopScan = false;
@@ -402,7 +402,7 @@ namespace PrinoVex.Storage
             _isStopScan = false;
 
             bool status = false;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForNTFS || ConfigurationSettings.IsReportGeneratedForOrphans)
             {
                 CreateCSVReports();
             }
@@ -1939,9 +1939,14 @@ namespace PrinoVex.Storage
         private bool CreateCSVReports()
         {
             bool status = false;
-            if (ConfigurationSettings.IsErrorReportsGenerated)
+            if (ConfigurationSettings.IsErrorReportsGenerated || ConfigurationSettings.IsCSVReportGeneratedForNTFS || ConfigurationSettings.IsReportGeneratedForOrphans)
             {
-                _csvWriter[0] = new CSVWriter(FAT16Reader.AllCSVReportDirectoryPath + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(Failed Items).csv");
+                string reportPath = FAT16Reader.AllCSVReportDirectoryPath.Replace('\\', Path.DirectorySeparatorChar) + ConfigurationSettings.GetDateTimeForReports() + " " + CurrentPartitionInfo.PartitionLabel.ToString() + " - Scan Report(";
+                if (ConfigurationSettings.IsErrorReportsGenerated)
+                    _csvWriter[0] = new CSVWriter(reportPath + "Failed Items).csv");
+                for (int index = 1; index < _csvWriter.Length; index++)
+                    if ((ConfigurationSettings.ReportIndex)index == ConfigurationSettings.ReportIndex.Orphans ? ConfigurationSettings.IsReportGeneratedForOrphans : ConfigurationSettings.IsCSVReportGeneratedForNTFS)
+                        _csvWriter[index] = new CSVWriter(reportPath + (ConfigurationSettings.ReportIndex)index + ").csv");
                 _count++;
                 status = true;
             }
