@@ -132,7 +132,7 @@ namespace StorageReader.Example
                 SysFile[] details = p_objReader.GetFiles(new[] { found.FileID });
                 SysFile file = details != null && details.Length > 0 && details[0] != null ? details[0] : found;
                 Console.WriteLine("details: " + Describe(file));
-                string target = Path.Combine(p_strOutput, file.FileID.FileNodeNumber + "_" + file.Name);
+                string target = Path.Combine(p_strOutput, file.FileID.FileNodeNumber + "_" + SafeFileName(file.Name));
                 long written = 0;
                 using (FileStream output = File.Create(target))
                 {
@@ -147,6 +147,12 @@ namespace StorageReader.Example
                 }
                 Console.WriteLine("recovered: " + target + " (" + written + " bytes)");
             }
+        }
+
+        private static string SafeFileName(string p_strName)
+        {
+            char[] invalid = Path.GetInvalidFileNameChars();
+            return new string((p_strName ?? "").Select(ch => invalid.Contains(ch) ? '_' : ch).ToArray());
         }
 
         private static void Search(IStorageReader p_objReader, List<string> p_listWords)
