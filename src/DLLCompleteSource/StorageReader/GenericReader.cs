@@ -640,6 +640,9 @@ namespace PrinoVex.Storage
 
                 intAttributeLength = BitConverter.ToUInt32( p_byteMFTRecord, intOffset );
 
+                if( intAttributeLength == 0 )
+                    break;
+
                 intOffset -= 4;
                 
                 intOffset += ( Int32 )intAttributeLength;
@@ -1058,11 +1061,11 @@ namespace PrinoVex.Storage
                 // Or exFat
                 case FileSystemType.eExFATorNTFS:
 
-                    boolResult = ReadMasterFileTable( );
+                    Boolean boolMftResult = ReadMasterFileTable( );
 
                     boolResult = ProcessPendingFolderEntries( null );
 
-                    boolResult = ProcessPendingFileEntries( null );
+                    boolResult = ProcessPendingFileEntries( null ) && boolMftResult;
 
                     break;
 
@@ -1496,7 +1499,7 @@ namespace PrinoVex.Storage
                         objRootNode = m_DictAllFolders[objRootNode.ParentFolderID][objRootNode.ParentFolderID] as SysFolder;
                     else
                     {
-                        objFolder.FolderPath = "\\" + m_objCurrentPartitionInfo.PartitionLabel + "\\" + objRootNode.FolderPath + "\\" + objFolder.Name;
+                        objFolder.FolderPath = objRootNode.FolderPath + strNameSuffix.Substring( objRootNode.Name.Length + 1 ) + "\\" + objFolder.Name;
                     
                         objFolder.PathSequence.Add( objRootNode.FolderID.FolderNodeNumber, objRootNode.Name );
 
@@ -1573,7 +1576,7 @@ namespace PrinoVex.Storage
                         objSearchNode = m_DictAllFolders[objSearchNode.ParentFolderID][objSearchNode.ParentFolderID] as SysFolder;
                     else
                     {
-                        objFile.FolderPath = "\\" + m_objCurrentPartitionInfo.PartitionLabel + "\\" + objSearchNode.FolderPath + "\\" + objFile.Name;
+                        objFile.FolderPath = objSearchNode.FolderPath + strNameSuffix.Substring( objSearchNode.Name.Length + 1 ) + "\\" + objRootNode.Name + "\\" + objFile.Name;
 
                         break;
                     }
@@ -1835,7 +1838,7 @@ namespace PrinoVex.Storage
                 {
                     if( boolResult == true )
                     {
-                        boolResult = ReadBTree( objMftNode );
+                        ReadBTree( objMftNode );
                     }
                 }
                 catch( Exception objException )
@@ -2042,10 +2045,13 @@ namespace PrinoVex.Storage
                             break;
                         }
 
+                        if( uintAttributeLength == 0 )
+                            break;
+
                         p_intStartIndex = intIndex;
                         p_intStartIndex += ( Int32 )uintAttributeLength;
 
-                        intMftIndex += intMftIndex;
+                        intMftIndex += ( Int32 )uintAttributeLength;
                     }
 
                     if( boolIsDirectory == true )
@@ -2602,7 +2608,7 @@ namespace PrinoVex.Storage
 
             if( p_listDataRuns.Count == 1 )
             {
-                if( p_longActualSize < DataClusterSizeTillDataRuns )
+                if( p_longActualSize < p_listDataRuns[p_listDataRuns.Count - 1].ClusterLength )
                     p_listDataRuns[p_listDataRuns.Count - 1].ClusterLength = p_longActualSize;
             }
             else
