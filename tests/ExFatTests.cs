@@ -113,7 +113,7 @@ namespace PrinoVex.Storage.Tests
         }
 
         [Fact]
-        public void EntrySetsEndingAtOrCrossingAFolderClusterEndKeepTheirNames()
+        public void EntrySetsEndingAtOrCrossingAClusterEndKeepTheirNamesAndAFragmentedFileReadsWhole()
         {
             DiskImages.DeleteImagesAndDatabases();
             byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("entry set data\n", 300)));
@@ -133,6 +133,14 @@ namespace PrinoVex.Storage.Tests
                     add("b" + index + ".txt", new byte[0]);
                 add("Crosses into the third cluster.txt", data);
                 add("after.txt", new byte[0]);
+                // The root grows past its first cluster; a fragmented file there is chained through the FAT.
+                for (int index = 0; index < 45; index++)
+                {
+                    names.Add("r" + index + ".txt");
+                    writer.AddFile(writer.RootCluster, "r" + index + ".txt", new byte[0]);
+                }
+                names.Add("Fragmented file in the root.txt");
+                writer.AddFile(writer.RootCluster, "Fragmented file in the root.txt", data, false, true);
             });
             try
             {

@@ -8,7 +8,8 @@ namespace PrinoVex.Storage.Tests.Helpers
     /// Writes folders and files into an exFAT volume made by mkfs.exfat, which no tool here can fill without mounting:
     /// directory entry sets (file 0x85, stream extension 0xC0, file names 0xC1; 0x05/0x40/0x41 when deleted) with their
     /// SetChecksum and NameHash, allocation bitmap bits, and FAT chains for folders. Files are contiguous and marked
-    /// NoFatChain, as Windows writes them; a folder's clusters are chained through the FAT.
+    /// NoFatChain, as Windows writes them, unless fragmented; a folder's clusters are chained through the FAT, and a full
+    /// folder grows by a cluster.
     /// </summary>
     internal sealed class ExFatImageWriter : IDisposable
     {
@@ -77,22 +78,31 @@ namespace PrinoVex.Storage.Tests.Helpers
         }
 
         /// <summary>
-        /// Adds a file with its data in contiguous clusters (none for empty data); a deleted file keeps its data but
-        /// its entry set is marked deleted and its clusters free.
+        /// Adds a file with its data in contiguous clusters (none for empty data), or, fragmented, each cluster one
+        /// cluster apart from the next and chained through the FAT; a deleted file keeps its data but its entry set is
+        /// marked deleted and its clusters free.
         /// </summary>
-        internal void AddFile(uint p_uintFolderCluster, string p_strName, byte[] p_btData, bool p_isDeleted = false)
+        internal void AddFile(uint p_uintFolderCluster, string p_strName, byte[] p_btData, bool p_isDeleted = false, bool p_isFragmented = false)
         {
             uint first = 0;
             int clusters = (p_btData.Length + m_intBytesPerCluster - 1) / m_intBytesPerCluster;
+            uint step = p_isFragmented ? 2u : 1u;
             if (clusters > 0)
             {
                 first = m_uintNextFreeCluster;
-                m_uintNextFreeCluster += (uint)clusters;
-                DiskImages.WriteAt(m_objVolume, ClusterOffset(first), p_btData);
-                for (uint cluster = first; cluster < first + clusters; cluster++)
+                m_uintNextFreeCluster += (uint)clusters * step;
+                for (int index = 0; index < clusters; index++)
+                {
+                    uint cluster = first + step * (uint)index;
+                    int length = Math.Min(m_intBytesPerCluster, p_btData.Length - index * m_intBytesPerCluster);
+                    m_objVolume.Position = ClusterOffset(cluster);
+                    m_objVolume.Write(p_btData, index * m_intBytesPerCluster, length);
                     SetAllocated(cluster, !p_isDeleted);
+                    if (p_isFragmented)
+                        DiskImages.WriteAt(m_objVolume, m_lngFatOffset + 4L * cluster, BitConverter.GetBytes(index + 1 < clusters ? cluster + step : 0xFFFFFFFF));
+                }
             }
-            AddEntrySet(p_uintFolderCluster, EntrySet(p_strName, 0x20, first, p_btData.Length, clusters > 0, p_isDeleted));
+            AddEntrySet(p_uintFolderCluster, EntrySet(p_strName, 0x20, first, p_btData.Length, clusters > 0 && !p_isFragmented, p_isDeleted));
         }
 
         /// <summary>
@@ -166,7 +176,16 @@ namespace PrinoVex.Storage.Tests.Helpers
             if (p_intEntry == m_intBytesPerCluster)
             {
                 p_intEntry = 0;
-                p_uintCluster = BitConverter.ToUInt32(DiskImages.ReadAt(m_objVolume, m_lngFatOffset + 4L * p_uintCluster, 4), 0);
+                uint next = BitConverter.ToUInt32(DiskImages.ReadAt(m_objVolume, m_lngFatOffset + 4L * p_uintCluster, 4), 0);
+                if (next == 0xFFFFFFFF)
+                {
+                    next = m_uintNextFreeCluster++;
+                    DiskImages.WriteAt(m_objVolume, ClusterOffset(next), new byte[m_intBytesPerCluster]);
+                    SetAllocated(next, true);
+                    DiskImages.WriteAt(m_objVolume, m_lngFatOffset + 4L * p_uintCluster, BitConverter.GetBytes(next));
+                    DiskImages.WriteAt(m_objVolume, m_lngFatOffset + 4L * next, BitConverter.GetBytes(0xFFFFFFFF));
+                }
+                p_uintCluster = next;
             }
         }
 

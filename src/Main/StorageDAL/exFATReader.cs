@@ -178,6 +178,9 @@ namespace PrinoVex.Storage
 
         private string _partialName = string.Empty;
 
+        // Whether the last stream extension read marks its clusters as contiguous (NoFatChain).
+        private bool _isNoFatChain = false;
+
         #endregion
 
         #region CONSTANTS
@@ -603,7 +606,7 @@ namespace PrinoVex.Storage
                 isSuccess = GetClusterHeapOffsetInBytes(volumeBootRecord, out rootDirectoryOffset);
                 if (isSuccess)
                 {
-                    long rootClusterNumber = _volumeBootRecord.Value.RootDirectoryFirstCluster == 2 ? 2 : _volumeBootRecord.Value.RootDirectoryFirstCluster - 2;//2 acts as dummy.
+                    long rootClusterNumber = _volumeBootRecord.Value.RootDirectoryFirstCluster - 2;
 
                     if (ConfigurationSettings.IsExFATRootDirectoryStartClusterSet)
                         rootClusterNumber = ConfigurationSettings.ExFATRootDirectoryStartCluster;
@@ -853,7 +856,7 @@ namespace PrinoVex.Storage
                                 parent = _allFolders[parent.ParentFolderID][parent.ParentFolderID] as SysFolder;
                             else
                             {
-                                currentNode.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\" + parent.FolderPath + @"\" + currentNode.Name;
+                                currentNode.FolderPath = parent.FolderPath + path.Substring(parent.Name.Length + 1) + @"\" + currentNode.Name;
                                 currentNode.PathSequence.Add(parent.FolderID.FolderNodeNumber, parent.Name);
                                 break;
                             }
@@ -911,7 +914,7 @@ namespace PrinoVex.Storage
                             parentsParent = _allFolders[parentsParent.ParentFolderID][parentsParent.ParentFolderID] as SysFolder;
                         else
                         {
-                            parent.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\" + parentsParent.FolderPath + @"\" + file.Name;
+                            file.FolderPath = parentsParent.FolderPath + path.Substring(parentsParent.Name.Length + 1) + @"\" + parent.Name + @"\" + file.Name;
                             break;
                         }
                     }
@@ -1041,7 +1044,7 @@ namespace PrinoVex.Storage
                 isSuccess = _sysStorageReaderInstance.Read(out buffer, rootDirectoryOffset, (int)(_currentPartitionInfo.BytesPerCluster));
                 if (isSuccess)
                 {
-                    isSuccess = ReadAllEntries(ref buffer, RootFolderNodeNumberInexFAT, 0x00000002/*dummy cluster number*/, false, false);
+                    isSuccess = ReadAllEntries(ref buffer, RootFolderNodeNumberInexFAT, (uint)_volumeBootRecord.Value.RootDirectoryFirstCluster, false, false);
                 }
             }
             return isSuccess;
@@ -1511,7 +1514,7 @@ namespace PrinoVex.Storage
                                 parent = _allFolders[parent.ParentFolderID][parent.ParentFolderID] as SysFolder;
                             else
                             {
-                                currentNode.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\" + parent.FolderPath + @"\" + currentNode.Name;
+                                currentNode.FolderPath = parent.FolderPath + path.Substring(parent.Name.Length + 1) + @"\" + currentNode.Name;
                                 currentNode.PathSequence.Add(parent.FolderID.FolderNodeNumber, parent.Name);
                                 break;
                             }
@@ -1569,7 +1572,7 @@ namespace PrinoVex.Storage
                             parentsParent = _allFolders[parentsParent.ParentFolderID][parentsParent.ParentFolderID] as SysFolder;
                         else
                         {
-                            parent.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\" + parentsParent.FolderPath + @"\" + file.Name;
+                            file.FolderPath = parentsParent.FolderPath + path.Substring(parentsParent.Name.Length + 1) + @"\" + parent.Name + @"\" + file.Name;
                             break;
                         }
                     }
@@ -1890,7 +1893,7 @@ namespace PrinoVex.Storage
                 uint clusterAddressOfFirstDataBlock = previousClusterAddressOfFirstDataBlock;
                 long dataLength = previousDataLength;
                 string name = previousName;
-                byte flag = 0x00;
+                byte flag = (byte)((previousNode != null ? 0x01 : 0x00) | (previousNameLength > 0 ? 0x02 : 0x00));
 
                 while (iterator + 32 <= buffer.Length)
                 {
@@ -2537,7 +2540,6 @@ namespace PrinoVex.Storage
                                 _csvWriter[0].AddRow((currentNode as SysFolder), ex.Message);
                             }
                         }
-                        throw;
                     }
                 }
 
@@ -2594,7 +2596,6 @@ namespace PrinoVex.Storage
                                 _csvWriter[0].AddRow((currentNode as SysFile), ex.Message);
                             }
                         }
-                        throw;
                     }
                 }
             }
@@ -2626,6 +2627,7 @@ namespace PrinoVex.Storage
                 nameLength = buffer[startIndex + 3];
                 clusterAddressOfFirstDataBlock = BitConverter.ToUInt32(buffer, startIndex + 20);
                 dataLength = BitConverter.ToInt64(buffer, startIndex + 24);
+                _isNoFatChain = (buffer[startIndex + 1] & 0x02) == 0x02;
                 isSuccess = true;
             }
 
@@ -2926,7 +2928,11 @@ namespace PrinoVex.Storage
                     dataRuns = new List<DataRunAttribute>();
 
                 dataRuns.Add(dataRun);
-                clusterNumber++;
+                uint nextClusterNumber;
+                if (!_isNoFatChain && ReadNextClusterFromFAT(clusterNumber, out nextClusterNumber) && !IsClusterChainEnd(nextClusterNumber))
+                    clusterNumber = nextClusterNumber;
+                else
+                    clusterNumber++;
             }
             return isSuccess;
         }
