@@ -61,7 +61,7 @@ namespace PrinoVex.IO
         /// <param name="lpcchReturnLength">Length needed or written, in characters</param>
         /// <returns>true on success</returns>
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern bool GetVolumePathNamesForVolumeNameW(string lpszVolumeName, string lpszVolumePathNames, uint cchBufferLength, ref uint lpcchReturnLength);
+        public static extern bool GetVolumePathNamesForVolumeNameW(string lpszVolumeName, [Out] char[] lpszVolumePathNames, uint cchBufferLength, ref uint lpcchReturnLength);
 
         #endregion
     }

@@ -612,21 +612,21 @@ namespace PrinoVex.Storage
                             Guid z = new Guid(parse);
                             string volume = string.Format(@"\\?\Volume{0}\", z.ToString("B"));
 
-                            string volumePaths = new string(new char[260]);
+                            char[] volumePaths = new char[260];
                             uint retvalSize = 0;
                             bool success = DLLImportClass.GetVolumePathNamesForVolumeNameW(volume, volumePaths, (uint)volumePaths.Length, ref retvalSize);
                             if (success == true)
                             {
-                                volumePaths = volumePaths.Substring(0, (int)retvalSize);
-                                volumePaths = volumePaths.Replace("\\", string.Empty);
-                                currentPartitionInfo.PartitionLabel = currentPartitionInfo.PartitionLabel + "(" + volumePaths + ")";
+                                string volumePathNames = new string(volumePaths, 0, (int)retvalSize);
+                                volumePathNames = volumePathNames.Replace("\\", string.Empty);
+                                currentPartitionInfo.PartitionLabel = currentPartitionInfo.PartitionLabel + "(" + volumePathNames + ")";
                             }
                             else
                             {
                                 UInt16 errorCode = 0xea;
                                 if (Marshal.GetLastWin32Error() == errorCode)
                                 {
-                                    volumePaths = new string(new char[retvalSize]);
+                                    volumePaths = new char[retvalSize];
                                     success = DLLImportClass.GetVolumePathNamesForVolumeNameW(volume, volumePaths, (uint)volumePaths.Length, ref retvalSize);
                                 }
                             }
