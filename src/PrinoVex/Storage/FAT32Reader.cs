@@ -773,7 +773,7 @@ namespace PrinoVex.Storage
                                 v_objCurrentFolder = _allFolders[v_objCurrentFolder.ParentFolderID][v_objCurrentFolder.ParentFolderID] as SysFolder;
                             else
                             {
-                                v_objFolder.FolderPath = "\\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + "\\" + v_objCurrentFolder.FolderPath + "\\" + v_objFolder.Name;
+                                v_objFolder.FolderPath = v_objCurrentFolder.FolderPath + v_strPath.Substring(v_objCurrentFolder.Name.Length + 1) + "\\" + v_objFolder.Name;
                                 v_objFolder.PathSequence.Add(v_objCurrentFolder.FolderID.FolderNodeNumber, v_objCurrentFolder.Name);
                                 break;
                             }
@@ -830,7 +830,7 @@ namespace PrinoVex.Storage
                                 v_objCurrentFolder = _allFolders[v_objCurrentFolder.ParentFolderID][v_objCurrentFolder.ParentFolderID] as SysFolder;
                             else
                             {
-                                v_objParentFolder.FolderPath = "\\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + "\\" + v_objCurrentFolder.FolderPath + "\\" + v_objFile.Name;
+                                v_objFile.FolderPath = v_objCurrentFolder.FolderPath + v_strPath.Substring(v_objCurrentFolder.Name.Length + 1) + "\\" + v_objParentFolder.Name + "\\" + v_objFile.Name;
                                 break;
                             }
                         }
@@ -1121,7 +1121,7 @@ namespace PrinoVex.Storage
                         * 0x08 ==> Represents an Entry is a Volume Label.
                         * 0x0F ==> Represents Long File Name Entry Attribute.
                         */
-                        if (buffer[index] == 0) 
+                        if (buffer[index - 11] == 0) 
                         {
                             break;
                         }
@@ -1756,7 +1756,7 @@ namespace PrinoVex.Storage
                                 v_objCurrentFolder = _allFolders[v_objCurrentFolder.ParentFolderID][v_objCurrentFolder.ParentFolderID] as SysFolder;
                             else
                             {
-                                v_objFolder.FolderPath = "\\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + "\\" + v_objCurrentFolder.FolderPath + "\\" + v_objFolder.Name;
+                                v_objFolder.FolderPath = v_objCurrentFolder.FolderPath + v_strPath.Substring(v_objCurrentFolder.Name.Length + 1) + "\\" + v_objFolder.Name;
                                 v_objFolder.PathSequence.Add(v_objCurrentFolder.FolderID.FolderNodeNumber, v_objCurrentFolder.Name);
                                 break;
                             }
@@ -1813,7 +1813,7 @@ namespace PrinoVex.Storage
                                 v_objCurrentFolder = _allFolders[v_objCurrentFolder.ParentFolderID][v_objCurrentFolder.ParentFolderID] as SysFolder;
                             else
                             {
-                                v_objParentFolder.FolderPath = "\\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + "\\" + v_objCurrentFolder.FolderPath + "\\" + v_objFile.Name;
+                                v_objFile.FolderPath = v_objCurrentFolder.FolderPath + v_strPath.Substring(v_objCurrentFolder.Name.Length + 1) + "\\" + v_objParentFolder.Name + "\\" + v_objFile.Name;
                                 break;
                             }
                         }
@@ -2133,7 +2133,7 @@ namespace PrinoVex.Storage
                         * 0x08 ==> Represents an Entry is a Volume Label.
                         * 0x0F ==> Represents Long File Name Entry Attribute.
                         */
-                        if (buffer[index] == 0)
+                        if (buffer[index - 11] == 0)
                         {
                             break;
                         }
@@ -2190,7 +2190,10 @@ namespace PrinoVex.Storage
                             }
                             catch (Exception)
                             {
-                                return true;
+                                isLongName = false;
+                                v_strName = null;
+                                index -= 11;
+                                index += 32;
                             }
                         }
                         else
@@ -2202,7 +2205,6 @@ namespace PrinoVex.Storage
                             }
                             catch (Exception)
                             {
-                                return true;
                             }
                             isLongName = false;
                             v_strName = null;
@@ -2453,6 +2455,8 @@ namespace PrinoVex.Storage
                 catch (Exception ex)
                 {
                     LoggerInstance.Error(ex);
+                    startOffset += 33554432;
+                    continue;
                 }
 
                 while (index + _currentPartitionInfo.BytesPerCluster <= GeneralBuffer.Length)
@@ -3093,7 +3097,7 @@ namespace PrinoVex.Storage
                     flag = true;
                     break;
                 default:
-                    if ((nextClusterNumber <= EndOfClusterChain3) && (nextClusterNumber != EndOfClusterChain4))
+                    if ((nextClusterNumber <= (EndOfClusterChain3 & EndOfClusterChain4)) && (nextClusterNumber != EndOfClusterChain4))
                         flag = (nextClusterNumber == 0);
                     else
                     {
