@@ -83,10 +83,16 @@ namespace PrinoVex.Storage.Tests
         }
 
         [Fact]
-        public void HfsPlusFormattedScanAlsoCarvesThePdfIntoRawFiles()
+        public void HfsPlusFormattedScanAfterANormalScanOfTheSameReaderAlsoCarvesThePdfIntoRawFiles()
         {
             MacAndReFSImages.MakeHfsPlus("disk0.img");
-            Assert.True(Scan(ScanType.FormattedScan, null));
+            using (IStorageReader reader = Open())
+            {
+                PartitionInfo partition = reader.GetPartitions().Single();
+                Assert.True(Scan(reader, partition));
+                m_listFiles.Clear();
+                Assert.True(Scan(reader, partition, ScanType.FormattedScan));
+            }
 
             Assert.Contains(m_listFiles, file => file.FolderPath.EndsWith(@"\dirA\doc.pdf"));
             AssertPdfCarved(@"\Partition(HFS+)\Raw Files\");

@@ -387,6 +387,8 @@ namespace PrinoVex.Storage
                 RegisteredPath.Clear();
 
             _allDuplicateFolders = null;
+            _tempAllFolders = null;
+            _tempAllFiles = null;
             _count = 0;
             _currentBytesRead = 0;
             _mftNodeNumber = System.UInt32.MaxValue;
@@ -418,6 +420,8 @@ namespace PrinoVex.Storage
                     status = GetCatalogfileDetails();
                     status = GetHeaderNodeDetails();
                     status = ReadCatalogLeafNodes();
+                    ProcessPendingMFTFolderEntries(null);
+                    ProcessPendingMFTFileEntries(null);
                 }
             }
             return status;
@@ -527,7 +531,7 @@ namespace PrinoVex.Storage
             
             (file as SysFile).FileID.FileNodeNumber = fileID;
             (file as SysFile).FileID.ParentFolderID = new FolderID(ReaderID, _currentPartitionInfo.PartitionID.PartitionIdOrOffset.ToString(), (-1L).ToString());
-            (file as SysFile).FileID.ParentFolderID.FolderNodeNumber = -1;
+            (file as SysFile).FileID.ParentFolderID.FolderNodeNumber = Utilities.BigEndianConverter.ToUInt32(dataBuffer, currentRecordOffset + 2);
 
 
 
@@ -742,7 +746,7 @@ namespace PrinoVex.Storage
 
             (folder as SysFolder).FolderID = new FolderID(ReaderID, _currentPartitionInfo.PartitionID.PartitionIdOrOffset.ToString(), nodeNodeNumber.ToString());
             (folder as SysFolder).FolderID.FolderNodeNumber = (long)nodeNodeNumber;
-            (folder as SysFolder).ParentFolderID = -1;
+            (folder as SysFolder).ParentFolderID = Utilities.BigEndianConverter.ToUInt32(dataBuffer, currentRecordOffset + 2);
 
             uint createTime, modifyTime, accessTime;
 
@@ -800,6 +804,8 @@ namespace PrinoVex.Storage
             index = index + 4;
             string fileName = System.Text.Encoding.BigEndianUnicode.GetString(dataBuffer, index + 2, nextRecordOffset - (index + 2));
 
+            if (_tempAllFiles == null)
+                return status;
             foreach (SysFile file in _tempAllFiles.Values)
             {
                 if (file.FileID.FileNodeNumber == Utilities.BigEndianConverter.ToUInt32(dataBuffer, currentRecordOffset + 2))
@@ -1226,7 +1232,10 @@ namespace PrinoVex.Storage
                     if (IsParentAlreadyFoundIn(_allFolders, currentFile))
                     {
                         if (!AddFile(currentFile, ref _allFiles))
-                            return false;
+                        {
+                            currentFile = null;
+                            continue;
+                        }
                         if (eFileFoundEvent != null)
                         {
                             eFileFoundEvent(currentFile);
@@ -1248,7 +1257,10 @@ namespace PrinoVex.Storage
                         }
                         currentFile.FileID.ParentFolderID.FolderNodeNumber = -1;
                         if (!AddFile(currentFile, ref _allFiles))
-                            return false;
+                        {
+                            currentFile = null;
+                            continue;
+                        }
 
                         if (eFileFoundEvent != null)
                         {
@@ -1357,7 +1369,10 @@ namespace PrinoVex.Storage
                             else
                                 isCSVEntryToBeAdded = true;
                             if (!AddFolder(currentFolder, ref _allFolders))
-                                return false;
+                            {
+                                currentFolder = null;
+                                continue;
+                            }
                             if (eFolderFoundEvent != null)
                             {
                                 eFolderFoundEvent(currentFolder);
@@ -2166,7 +2181,7 @@ namespace PrinoVex.Storage
                                     parent = (_allFolders[parent.ParentFolderID][parent.ParentFolderID] as SysFolder);
                                 else
                                 {
-                                    folder.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\" + parent.FolderPath + @"\" + folder.Name;
+                                    folder.FolderPath = parent.FolderPath + path.Substring(parent.Name.Length + 1) + @"\" + folder.Name;
                                     folder.PathSequence.Add(parent.FolderID.FolderNodeNumber, parent.Name);
                                     break;
                                 }
@@ -2223,8 +2238,7 @@ namespace PrinoVex.Storage
                                     tempParent = (_allFolders[tempParent.ParentFolderID][tempParent.ParentFolderID] as SysFolder);
                                 else
                                 {
-                                    file.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")\\" +
-                                        tempParent.FolderPath + @"\" + file.Name;
+                                    file.FolderPath = tempParent.FolderPath + path.Substring(tempParent.Name.Length + 1) + @"\" + parent.Name + @"\" + file.Name;
                                     break;
                                 }
                             }
