@@ -20,7 +20,7 @@ namespace PrinoVex.Storage
         private StorageReader _storageReaderInstance;
         private PartitionInfo _currentPartitionInfo;
         private SysStorageReader _sysStorageReaderInstance;
-        private CSVWriter[] _csvWriter = new CSVWriter[1];
+        private CSVWriter[] _csvWriter = new CSVWriter[2];
         private volatile bool _isStopScan;
 
         private bool m_boolIsRawFilesNodeCreated;
@@ -266,7 +266,8 @@ namespace PrinoVex.Storage
                     {
                         if (blnIsFolder)
                         {
-                            _csvWriter[(int)ReportTypes.FolderNodes].AddRow(folder);
+                            if (_csvWriter[(int)ReportTypes.FolderNodes] != null)
+                                _csvWriter[(int)ReportTypes.FolderNodes].AddRow(folder);
                         }
                     }                    
                 }
@@ -362,7 +363,7 @@ namespace PrinoVex.Storage
                             }
                         }
                     }
-                    start = start + btData.Length;
+                    start = start + (btData != null ? btData.Length : 33554432);
 
                     if (eUpdatePercent != null)
                     {
@@ -436,7 +437,8 @@ namespace PrinoVex.Storage
                 {
                     if (blnIsFile)
                     {
-                        _csvWriter[(int)ReportTypes.FileNodes].AddRow(file);
+                        if (_csvWriter[(int)ReportTypes.FileNodes] != null)
+                            _csvWriter[(int)ReportTypes.FileNodes].AddRow(file);
                     }
                 }
 
