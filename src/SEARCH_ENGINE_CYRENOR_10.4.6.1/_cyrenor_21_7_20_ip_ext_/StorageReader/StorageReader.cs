@@ -459,7 +459,7 @@ namespace PrinoVex.Storage
 
                     long VBLKOffsetInDisk = VMDBOffsetInDisk + 512;
 
-                    List<PartitionInfo> PartitionsOnDynamicDisk = ReadVBLKToObtainPartitionInformation(sysStorageReaderInstance, VBLKOffsetInDisk, VBLKOffset);
+                    List<PartitionInfo> PartitionsOnDynamicDisk = ReadVBLKToObtainPartitionInformation(sysStorageReaderInstance, VBLKOffsetInDisk, VBLKSize);
 
                     foreach (PartitionInfo pinfo in PartitionsOnDynamicDisk)
                     {
