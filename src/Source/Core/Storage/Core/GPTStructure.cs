@@ -35,9 +35,9 @@ namespace PrinoVex.Storage.Core.GPT
     #region Enums
     public enum PartitionAttributeBitEnum : ulong
     {
-        PlatformRequired = 0x0000000000000000,
-        EFIFirmware = 0x0000000000000001,
-        LegacyBIOSBootable = 0x0000000000000002,
+        PlatformRequired = 0x0000000000000001,
+        EFIFirmware = 0x0000000000000002,
+        LegacyBIOSBootable = 0x0000000000000004,
         ReservedForFutureUse = 0x0000FFFFFFFFFFF8,
         UsedByIndividualPartitionType = 0xFFFF000000000000,
         ReadOnly = 0x1000000000000000,
