@@ -85,6 +85,8 @@ namespace Storage.Dynamic.MBR
                     {
                         StorageReader.Logger.Error("database record is invalid");
                         StorageReader.Logger.Error("Number of components in volume record does not match actual number of component records");
+                        if (vComponentRecords.Count == 0)
+                            continue;
                     }
 
                     //if only single component in volume mainly in simple ,mirror and RAID5 type case
