@@ -1493,6 +1493,8 @@ namespace PrinoVex.Storage
                         #endregion
                         #endregion
 
+                        if (attributeLengthIncludingHeader == 0)
+                            break;
                         startIndex = currentIndexInAttribute;
                         startIndex += (int)attributeLengthIncludingHeader;
                         currentMFTIndex += (int)attributeLengthIncludingHeader;
@@ -1618,7 +1620,10 @@ namespace PrinoVex.Storage
                             hasDuplicateFolder = true;
 
                         if (!AddFolder(currentFolder, ref _allFolders))
-                            return false;
+                        {
+                            currentFolder = null;
+                            continue;
+                        }
 
                         //RaiseFile Event
                         if (eFolderFoundEvent != null)
@@ -1692,7 +1697,10 @@ namespace PrinoVex.Storage
                     if (IsParentAlreadyFoundIn(_allFolders, currentFile))
                     {
                         if (!AddFile(currentFile, ref _allFiles))
-                            return false;
+                        {
+                            currentFile = null;
+                            continue;
+                        }
 
                         //RaiseFile Event
                         if (eFileFoundEvent != null)
@@ -1717,7 +1725,10 @@ namespace PrinoVex.Storage
                         currentFile.FileID.ParentFolderID.FolderNodeNumber = -1;
 
                         if (!AddFile(currentFile, ref _allFiles))
-                            return false;
+                        {
+                            currentFile = null;
+                            continue;
+                        }
 
                         //RaiseFile Event
                         if (eFileFoundEvent != null)
@@ -1904,6 +1915,8 @@ namespace PrinoVex.Storage
                     else
                     {
                         attributeIdentifier = BitConverter.ToUInt32(mftFileEntry, currentIndex);
+                        if (attributeIdentifier == 0)
+                            break;
                         currentIndex -= 4;
                         currentIndex += (int)attributeIdentifier;
                         attributeType = BitConverter.ToUInt32(mftFileEntry, currentIndex);
@@ -2165,7 +2178,7 @@ namespace PrinoVex.Storage
 
             if (dataRuns.Count == 1)
             {
-                if (actualSize < totalSizeOfDataRuns)
+                if (actualSize < dataRuns[dataRuns.Count - 1].ClusterLength)
                 {
                     dataRuns[dataRuns.Count - 1].ClusterLength = actualSize;
                 }
@@ -2537,7 +2550,7 @@ namespace PrinoVex.Storage
                                 currentParentFolder = _allFolders[currentParentFolder.ParentFolderID][currentParentFolder.ParentFolderID] as SysFolder;
                             else
                             {
-                                sysFolder.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + @"\" + currentParentFolder.FolderPath + @"\" + sysFolder.Name;
+                                sysFolder.FolderPath = currentParentFolder.FolderPath + path.Substring(currentParentFolder.Name.Length + 1) + @"\" + sysFolder.Name;
                                 sysFolder.PathSequence.Add(currentParentFolder.FolderID.FolderNodeNumber, currentParentFolder.Name);
                                 break;
                             }
@@ -2587,7 +2600,7 @@ namespace PrinoVex.Storage
                                 currentFolder = _allFolders[currentFolder.ParentFolderID][currentFolder.ParentFolderID] as SysFolder;
                             else
                             {
-                                currentParentFolder.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + @"\" + currentFolder.FolderPath + @"\" + sysFile.Name;
+                                sysFile.FolderPath = currentFolder.FolderPath + path.Substring(currentFolder.Name.Length + 1) + @"\" + currentParentFolder.Name + @"\" + sysFile.Name;
                                 break;
                             }
                         }
