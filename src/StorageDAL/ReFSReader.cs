@@ -21,7 +21,7 @@ namespace PrinoVex.Storage
         StorageReader _storageReaderInstance = null;
         PartitionInfo _currentPartitionInfo = null;
         SysStorageReader _sysStorageReaderInstance = null;
-        private CSVWriter[] _csvWriter = new CSVWriter[1];
+        private CSVWriter[] _csvWriter = new CSVWriter[3];
         HashSet<long> _allFiles;
         public List<Int32> f_objRecordNo = new List<Int32>();
         HashSet<long> m_VHDInternalData = null;
@@ -1062,7 +1062,8 @@ namespace PrinoVex.Storage
                 {
                     if (handle)
                     {
-                        _csvWriter[1].AddRow(file);
+                        if (_csvWriter[1] != null)
+                            _csvWriter[1].AddRow(file);
                     }
                 }
             }
@@ -1126,7 +1127,8 @@ namespace PrinoVex.Storage
                     {
                         if (handle)
                         {
-                            _csvWriter[2].AddRow(folder);
+                            if (_csvWriter[2] != null)
+                                _csvWriter[2].AddRow(folder);
                         }
                     }
                 }
