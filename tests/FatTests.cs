@@ -281,5 +281,38 @@ namespace PrinoVex.Storage.Tests
                 DiskImages.DeleteImagesAndDatabases();
             }
         }
+
+        [Theory]
+        [InlineData(16, 1100)]
+        [InlineData(32, 40)]
+        public void AFullRootClusterOrALargeRootRegionStillLeadsToTheFilesInFolders(int p_intFatSize, int p_intSizeInMiB)
+        {
+            // FAT32 on 40 MiB: the label, DIR1 and 14 files fill the one 512-byte root cluster, whose FAT entry holds the
+            // end marker 0x0FFFFFF8. FAT16 on 1100 MiB: mkfs.fat picks 32 KiB clusters and a root region of 1024 entries.
+            DiskImages.DeleteImagesAndDatabases();
+            string volume = DiskImages.MakeFat("disk0.img", p_intSizeInMiB, p_intFatSize, "FULL");
+            List<string> names = Enumerable.Range(1, 14).Select(number => "R" + number + ".TXT").ToList();
+            byte[] deep = new byte[70000];
+            new Random(p_intFatSize).NextBytes(deep);
+            try
+            {
+                DiskImages.Run("mmd", "-i " + volume + " ::/DIR1");
+                foreach (string name in names)
+                    FatImages.Copy(volume, "::/" + name, new byte[100]);
+                FatImages.Copy(volume, "::/DIR1/DEEP.BIN", deep);
+                using (IStorageReader reader = Open())
+                {
+                    Assert.True(Scan(reader, reader.GetPartitions().Single()));
+
+                    Assert.Equal(names.Concat(new[] { "DEEP.BIN" }).OrderBy(name => name, StringComparer.Ordinal), m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
+                    Assert.EndsWith(@"\DIR1\DEEP.BIN", FileNamed("DEEP.BIN").FolderPath);
+                    Assert.Equal(deep, ReadAll(reader, FileNamed("DEEP.BIN")));
+                }
+            }
+            finally
+            {
+                DiskImages.DeleteImagesAndDatabases();
+            }
+        }
     }
 }

@@ -594,7 +594,7 @@ namespace PrinoVex.Storage
                             parentFolder = this._allFolders[parentFolder.ParentFolderID][parentFolder.ParentFolderID] as SysFolder;
                         else
                         {
-                            folder.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + @"(" + this.CurrentPartitionInfo.PartitionLetter + @")\" + parentFolder.FolderPath + @"\" + folder.Name;
+                            folder.FolderPath = parentFolder.FolderPath + pathSequence.Substring(parentFolder.Name.Length + 1) + @"\" + folder.Name;
                             folder.PathSequence.Add(parentFolder.FolderID.FolderNodeNumber, parentFolder.Name);
                             break;
                         }
@@ -648,7 +648,7 @@ namespace PrinoVex.Storage
                             folder = this._allFolders[folder.ParentFolderID][folder.ParentFolderID] as SysFolder;
                         else
                         {
-                            file.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + @"(" + this.CurrentPartitionInfo.PartitionLetter + @")\" + folder.FolderPath + @"\" + file.Name;
+                            file.FolderPath = folder.FolderPath + pathSequence.Substring(folder.Name.Length + 1) + @"\" + parentFolder.Name + @"\" + file.Name;
                             break;
                         }
                     }
@@ -728,7 +728,7 @@ namespace PrinoVex.Storage
             if (isSuccessful)
             {
                 Byte[] buffer = null;
-                isSuccessful = this._sysStorageReaderInstance.Read(out buffer, rootDirectoryDiskOffset, 0x4000); // 16384
+                isSuccessful = this._sysStorageReaderInstance.Read(out buffer, rootDirectoryDiskOffset, this._bootSector.Value.MaximumRootEntries * 0x20);
                 if (isSuccessful)
                 {
                     isSuccessful = this.ReadAllEntries(ref buffer, FAT16Reader.RootFolderNodeNumberInFAT16, 0x02, false, false, false);
@@ -770,7 +770,7 @@ namespace PrinoVex.Storage
                     else
                     {
                         index += 0x0B;  // 11
-                        if (buffer[index] == 0x00)
+                        if (buffer[index - 0x0B] == 0x00)
                         {
                             break;
                         }
@@ -867,15 +867,21 @@ namespace PrinoVex.Storage
             this.ValidateName(file);
             file.Attributes = Convert.ToInt32(buffer[startIndex + 0x0B]);
             UInt16 time, date;
-            time = BitConverter.ToUInt16(buffer, startIndex + 0x0E);
-            date = BitConverter.ToUInt16(buffer, startIndex + 0x10);
-            file.Created = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, (time & 0x1F) * 2);
-            time = BitConverter.ToUInt16(buffer, startIndex + 0x12);
-            date = BitConverter.ToUInt16(buffer, startIndex + 0x12);
-            file.LastAccess = new DateTime((time >> 9) + 1980, (time & 0x1E0) >> 5, time & 0x1F);
-            time = BitConverter.ToUInt16(buffer, startIndex + 0x16);
-            date = BitConverter.ToUInt16(buffer, startIndex + 0x18);
-            file.Modified = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, (time & 0x1F) * 2);
+            try
+            {
+                time = BitConverter.ToUInt16(buffer, startIndex + 0x0E);
+                date = BitConverter.ToUInt16(buffer, startIndex + 0x10);
+                file.Created = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, (time & 0x1F) * 2);
+                time = BitConverter.ToUInt16(buffer, startIndex + 0x12);
+                date = BitConverter.ToUInt16(buffer, startIndex + 0x12);
+                file.LastAccess = new DateTime((time >> 9) + 1980, (time & 0x1E0) >> 5, time & 0x1F);
+                time = BitConverter.ToUInt16(buffer, startIndex + 0x16);
+                date = BitConverter.ToUInt16(buffer, startIndex + 0x18);
+                file.Modified = new DateTime((date >> 9) + 1980, (date & 0x1E0) >> 5, date & 0x1F, time >> 11, (time & 0x7E0) >> 5, (time & 0x1F) * 2);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+            }
             UInt32 startCluster = (UInt32)BitConverter.ToUInt16(buffer, startIndex + 0x14) << 16;
             startCluster = startCluster + BitConverter.ToUInt16(buffer, startIndex + 0x1A);
             file.ReaderStream = startCluster;
@@ -913,14 +919,20 @@ namespace PrinoVex.Storage
             folder.ShortName = Encoding.ASCII.GetString(buffer, startIndex + 0x00, 0x0B).Trim(); //11 & 11
             this.ValidateName(folder);
             folder.Attributes = Convert.ToInt32(buffer[startIndex + 0x0B]);
-            UInt16 folderCreationTime = BitConverter.ToUInt16(buffer, startIndex + 0x0E);
-            UInt16 folderCreationDate = BitConverter.ToUInt16(buffer, startIndex + 0x10);
-            folder.Created = new DateTime((folderCreationDate >> 9) + 1980, (folderCreationDate & 0x1E0) >> 5, folderCreationDate & 0x1F, folderCreationTime >> 11, (folderCreationTime & 0x7E0) >> 5, (folderCreationTime & 0x1F) * 2);
-            UInt16 folderLastAccessTime = BitConverter.ToUInt16(buffer, startIndex + 0x12);
-            folder.LastAccess = new DateTime((folderLastAccessTime >> 9) + 1980, (folderLastAccessTime & 0x1E0) >> 5, folderLastAccessTime & 0x1F);
-            UInt16 folderModifiedTime = BitConverter.ToUInt16(buffer, startIndex + 0x16);
-            UInt16 folderModifiedDate = BitConverter.ToUInt16(buffer, startIndex + 0x18);
-            folder.Modified = new DateTime((folderModifiedDate >> 9) + 1980, (folderModifiedDate & 0x1E0) >> 5, folderModifiedDate & 0x1F, folderModifiedTime >> 11, (folderModifiedTime & 0x7E0) >> 5, (folderModifiedTime & 0x1F) * 2);
+            try
+            {
+                UInt16 folderCreationTime = BitConverter.ToUInt16(buffer, startIndex + 0x0E);
+                UInt16 folderCreationDate = BitConverter.ToUInt16(buffer, startIndex + 0x10);
+                folder.Created = new DateTime((folderCreationDate >> 9) + 1980, (folderCreationDate & 0x1E0) >> 5, folderCreationDate & 0x1F, folderCreationTime >> 11, (folderCreationTime & 0x7E0) >> 5, (folderCreationTime & 0x1F) * 2);
+                UInt16 folderLastAccessTime = BitConverter.ToUInt16(buffer, startIndex + 0x12);
+                folder.LastAccess = new DateTime((folderLastAccessTime >> 9) + 1980, (folderLastAccessTime & 0x1E0) >> 5, folderLastAccessTime & 0x1F);
+                UInt16 folderModifiedTime = BitConverter.ToUInt16(buffer, startIndex + 0x16);
+                UInt16 folderModifiedDate = BitConverter.ToUInt16(buffer, startIndex + 0x18);
+                folder.Modified = new DateTime((folderModifiedDate >> 9) + 1980, (folderModifiedDate & 0x1E0) >> 5, folderModifiedDate & 0x1F, folderModifiedTime >> 11, (folderModifiedTime & 0x7E0) >> 5, (folderModifiedTime & 0x1F) * 2);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+            }
             Int64 firstClusterHigh = (Int64)BitConverter.ToUInt16(buffer, startIndex + 0x14) << 16;
             firstClusterHigh = firstClusterHigh + BitConverter.ToUInt16(buffer, startIndex + 0x1A);
 
@@ -1420,7 +1432,7 @@ namespace PrinoVex.Storage
                             parentFolder = this._allFolders[parentFolder.ParentFolderID][parentFolder.ParentFolderID] as SysFolder;
                         else
                         {
-                            folder.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + @"(" + this.CurrentPartitionInfo.PartitionLetter + @")\" + parentFolder.FolderPath + @"\" + folder.Name;
+                            folder.FolderPath = parentFolder.FolderPath + pathSequence.Substring(parentFolder.Name.Length + 1) + @"\" + folder.Name;
                             folder.PathSequence.Add(parentFolder.FolderID.FolderNodeNumber, parentFolder.Name);
                             break;
                         }
@@ -1474,7 +1486,7 @@ namespace PrinoVex.Storage
                             folder = this._allFolders[folder.ParentFolderID][folder.ParentFolderID] as SysFolder;
                         else
                         {
-                            file.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + @"(" + this.CurrentPartitionInfo.PartitionLetter + @")\" + folder.FolderPath + @"\" + file.Name;
+                            file.FolderPath = folder.FolderPath + pathSequence.Substring(folder.Name.Length + 1) + @"\" + parentFolder.Name + @"\" + file.Name;
                             break;
                         }
                     }
@@ -1515,7 +1527,7 @@ namespace PrinoVex.Storage
             if (isSuccessful)
             {
                 Byte[] buffer = null;
-                isSuccessful = this._sysStorageReaderInstance.Read(out buffer, rootDirectoryDiskOffset, 0x4000); // 16384
+                isSuccessful = this._sysStorageReaderInstance.Read(out buffer, rootDirectoryDiskOffset, this._bootSector.Value.MaximumRootEntries * 0x20);
                 if (this._allProcessedDiskOffsets == null)
                     this._allProcessedDiskOffsets = new HashSet<Int64>();
                 if (!this._allProcessedDiskOffsets.Contains(rootDirectoryDiskOffset))
@@ -1638,7 +1650,7 @@ namespace PrinoVex.Storage
                     else
                     {
                         index += 0x0B;      //11
-                        if (buffer[index] == 0x00)
+                        if (buffer[index - 0x0B] == 0x00)
                         {
                             break;
                         }
@@ -1682,7 +1694,6 @@ namespace PrinoVex.Storage
                             }
                             catch (Exception) // on reading invalid folders
                             {
-                                return true;
                             }
 
                             isLongName = false;
@@ -1698,7 +1709,6 @@ namespace PrinoVex.Storage
                             }
                             catch (Exception) // on reading invalid files
                             {
-                                return true;
                             }
                             isLongName = false;
                             name = null;
@@ -1870,7 +1880,7 @@ namespace PrinoVex.Storage
             Int64 directoryNodeNumber = 0;
             isSuccessful = this.GetRootDirectoryDiskOffset(out rootDirectoryDiskOffset);
 
-            Int64 sectionStartOffset = rootDirectoryDiskOffset;
+            Int64 sectionStartOffset = rootDirectoryDiskOffset + this._bootSector.Value.MaximumRootEntries * 0x20;
             Int64 totalPartitionSpace = this._currentPartitionInfo.Offset + this._currentPartitionInfo.TotalSpace - this._currentPartitionInfo.BytesPerSectors;
             Int32 percent = 0;
             if (this.eUpdatePercent != null)
@@ -1891,7 +1901,8 @@ namespace PrinoVex.Storage
                 }
                 catch (Exception ex) // to handle readling of more volume then sectionStartOffset
                 {
-
+                    sectionStartOffset += 0x02000000;
+                    continue;
                 }
 
                 while (index + this._currentPartitionInfo.BytesPerCluster <= buffer.Length)
@@ -2112,6 +2123,7 @@ namespace PrinoVex.Storage
             catch (Exception exc)
             {
                 LoggerInstance.Error(exc);
+                buffer = new Byte[0];
             }
 
             while (index + this._currentPartitionInfo.BytesPerCluster <= buffer.Length)
@@ -2342,7 +2354,7 @@ namespace PrinoVex.Storage
             Int64 startOffsetOfRootDirectory = (this._bootSector.Value.CountOfReservedLogicalSectors + this._bootSector.Value.NumberOfCopiesOfFileAllocationTables * this._bootSector.Value.SectorsPerFAT);
             Int64 rootDirecotrySize = startOffsetOfRootDirectory * this._currentPartitionInfo.BytesPerSectors;
             Int64 startClusterOffset = (startClusterNumber - 0x02) * this._currentPartitionInfo.BytesPerCluster;
-            diskOffset = this._currentPartitionInfo.Offset + rootDirecotrySize + 0x4000 + startClusterOffset; // 16384
+            diskOffset = this._currentPartitionInfo.Offset + rootDirecotrySize + this._bootSector.Value.MaximumRootEntries * 0x20 + startClusterOffset;
             return isSuccessful;
         }
 
@@ -2494,7 +2506,7 @@ namespace PrinoVex.Storage
 
             if (this._allFolders != null && this._allFolders.Count > 0)
             {
-                Dictionary<Int64, Object> folderChildren = this._allFolders[p_objFolderID.FolderNodeNumber];
+                Dictionary<Int64, Object> folderChildren = this._allFolders.ContainsKey(p_objFolderID.FolderNodeNumber) ? this._allFolders[p_objFolderID.FolderNodeNumber] : new Dictionary<Int64, Object>();
                 foreach (Object fileFolderObject in folderChildren.Values)
                 {
                     if (this._isStopScan)

@@ -207,13 +207,16 @@ namespace PrinoVex.Storage.Tests.Helpers
         }
 
         /// <summary>
-        /// A FAT16 or FAT32 partition holding a deleted folder "Gone" with a deleted file "LongName_b.bin" (5000 bytes,
+        /// A FAT16 or FAT32 partition holding a deleted folder "Gone" with a deleted file "PLAIN.TXT" without attribute
+        /// bits, then a deleted file "LongName_b.bin" (5000 bytes,
         /// <see cref="RemainsFile"/>), and the carved files in its free clusters.
         /// </summary>
         internal static void MakeFormattedFat(string p_strImage, int p_intFatSize)
         {
             string volume = MakeFat(p_strImage, 64, p_intFatSize, "FMT" + p_intFatSize);
             Run("mmd", "-i " + volume + " ::/Gone");
+            FatImages.Copy(volume, "::/Gone/PLAIN.TXT", new byte[10]);
+            Run("mattrib", "-i " + volume + " -a ::/Gone/PLAIN.TXT");
             FatImages.Copy(volume, "::/Gone/LongName_b.bin", RemainsFile(), RemainsModified);
             Run("mdeltree", "-i " + volume + " ::/Gone");
             PlaceCarvedFiles(p_strImage, PartitionOffset);

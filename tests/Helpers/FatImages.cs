@@ -19,7 +19,7 @@ namespace PrinoVex.Storage.Tests.Helpers
         /// <summary>
         /// Writes the image (FAT16 in a type 6 partition, FAT32 in a type b partition, from 1 MiB) and returns the bytes
         /// of each file whose data is still on the volume, by the name the reader gives it:
-        /// ROOT.TXT; DIR1\LongFileName_Multi.bin; DIR1\Sub\DEEP.TXT; DIR2\S1.BIN, S3.BIN and FRAG.BIN, which fills the
+        /// ROOT.TXT, without attribute bits; DIR1\LongFileName_Multi.bin; DIR1\Sub\DEEP.TXT; DIR2\S1.BIN, S3.BIN and FRAG.BIN, which fills the
         /// clusters of the deleted S2.BIN and goes on past S3.BIN; the deleted DIR1\GONE.TXT ("?ONE.TXT") and
         /// Gone_Long_Name.txt; and DELDIR\INNER.TXT, deleted with its folder ("?ELDIR\?NNER.TXT").
         /// The deleted DIR2\S4.BIN ("?4.BIN") is listed too, but FRAG.BIN took its clusters.
@@ -38,6 +38,7 @@ namespace PrinoVex.Storage.Tests.Helpers
             };
             DiskImages.Run("mmd", "-i " + volume + " ::/DIR1 ::/DIR1/Sub ::/DIR2");
             write("::/", "ROOT.TXT", 700, Stamp);
+            DiskImages.Run("mattrib", "-i " + volume + " -a ::/ROOT.TXT");
             write("::/DIR1/", "LongFileName_Multi.bin", 10000, Stamp);
             write("::/DIR1/Sub/", "DEEP.TXT", 5, Stamp);
             for (int index = 1; index <= 4; index++)
