@@ -190,6 +190,10 @@ namespace PrinoVex.Storage.Tests
                     AssertPartition(partition, FileSystemType.Unused, 0, 4 * MiB);
                     Assert.Equal("RAW", partition.PartitionLetter);
                     Assert.Contains(ScanFileNames(reader, partition), name => name.EndsWith(".png"));
+                    SysFile png = m_listFiles.Single(file => file.Name.EndsWith(".png"));
+                    SysFolder folder = m_listFolders.Single(found => found.FolderID.FolderNodeNumber == png.FileID.ParentFolderID.FolderNodeNumber);
+                    Assert.Equal(folder.FolderPath + @"\" + png.Name, png.FolderPath);
+                    Assert.Contains(@"\Raw Files\", png.FolderPath);
                 }
             }
             finally

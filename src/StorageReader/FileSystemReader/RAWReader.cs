@@ -414,8 +414,19 @@ namespace PrinoVex.Storage
                             {
                                 break;
                             }
-                            fileObj.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + _currentPartitionInfo.PartitionLetter + ")" + @"\Partition(RAW)" + strPath + @"\" + folderObj.Name + @"\" + fileObj.Name;
-                            break;
+                            if (folder.FolderID.FolderNodeNumber == 5)
+                            {
+                                fileObj.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + _currentPartitionInfo.PartitionLetter + ")" + @"\Partition(RAW)" + strPath + @"\" + folderObj.Name + @"\" + fileObj.Name;
+                                break;
+                            }
+                            strPath = @"\" + folder.Name + strPath;
+                            if (_allFolders.ContainsKey(folder.ParentFolderID))
+                                folder = ((_allFolders[folder.ParentFolderID])[folder.ParentFolderID] as SysFolder);
+                            else
+                            {
+                                fileObj.FolderPath = @"\" + _currentPartitionInfo.PartitionLabel + "(" + _currentPartitionInfo.PartitionLetter + ")" + @"\Partition(RAW)" + strPath + @"\" + folderObj.Name + @"\" + fileObj.Name;
+                                break;
+                            }
                         }
                         blnIterate = true;
                     }
@@ -553,7 +564,8 @@ namespace PrinoVex.Storage
                     {
                         if (boolRaiseEvent)
                         {
-                            _csvWriter[(int)ProcessedReportType.Folder].AddRow(folder);
+                            if (_csvWriter[(int)ProcessedReportType.Folder] != null)
+                                _csvWriter[(int)ProcessedReportType.Folder].AddRow(folder);
                         }
                     }
                 }
@@ -690,7 +702,8 @@ namespace PrinoVex.Storage
                 {
                     if (boolRaiseEvent)
                     {
-                        _csvWriter[(int)ProcessedReportType.File].AddRow(file);
+                        if (_csvWriter[(int)ProcessedReportType.File] != null)
+                            _csvWriter[(int)ProcessedReportType.File].AddRow(file);
                     }
                 }
             }
@@ -831,7 +844,7 @@ namespace PrinoVex.Storage
         /// <summary>
         /// Holds all the CSV Writers
         /// </summary>
-        private PrinoVex.Storage.IO.CSVWriter[] _csvWriter = new PrinoVex.Storage.IO.CSVWriter[1];
+        private PrinoVex.Storage.IO.CSVWriter[] _csvWriter = new PrinoVex.Storage.IO.CSVWriter[2];
 
         /// <summary>
         /// Hash map of the folders and their items
