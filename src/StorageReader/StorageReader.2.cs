@@ -613,7 +613,7 @@ namespace PrinoVex.Storage
                                 else
                                 {
                                     int i = 0;
-                                    totalSpace = offsetInSectors;
+                                    totalSpace = offsetInSectors * 512;
                                     bool isValid = false;
                                     do
                                     {
