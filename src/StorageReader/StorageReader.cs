@@ -739,7 +739,7 @@ namespace PrinoVex.Storage
     internal bool IsHSFPlusSignatureFound(byte[] dataBuffer)
     {
       bool bFlag = false;
-      if (dataBuffer[1024] == 72 && dataBuffer[1025] == 43)
+      if (dataBuffer.Length > 1025 && dataBuffer[1024] == 72 && dataBuffer[1025] == 43)
       {
         bFlag = true;
       }
