@@ -475,7 +475,6 @@ namespace PrinoVex.Storage
             }
             catch (System.Exception)
             {
-                IsexFATSupported = true;
                 IsExFATRootDirectoryStartClusterSet = false;
             }
             try
