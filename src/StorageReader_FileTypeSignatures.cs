@@ -445,9 +445,10 @@ namespace PrinoVex.Storage {
                                 break;
                             }
                         }
-                        if (result)
+                        if (result) {
                             OffsetFromStart = itr + 7;
-                        break;
+                            break;
+                        }
                     } else if (p_byteBuffer[itr] == 0x0A && p_byteBuffer[itr + 1] == 0x25 &&
                         p_byteBuffer[itr + 2] == 0x25 && p_byteBuffer[itr + 3] == 0x45 &&
                         p_byteBuffer[itr + 4] == 0x4F && p_byteBuffer[itr + 5] == 0x46) {
@@ -459,9 +460,10 @@ namespace PrinoVex.Storage {
                                 break;
                             }
                         }
-                        if (result)
+                        if (result) {
                             OffsetFromStart = itr + 6;
-                        break;
+                            break;
+                        }
                     } else if (p_byteBuffer[itr] == 0x0D && p_byteBuffer[itr + 1] == 0x0A &&
                         p_byteBuffer[itr + 2] == 0x25 && p_byteBuffer[itr + 3] == 0x25 &&
                         p_byteBuffer[itr + 4] == 0x45 && p_byteBuffer[itr + 5] == 0x4F &&
@@ -475,9 +477,10 @@ namespace PrinoVex.Storage {
                                 break;
                             }
                         }
-                        if (result)
+                        if (result) {
                             OffsetFromStart = itr + 9;
-                        break;
+                            break;
+                        }
                     } else if (p_byteBuffer[itr] == 0x0D && p_byteBuffer[itr + 1] == 0x25 &&
                         p_byteBuffer[itr + 2] == 0x25 && p_byteBuffer[itr + 3] == 0x45 &&
                         p_byteBuffer[itr + 4] == 0x4F && p_byteBuffer[itr + 5] == 0x46 &&
@@ -490,9 +493,10 @@ namespace PrinoVex.Storage {
                                 break;
                             }
                         }
-                        if (result)
+                        if (result) {
                             OffsetFromStart = itr + 7;
-                        break;
+                            break;
+                        }
                     }
                 }
             } catch (Exception ex) {
@@ -885,7 +889,7 @@ namespace PrinoVex.Storage {
                 int iCounter = 0;
 
 
-                for (; m_TotalfileSize < p_byteBuffer.Length;) {
+                for (; m_TotalfileSize < p_byteBuffer.Length - 15;) {
                     m_TotalfileSize += Utilities.BigEndianConverter.ToUInt32(p_byteBuffer, iNextIndex);
                     iCounter++;
                     if (m_TotalfileSize < 0 || iCounter > 5) { return false; }
@@ -1207,6 +1211,8 @@ namespace PrinoVex.Storage {
                     itr = itr + 4;
                     m_TotalfileSize = Utilities.BigEndianConverter.ToUInt32(p_byteBuffer, itr) + 4 + itr;
                     itr = (int)m_TotalfileSize;
+                } else {
+                    break;
                 }
             }
             m_TotalBytesRead = m_TotalBytesRead + p_byteBuffer.Length;
@@ -1268,7 +1274,9 @@ namespace PrinoVex.Storage {
             int itr = 48;
 
             while (m_TotalfileSize < p_byteBuffer.Length) {
-                m_TotalfileSize += Utilities.BigEndianConverter.ToUInt32(p_byteBuffer, itr);
+                long partSize = Utilities.BigEndianConverter.ToUInt32(p_byteBuffer, itr);
+                if (partSize == 0) { return false; }
+                m_TotalfileSize += partSize;
                 if (m_TotalfileSize < 0) { return false; }
                 itr = (int)m_TotalfileSize;
             }
@@ -1278,11 +1286,7 @@ namespace PrinoVex.Storage {
                 itr = (int)m_TotalfileSize - itr;
                 if (p_byteBuffer[itr] == 0x06 && p_byteBuffer[itr + 1] == 0x0E && p_byteBuffer[itr + 2] == 0x2B && p_byteBuffer[itr + 3] == 0x34) {
                     itr = itr + 16;
-                    p_byteBuffer[itr] &= 0x00;
-                    p_byteBuffer[itr + 1] &= 0xff;
-                    p_byteBuffer[itr + 2] &= 0xff;
-                    p_byteBuffer[itr + 3] &= 0xff;
-                    m_TotalfileSize = m_TotalfileSize + p_byteBuffer[itr] + p_byteBuffer[itr + 1] + p_byteBuffer[itr + 2] + p_byteBuffer[itr + 3];
+                    m_TotalfileSize = m_TotalfileSize + ((long)p_byteBuffer[itr + 1] << 16) + ((long)p_byteBuffer[itr + 2] << 8) + p_byteBuffer[itr + 3];
                     m_TotalfileSize = m_TotalfileSize + 20;
                     itr = (int)m_TotalfileSize;
                 } else {
@@ -1538,7 +1542,7 @@ namespace PrinoVex.Storage {
             p_intFileTypeID = 3;
             try {
                 if (p_byteBuffer[0] == 0x4D && p_byteBuffer[1] == 0x4D && p_byteBuffer[2] == 0x00 && p_byteBuffer[3] == 0x2A) {
-                    for (int i = 0; i < p_byteBuffer.Length; i++) {
+                    for (int i = 0; i < p_byteBuffer.Length - 16; i++) {
                         if (p_byteBuffer[i] == 0x4E && p_byteBuffer[i + 1] == 0x49 && p_byteBuffer[i + 2] == 0x4B && p_byteBuffer[i + 3] == 0x4F &&
                          p_byteBuffer[i + 4] == 0x4E && p_byteBuffer[i + 5] == 0x20 && p_byteBuffer[i + 6] == 0x43 && p_byteBuffer[i + 7] == 0x4F &&
                          p_byteBuffer[i + 8] == 0x52 && p_byteBuffer[i + 9] == 0x50 && p_byteBuffer[i + 10] == 0x4F && p_byteBuffer[i + 11] == 0x52 &&
@@ -1560,7 +1564,7 @@ namespace PrinoVex.Storage {
                 }
 
                 if (p_byteBuffer[0] == 0x49 && p_byteBuffer[1] == 0x49 && p_byteBuffer[2] == 0x2A && p_byteBuffer[3] == 0x00) {
-                    for (int i = 0; i < p_byteBuffer.Length; i++) {
+                    for (int i = 0; i < p_byteBuffer.Length - 16; i++) {
                         if (p_byteBuffer[i] == 0x4E && p_byteBuffer[i + 1] == 0x49 && p_byteBuffer[i + 2] == 0x4B && p_byteBuffer[i + 3] == 0x4F &&
                            p_byteBuffer[i + 4] == 0x4E && p_byteBuffer[i + 5] == 0x20 && p_byteBuffer[i + 6] == 0x43 && p_byteBuffer[i + 7] == 0x4F &&
                            p_byteBuffer[i + 8] == 0x52 && p_byteBuffer[i + 9] == 0x50 && p_byteBuffer[i + 10] == 0x4F && p_byteBuffer[i + 11] == 0x52 &&

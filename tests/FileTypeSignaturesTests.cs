@@ -38,6 +38,21 @@ namespace PrinoVex.Storage.Tests
 
             buffer[50] = 0x41;
             Assert.False(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref buffer, out end));
+
+            // An incremental update: more data after the first %%EOF, then the last one.
+            eof.CopyTo(buffer, 52);
+            Assert.True(FileTypeSignatures.CheckTrailerSignature(fileTypeID, ref buffer, out end));
+            Assert.Equal(59, end);
+        }
+
+        [Fact]
+        public void Mp4HeaderWithABoxStartingInItsLastBytesIsFound()
+        {
+            byte[] buffer = Buffer(512, 0x00, 0x00, 0x01, 0xF8, 0x66, 0x74, 0x79, 0x70, 0x69, 0x73, 0x6F, 0x6D);
+            new byte[] { 0x00, 0x00, 0x10, 0x00, 0x6D, 0x6F, 0x6F, 0x76 }.CopyTo(buffer, 504);
+
+            Assert.True(FileTypeSignatures.IsRawDataFound(ref buffer, out int fileTypeID));
+            Assert.Equal(31, fileTypeID);
         }
 
         [Fact]
