@@ -230,14 +230,16 @@ namespace PrinoVex.Storage
                 this.eUpdatePercent(0x63);
                 Logger.Error("UpdatePercent(99)");
             }
-            this._DALInstance.commitTransaction();
+            if (this._DALInstance != null)
+                this._DALInstance.commitTransaction();
             this._isScanningInProgress = false;
             if (ConfigurationSettings.IsRecycledBinFileNameShown)
             {
                 this.ProcessIEntries();
             }
-            this._DALInstance.commitTransaction();
-            if (this._scanningModeOn && !this._DALInstance.m_isDataBaseExists)
+            if (this._DALInstance != null)
+                this._DALInstance.commitTransaction();
+            if (this._scanningModeOn && this._DALInstance != null && !this._DALInstance.m_isDataBaseExists)
             {
                 this.UpdateDatabaseForFolderID();
             }
@@ -320,8 +322,8 @@ namespace PrinoVex.Storage
                                 //Check whether obtained node is match this offset..
                                 if (flag && aNodeObj != null)
                                 {
-                                    if ((aNodeObj as SysFile).Name != null || 
-                                        (aNodeObj as SysFolder).Name != null)
+                                    if ((aNodeObj is SysFile && (aNodeObj as SysFile).Name != null) || 
+                                        (aNodeObj is SysFolder && (aNodeObj as SysFolder).Name != null))
                                         flag = nbReader.CheckForMFTOffset(aNodeObj);
                                 }
                                 else flag = false;
