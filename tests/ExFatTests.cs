@@ -78,7 +78,7 @@ namespace PrinoVex.Storage.Tests
             {
                 using (IStorageReader reader = Open())
                 {
-                    // J3: folders and files, the deleted one included, with names, paths, sizes and dates.
+                    // Folders and files, the deleted one included, with names, paths, sizes and dates.
                     Assert.True(Scan(reader, reader.GetPartitions().Single()));
                     Assert.Equal(new[] { "Docs", "Orphan-Folder", "Partition(exFAT)" }, m_listFolders.Select(folder => folder.Name).OrderBy(name => name, StringComparer.Ordinal));
                     Assert.Equal(contents.Keys.OrderBy(name => name, StringComparer.Ordinal), m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
@@ -93,13 +93,13 @@ namespace PrinoVex.Storage.Tests
                     Assert.EndsWith(@"\Partition(exFAT)\Docs\" + LongName, FileNamed(LongName).FolderPath);
                     Assert.EndsWith(@"\Partition(exFAT)\readme.txt", FileNamed("readme.txt").FolderPath);
 
-                    // J7: the folder's files come from the database.
+                    // The folder's files come from the database.
                     List<SysFile> scanned = m_listFiles.ToList();
                     m_listFiles.Clear();
                     Assert.True(reader.GetFolderFiles(FolderNamed("Docs").FolderID));
                     Assert.Equal(new[] { LongName, "old.bin" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
 
-                    // J8: details by id; J9: each file's bytes, the deleted one's too.
+                    // Details by id; each file's bytes, the deleted one's too.
                     SysFile[] details = reader.GetFiles(scanned.Select(file => file.FileID).ToArray());
                     Assert.Equal(scanned.Select(file => file.Name + " " + file.ActualSize + " " + file.Modified), details.Select(file => file.Name + " " + file.ActualSize + " " + file.Modified));
                     foreach (SysFile file in details)

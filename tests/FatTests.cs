@@ -35,7 +35,7 @@ namespace PrinoVex.Storage.Tests
             {
                 using (IStorageReader reader = Open())
                 {
-                    // J3: every folder and file reaches the host with its name, path, size, dates and deleted flag.
+                    // Every folder and file reaches the host with its name, path, size, dates and deleted flag.
                     Assert.True(Scan(reader, reader.GetPartitions().Single()));
                     Assert.Equal(new[] { "?ELDIR", "DIR1", "DIR2", "Orphan-Folder", "Partition(FAT" + p_intFatSize + ")", "Sub" },
                         m_listFolders.Select(folder => folder.Name).OrderBy(name => name, StringComparer.Ordinal));
@@ -64,13 +64,13 @@ namespace PrinoVex.Storage.Tests
                     Assert.Contains(runs.Skip(1).Zip(runs, (run, previous) => run.VCNOffset - (previous.VCNOffset + previous.ClusterLength)), gap => gap != 0);
                     Assert.True(((List<DataRunAttribute>)FileNamed("LongFileName_Multi.bin").VMReaderStream).Count > 1);
 
-                    // J7: a folder's files come from the database.
+                    // A folder's files come from the database.
                     List<SysFile> scanned = m_listFiles.ToList();
                     m_listFiles.Clear();
                     Assert.True(reader.GetFolderFiles(FolderNamed("DIR2").FolderID));
                     Assert.Equal(new[] { "?4.BIN", "FRAG.BIN", "S1.BIN", "S3.BIN" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
 
-                    // J8: details by id; J9: each file's bytes as they were copied in.
+                    // Details by id; each file's bytes as they were copied in.
                     SysFile[] details = reader.GetFiles(scanned.Select(file => file.FileID).ToArray());
                     Assert.Equal(scanned.Select(file => file.Name + " " + file.ActualSize), details.Select(file => file.Name + " " + file.ActualSize));
                     foreach (SysFile file in details.Where(file => contents.ContainsKey(file.Name)))
@@ -92,13 +92,13 @@ namespace PrinoVex.Storage.Tests
             Dictionary<string, byte[]> contents = FatImages.MakeFatTree("disk0.img", p_intFatSize, p_strSerial);
             try
             {
-                // J14: the first reader is disposed before the second is made; its finalizer must not run later.
+                // The first reader is disposed before the second is made; its finalizer must not run later.
                 ScanAndDispose();
                 List<string> firstFolders = m_listFolders.Select(folder => folder.FolderPath).ToList();
                 m_listFolders.Clear();
                 m_listFiles.Clear();
 
-                // J6: the folders come back from the database, the files only when a folder is listed.
+                // The folders come back from the database, the files only when a folder is listed.
                 using (IStorageReader reader = Open())
                 {
                     Assert.True(Scan(reader, reader.GetPartitions().Single()));

@@ -26,7 +26,7 @@ namespace PrinoVex.Storage.Tests
             {
                 using (IStorageReader reader = Open())
                 {
-                    // J3: folders and files, the deleted one included; J12: the $R file under its name from the $I entry,
+                    // Folders and files, the deleted one included; the $R file under its name from the $I entry,
                     // the $I file itself no longer listed.
                     Assert.True(Scan(reader, reader.GetPartitions().Single()));
                     Assert.Equal(new[] { "$Extend", "$RECYCLE.BIN", "Docs", "Orphan-Folder", "Partition (NTFS)", "S-1-5-21-1-2-3-1001" },
@@ -54,13 +54,13 @@ namespace PrinoVex.Storage.Tests
                     Assert.Equal(2, runs.Count);
                     Assert.True(runs[1].VCNOffset < runs[0].VCNOffset);
 
-                    // J7: the folder's files come from the database.
+                    // The folder's files come from the database.
                     List<SysFile> scanned = m_listFiles.Where(file => contents.ContainsKey(file.Name)).ToList();
                     m_listFiles.Clear();
                     Assert.True(reader.GetFolderFiles(FolderNamed("Docs").FolderID));
                     Assert.Equal(new[] { "gone.bin", "note.txt" }, m_listFiles.Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
 
-                    // J8: details by id; J9: each file's bytes, resident, non-resident, fragmented, deleted and recycled.
+                    // Details by id; each file's bytes, resident, non-resident, fragmented, deleted and recycled.
                     SysFile[] details = reader.GetFiles(scanned.Select(file => file.FileID).ToArray());
                     Assert.Equal(scanned.Select(file => file.Name + " " + file.ActualSize + " " + file.Created), details.Select(file => file.Name + " " + file.ActualSize + " " + file.Created));
                     foreach (SysFile file in details)
