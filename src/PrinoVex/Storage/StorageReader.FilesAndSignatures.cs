@@ -706,7 +706,7 @@ namespace PrinoVex.Storage
         fileSystemType = FileSystemType.FAT16;
       else if (IsexFATSignatureFound(dataBuffer))
         fileSystemType = FileSystemType.exFAT;
-      else if (IsHSFPlusSignatureFound(dataBuffer))
+      else if (IsHFSPlusSignatureFound(dataBuffer))
         fileSystemType = FileSystemType.HFSPlus;
       else if (IsReFSSignatureFound(dataBuffer))
         fileSystemType = FileSystemType.ReFS;
@@ -736,7 +736,7 @@ namespace PrinoVex.Storage
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal bool IsHSFPlusSignatureFound(byte[] dataBuffer)
+    internal bool IsHFSPlusSignatureFound(byte[] dataBuffer)
     {
       bool bFlag = false;
       if (dataBuffer.Length > 1025 && dataBuffer[1024] == 72 && dataBuffer[1025] == 43)

@@ -115,7 +115,7 @@ namespace PrinoVex.Storage
 
                                 if (FileSystemType.FS_HFS_PLUS == partitionTable[index].FileSystemType)
                                 {
-                                    if (status && IsHSFPlusSignatureFound(partitionTable[index].BootSector))
+                                    if (status && IsHFSPlusSignatureFound(partitionTable[index].BootSector))
                                     {
                                         HFSPlusReader hfsPlusReader = new HFSPlusReader(this, partitionTable[index], sysStorageReaderInstance);
                                         hfsPlusReader.GetPartitionInformation(ref partitionTable[index], partitionDetails);
