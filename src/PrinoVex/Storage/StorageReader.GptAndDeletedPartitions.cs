@@ -617,8 +617,7 @@ namespace PrinoVex.Storage
                             bool success = DLLImportClass.GetVolumePathNamesForVolumeNameW(volume, volumePaths, (uint)volumePaths.Length, ref retvalSize);
                             if (success == true)
                             {
-                                string volumePathNames = new string(volumePaths, 0, (int)retvalSize);
-                                volumePathNames = volumePathNames.Replace("\\", string.Empty);
+                                string volumePathNames = new string(volumePaths, 0, (int)retvalSize).Replace("\\", string.Empty);
                                 currentPartitionInfo.PartitionLabel = currentPartitionInfo.PartitionLabel + "(" + volumePathNames + ")";
                             }
                             else
