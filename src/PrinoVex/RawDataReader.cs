@@ -530,14 +530,15 @@ namespace PrinoVex
                 Boolean m_boolReturn = true;
                 byte[] m_bytDataBuffer = null;
                 bool m_boolReadMP3FramesboolReadMP3FramesReadNextCluster = false;
-                int m_intSignatureOffset = 0, m_intOffsetInNextFrame = 0;
+                int m_intSignatureOffset = 0, m_intOffsetInNextFrame = 0, m_intTagLength = 0;
 
                 //Read first cluster
                 m_boolReturn = p_sysStorageInstance.Read(out m_bytDataBuffer, p_longOffset, (int)p_longClusterSize);
                 if (m_boolReturn)
                 {
+                    //The first frame follows the 10-byte ID3 header and the tag, whose size is kept in four 7-bit bytes
                     if (m_bytDataBuffer[0] == 'I' && m_bytDataBuffer[1] == 'D' && m_bytDataBuffer[2] == '3')
-                        m_intSignatureOffset = 10;
+                        m_intTagLength = m_intSignatureOffset = 10 + ((m_bytDataBuffer[6] & 0x7F) << 21 | (m_bytDataBuffer[7] & 0x7F) << 14 | (m_bytDataBuffer[8] & 0x7F) << 7 | (m_bytDataBuffer[9] & 0x7F));
                 }
                 while (m_boolReturn | m_boolReadMP3FramesboolReadMP3FramesReadNextCluster)
                 {
@@ -549,6 +550,7 @@ namespace PrinoVex
                     {
                         p_longOffset += p_longClusterSize;
                         m_boolReturn = p_sysStorageInstance.Read(out m_bytDataBuffer, p_longOffset, (int)p_longClusterSize);
+                        m_boolReadMP3FramesboolReadMP3FramesReadNextCluster = false;
                         if (p_hashAllProcessedDiskOffsets == null) p_hashAllProcessedDiskOffsets = new HashSet<long>();
                         if (!p_hashAllProcessedDiskOffsets.Contains(p_longOffset)) p_hashAllProcessedDiskOffsets.Add(p_longOffset);
                     }
@@ -557,6 +559,9 @@ namespace PrinoVex
                         m_boolReturn = ReadMP3Frames(ref m_bytDataBuffer, out m_boolReadMP3FramesboolReadMP3FramesReadNextCluster, ref m_intSignatureOffset, ref m_intOffsetInNextFrame, ref p_RawDataEndOffset);
                     }
                 }
+                //The file holds the ID3 header and tag ahead of its frames
+                if (p_RawDataEndOffset != -1)
+                    p_RawDataEndOffset += m_intTagLength;
                 return m_boolReturn;
             }
 
@@ -1358,7 +1363,7 @@ namespace PrinoVex
 
                         //Stepping over to Find Extra Data limit
                         m_intOffset += 4;
-                        while (f_byteDataBuffer[m_intOffset] != 108 && f_byteDataBuffer[m_intOffset + 1] != 112 && f_byteDataBuffer[m_intOffset + 2] != 99) // "lpc"
+                        while (!(f_byteDataBuffer[m_intOffset] == 108 && f_byteDataBuffer[m_intOffset + 1] == 112 && f_byteDataBuffer[m_intOffset + 2] == 99)) // "lpc"
                         {
                             f_longFileSizeInBytes++;
                             m_intOffset++;
@@ -1691,10 +1696,10 @@ namespace PrinoVex
                                 else
                                 {
                                     // adjust read position to absolute position in the current block
-                                    m_intModuloValue = (int)(m_longOffset % 4096);
+                                    m_intModuloValue = (int)(m_longOffset % p_longClusterSize);
                                     // advance stream to beginning of block of the offset
-                                    m_longReadOffset = m_longOffset / 4096;
-                                    m_longReadOffset = m_longReadOffset * 4096;
+                                    m_longReadOffset = m_longOffset / p_longClusterSize;
+                                    m_longReadOffset = m_longReadOffset * p_longClusterSize;
                                     // directly use the stream here   
                                     m_boolReturn = p_sysStorageReaderInstance.Read(out m_bytDataBuffer, p_longOffset + m_longReadOffset, (int)p_longClusterSize);
                                 }
@@ -1719,10 +1724,10 @@ namespace PrinoVex
                                 else
                                 {
                                     // adjust read position to absolute position in the current block
-                                    m_intModuloValue = (int)(m_longOffset % 4096);
+                                    m_intModuloValue = (int)(m_longOffset % p_longClusterSize);
                                     // advance stream to beginning of block of the offset
-                                    m_longReadOffset = m_longOffset / 4096;
-                                    m_longReadOffset = m_longReadOffset * 4096;
+                                    m_longReadOffset = m_longOffset / p_longClusterSize;
+                                    m_longReadOffset = m_longReadOffset * p_longClusterSize;
                                     // directly use the stream here   
                                     m_boolReturn = p_sysStorageReaderInstance.Read(out m_bytDataBuffer, p_longOffset + m_longReadOffset, (int)p_longClusterSize);
                                 }
@@ -1769,7 +1774,8 @@ namespace PrinoVex
                 m_boolReturn = ReadRawOffice97_2003Files(p_sysStorageReaderInstance, p_longOffset, p_longClusterSize, out f_longRawDataEnd, out m_strFileAuthor, out m_strOfficeApp);
 
                 m_boolReturn = ValidateFileBounds(p_sysStorageReaderInstance, p_longOffset, p_longClusterSize, p_intFileTypeID, out f_longRawDataEnd, ref p_hashAllProcessedDiskOffsets);
-                m_boolReturn = ConvertRawDataClusterToDataRuns(p_objFileFromRaw, p_longOffset, f_longRawDataEnd, p_longClusterSize, ref p_hashAllProcessedDiskOffsets);
+                if (m_boolReturn)
+                    m_boolReturn = ConvertRawDataClusterToDataRuns(p_objFileFromRaw, p_longOffset, f_longRawDataEnd, p_longClusterSize, ref p_hashAllProcessedDiskOffsets);
 
 
                 if (m_strOfficeApp.Contains("Word"))
@@ -1783,7 +1789,8 @@ namespace PrinoVex
                 {
                     /*For reading nextFormat*/
                     m_boolReturn = ValidateFileBounds(p_sysStorageReaderInstance, p_longOffset, p_longClusterSize, p_intFileTypeID, out f_longRawDataEnd, ref p_hashAllProcessedDiskOffsets);
-                    m_boolReturn = ConvertRawDataClusterToDataRuns(p_objFileFromRaw, p_longOffset, f_longRawDataEnd, p_longClusterSize, ref p_hashAllProcessedDiskOffsets);
+                    if (m_boolReturn)
+                        m_boolReturn = ConvertRawDataClusterToDataRuns(p_objFileFromRaw, p_longOffset, f_longRawDataEnd, p_longClusterSize, ref p_hashAllProcessedDiskOffsets);
                 }
 
                 string m_strFileName = ((FileTypeIDEnum.FileType)p_intFileTypeID).ToString();

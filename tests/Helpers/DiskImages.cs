@@ -138,7 +138,9 @@ namespace PrinoVex.Storage.Tests.Helpers
         internal const long CarvedFilesOffset = 8 * 1024 * 1024;
 
         /// <summary>
-        /// Small whole JPEG, PNG, PDF and HTML files, keyed by the folder under "Raw Files" that they are carved into.
+        /// Small whole JPEG, PNG, PDF, HTML and MP4 files, keyed by the folder under "Raw Files" that they are carved
+        /// into. The MP4's boxes are ftyp, mdat and moov; moov starts 2304 bytes into a 4 KiB block, past a 512-byte or
+        /// 2 KiB cluster at the block's start.
         /// </summary>
         internal static System.Collections.Generic.Dictionary<string, byte[]> CarvedFiles()
         {
@@ -155,11 +157,17 @@ namespace PrinoVex.Storage.Tests.Helpers
                 0x0A, 0x49, 0x44, 0x41, 0x54, 0x78, 0x9C, 0x63, 0x60, 0x00, 0x00, 0x00, 0x02, 0x00, 0x01, 0x48, 0xAF, 0xA4,
                 0x71, 0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82
             };
+            byte[] mp4 = new byte[0x2A00];
+            new byte[] { 0x00, 0x00, 0x00, 0x20, 0x66, 0x74, 0x79, 0x70, 0x69, 0x73, 0x6F, 0x6D }.CopyTo(mp4, 0);
+            new byte[] { 0x00, 0x00, 0x28, 0xE0, 0x6D, 0x64, 0x61, 0x74 }.CopyTo(mp4, 0x20);
+            for (int index = 0x28; index < 0x2900; index++)
+                mp4[index] = (byte)(0x20 + index * 7 % 95);
+            new byte[] { 0x00, 0x00, 0x01, 0x00, 0x6D, 0x6F, 0x6F, 0x76 }.CopyTo(mp4, 0x2900);
             string pdf = "%PDF-1.4\n1 0 obj\n<< /Type /Catalog >>\nendobj\n" + new string('x', 2900) + "\ntrailer\n<< /Root 1 0 R >>\n%%EOF\n";
             return new System.Collections.Generic.Dictionary<string, byte[]>
             {
                 { "JPEG", jpeg }, { "PNG", png }, { "PDF", System.Text.Encoding.ASCII.GetBytes(pdf) },
-                { "HTML", System.Text.Encoding.ASCII.GetBytes("<html><body>remains</body></html>") }
+                { "HTML", System.Text.Encoding.ASCII.GetBytes("<html><body>remains</body></html>") }, { "MP4", mp4 }
             };
         }
 
