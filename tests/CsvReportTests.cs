@@ -44,8 +44,7 @@ namespace PrinoVex.Storage.Tests
 
                 Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFolders.Select(folder => folder.Name + "," + folder.FolderPath + ",")),
                     File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Folders).csv"))));
-                Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFiles.Select(file => file.Name + "," + file.FileID.FileNodeNumber + "," +
-                    file.FileID.ParentFolderID.FolderNodeNumber + "," + file.FolderPath)),
+                Assert.Equal(new[] { "Name , Path , Message" }.Concat(m_listFiles.Select(file => file.Name + "," + file.FolderPath + ",")),
                     File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Files).csv"))));
                 if (errorReports)
                     Assert.Equal(new[] { "Name , Path , Message" }, File.ReadAllLines(reports.Single(report => report.EndsWith(" - Scan Report(Failed Items).csv"))));

@@ -104,7 +104,7 @@ namespace PrinoVex.Storage.IO
             bool isSuccess = false;
             if (file != null && !string.IsNullOrEmpty(_file))
             {
-                System.IO.File.AppendAllText(_file, file.Name + "," + file.FileID.FileNodeNumber + "," + file.FileID.ParentFolderID.FolderNodeNumber + "," + file.FolderPath + Environment.NewLine);
+                System.IO.File.AppendAllText(_file, file.Name + "," + file.FolderPath + "," + Environment.NewLine);
                 isSuccess = true;
             }
             return isSuccess;
